@@ -58,7 +58,7 @@ public static class ExtensionMethods
           return rect1.Overlaps(rect2);
      }
 
-     public static bool IgnoreCollisions2D(this GameObject obj, GameObject ignoreObj, bool active)
+     public static bool IgnoreCollisions2D(this GameObject obj, GameObject ignoreObj, bool active = true)
      {
           var count = 0;
           // Only colliders on this object itself, not its children; returns false when either side
@@ -217,7 +217,7 @@ public static class ExtensionMethods
           }
      }
 
-     public static void SetMaterialColliders(this Transform transform, PhysicsMaterial2D mat)
+     public static void SetMaterialColliders(this Transform transform, PhysicsMaterial2D mat = null)
      {
           var colliders = transform.GetComponents<Collider2D>();
 

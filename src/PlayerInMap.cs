@@ -94,6 +94,10 @@ public class PlayerInMap : MonoBehaviourExtend {
 
     #endregion
     #region Property
+    public float SetMoveSpeed
+    {
+        set { moveSpeed = value; }
+    }
     public float JumpHeightCustom
     {
         get

@@ -43,7 +43,7 @@ public class PlayerRider : MonoBehaviourExtend
 
     void FixedUpdate()
     {
-        if (followingRb2d && playerStepOn && Player.MoveState == PlayerState.normal)
+        if (followingRb2d && playerStepOn && Player.MoveState == PlayerMoveState.normal)
         {
             if (playerMoveX)
             {

@@ -100,7 +100,8 @@ public class TitleManager : MonoBehaviourExtend {
 
             if (i == redyMovePos.Length - 1) {
                 // 점프 한 번 뛰기
-                yield return new WaitUntil(() => TitlePlayer.goCustomJump);
+                // goCustomJump lasts one frame only; isOnJumpTrigger holds until the landing.
+                yield return new WaitUntil(() => TitlePlayer.goCustomJump || TitlePlayer.isOnJumpTrigger);
                 
                 // 마지막 TitlePlayer 움직임속도 증가
                 TitlePlayer.SetMoveSpeed = 10f;

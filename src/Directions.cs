@@ -1,0 +1,2 @@
+// The four sides.
+public enum Directions { top, right, bottom, left }

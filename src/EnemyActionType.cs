@@ -1,0 +1,2 @@
+// What an enemy's contact does.
+public enum EnemyActionType { none, killEnemy, killPlayer, throwEnemy }

@@ -1,0 +1,2 @@
+// The way the screen fader goes.
+public enum FadeInOut { fadeIn, fadeOut }

@@ -1,0 +1,2 @@
+// The donations on sale.
+public enum IAPConsumableType { donate1, donate10 }

@@ -1,0 +1,2 @@
+// What a pickup gives the player.
+public enum ItemType { coin, potion, carrot, mouse, acorn, star }

@@ -1,0 +1,2 @@
+// What a log path trigger does.
+public enum LogPathTriggerType { connect, warp, exit }

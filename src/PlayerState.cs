@@ -1,0 +1,2 @@
+// The stage player's life state.
+public enum PlayerState { active, recovering, hurt, dead }

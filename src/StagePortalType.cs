@@ -1,0 +1,2 @@
+// How a map portal carries the player.
+public enum StagePortalType { hole, canon, logpath, vineLadder, propellerCliff }

@@ -1,0 +1,2 @@
+// When a stool starts moving.
+public enum StoolMoveCondition { always, playerOnTop }

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// The panel that thanks the player for a donation.
+/// </summary>
+public class ThanksManager : MonoBehaviourExtend {
+    public static ThanksManager instance = null;
+
+    public GameObject panel;
+
+    void Awake() {
+        instance = this;
+    }
+
+    public void OpenPanel() {
+        panel.SetActive(true);
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// The map's menus: the user options and the review alert. Closing one gives the map player its
+/// input back.
+/// </summary>
+public class UserMenu : MonoBehaviourExtend {
+    public static UserMenu instance = null;
+
+    public GameObject userOption;
+    public GameObject reviewAlert;
+    public UserOptionManager userOptionManager;
+
+    public UserOptionManager UserOptionMngr { get { return userOptionManager; } }
+
+    void Awake() {
+        instance = this;
+    }
+
+    public void SetActiveUserOption(bool active) {
+        SetActivePanel(userOption, active);
+    }
+
+    public void SetActiveReviewAlert(bool active) {
+        SetActivePanel(reviewAlert, active);
+    }
+
+    void SetActivePanel(GameObject panel, bool active) {
+        panel.SetActive(active);
+        if (MapPlayer)
+            MapPlayer.LockUserInputMove = active;
+    }
+}

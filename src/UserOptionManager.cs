@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The user options: music and effect volumes, and the help panel opened from them.
+/// </summary>
+public class UserOptionManager : MonoBehaviourExtend {
+    public Slider bgmSlider;
+    public Slider efxSlider;
+    public HelpManager helpManager;
+
+    // A panel opened from the options, such as the help, is showing.
+    public bool IsChildPanelOpened { get; set; }
+
+    public void ChangeBgmVolumn() {
+        GameMngr.BgmVolumn = bgmSlider.value;
+        SoundMngr.BgmVolumnChange();
+    }
+
+    public void ChangeExfVolumn() {
+        GameMngr.EfxVolumn = efxSlider.value;
+        SoundMngr.EfxVolumnChange();
+    }
+
+    public void SetActiveHelpPanel(bool active, int page) {
+        if (active)
+            helpManager.OpenPanel(page);
+        else
+            helpManager.ClosePanel();
+    }
+}

@@ -1,0 +1,2 @@
+// The full-screen videos the game plays.
+public enum VideoClipType { opening }

@@ -1,0 +1,93 @@
+// Stand-in for the Unity engine: AudioSource and AudioClip as state only (no sound is made).
+using System;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        [SerializeField] int m_Samples, m_Channels = 1, m_Frequency = 44100;
+
+        AudioClip() { }
+
+        public float length => m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f;
+        public int samples => m_Samples;
+        public int channels => m_Channels;
+        public int frequency => m_Frequency;
+
+        /// <summary>Unity's signature; here it makes a blank clip whose length is lengthSamples / frequency seconds.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
+    }
+
+    /// <summary>
+    /// isPlaying is true from Play until the clip's length (over |pitch|) has passed in Time.time, or for ever with
+    /// loop; Pause and Stop make it false; UnPause (or Play while paused) resumes where it paused.
+    /// </summary>
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField] AudioClip m_Clip;
+        [SerializeField] float m_Volume = 1f, m_Pitch = 1f;
+        [SerializeField] bool m_Mute, m_Loop, m_PlayOnAwake = true;
+        [NonSerialized] bool playing, paused;
+        [NonSerialized] float startTime, pausedElapsed;
+
+        public AudioClip clip { get => m_Clip; set => m_Clip = value; }
+        public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
+        public float pitch { get => m_Pitch; set => m_Pitch = value; }
+        public bool mute { get => m_Mute; set => m_Mute = value; }
+        public bool loop { get => m_Loop; set => m_Loop = value; }
+        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
+
+        float Elapsed => Time.time - startTime;
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (!playing || m_Clip == null) return false;
+                if (m_Loop || m_Pitch == 0f) return true;
+                return Elapsed < m_Clip.length / Math.Abs(m_Pitch);
+            }
+        }
+
+        /// <summary>Seconds into the clip (0 when stopped).</summary>
+        public float time
+        {
+            get
+            {
+                if (m_Clip == null || (!playing && !paused)) return 0f;
+                float t = (paused ? pausedElapsed : Elapsed) * Math.Abs(m_Pitch);
+                return m_Clip.length > 0f ? (m_Loop ? t % m_Clip.length : Math.Min(t, m_Clip.length)) : 0f;
+            }
+        }
+
+        public void Play()
+        {
+            if (paused) { UnPause(); return; }
+            playing = m_Clip != null;
+            startTime = Time.time;
+        }
+
+        public void Pause()
+        {
+            if (!playing) return;
+            pausedElapsed = Elapsed;
+            playing = false;
+            paused = true;
+        }
+
+        public void UnPause()
+        {
+            if (!paused) return;
+            paused = false;
+            playing = m_Clip != null;
+            startTime = Time.time - pausedElapsed;
+        }
+
+        public void Stop() { playing = false; paused = false; }
+
+        /// <summary>A one-shot plays over the source's clip; nothing is recorded and isPlaying does not change.</summary>
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+}

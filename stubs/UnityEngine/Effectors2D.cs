@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine: 2D effectors (Effector2D, PlatformEffector2D one-way platforms).
+namespace UnityEngine
+{
+    public abstract class Effector2D : Behaviour
+    {
+        public bool useColliderMask { get; set; } = true;
+        public int colliderMask { get; set; } = -1;
+
+        /// <summary>True when this effector acts on a collider of that layer.</summary>
+        internal bool Affects(int layer) => !useColliderMask || (colliderMask & (1 << layer)) != 0;
+    }
+
+    /// <summary>With useOneWay, the platform's collider (usedByEffector) blocks only what comes down onto its top;
+    /// the arcs and side options are kept as settings.</summary>
+    public class PlatformEffector2D : Effector2D
+    {
+        public bool useOneWay { get; set; } = true;
+        public bool useOneWayGrouping { get; set; }
+        public bool useSideFriction { get; set; }
+        public bool useSideBounce { get; set; }
+        public float surfaceArc { get; set; } = 180f;
+        public float sideArc { get; set; } = 1f;
+        public float rotationalOffset { get; set; }
+    }
+}

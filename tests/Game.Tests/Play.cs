@@ -1,0 +1,32 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in is one global world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts a scene from nothing, as the example does, with a fresh save.
+/// </summary>
+public static class Play {
+    public static void Start(string scene, bool freshSave = true) {
+        Engine.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
+        if (freshSave && Directory.Exists(Application.persistentDataPath))
+            Directory.Delete(Application.persistentDataPath, true);
+        Scenes.Register();
+        SceneManager.LoadScene(scene);
+        Engine.Step();
+    }
+
+    public static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+    public static void Click(Vector3 worldPosition) {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
+        Input.SetMouse(screen, true);
+        Engine.Step();
+        Input.SetMouse(screen, false);
+        Engine.Step();
+    }
+}
