@@ -24,6 +24,16 @@ public static class Program {
         StartTitle();
         Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
         TouchToStart();
+
+        Console.WriteLine("== Keyboard play in stage w1s1, as the girl");
+        StartStage(PlayerCharacterState.girl);
+        KeyboardPlay();
+        Console.WriteLine("== The rabbit's double jump");
+        StartStage(PlayerCharacterState.rabbit);
+        DoubleJump();
+        Console.WriteLine("== Stage camera");
+        StartStage(PlayerCharacterState.girl);
+        StageCamera();
     }
 
     static void StartTitle() {
@@ -92,5 +102,143 @@ public static class Program {
         Engine.Step();
         Engine.RunUntil(() => SceneManager.GetActiveScene().name != "title", 5f);
         Console.WriteLine("opening watched after: {0}; scene: {1}", GameMngr.OpeningWatched, SceneManager.GetActiveScene().name);
+    }
+
+    public static void StartStage(PlayerCharacterState form) {
+        GameMngr.CurPlayerCharacter = (int)form;
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("w1s1");
+        Engine.Step();
+        Engine.RunFor(0.5f);
+    }
+
+    static void Print(string what) {
+        PlayerController p = PlayerController.instance;
+        Console.WriteLine("{0,-28} pos ({1,6:F2}, {2,5:F2})  vel ({3,5:F2}, {4,5:F2})  {5,-10} grounded {6}{7}", what,
+            p.transform.position.x, p.transform.position.y, p.Velocity.x, p.Velocity.y, p.MoveState, p.Grounded, p.FacingRight ? "" : "  facing left");
+    }
+
+    // Holds the keys for the time given and returns the top horizontal speed and height seen.
+    public static Vector2 Hold(float seconds, params KeyCode[] keys) {
+        foreach (KeyCode key in keys)
+            Input.SetKey(key, true);
+        Vector2 top = new Vector2(0f, float.MinValue);
+        for (float t = 0f; t < seconds; t += Time.captureDeltaTime) {
+            Engine.Step();
+            top = Vector2.Max(top, new Vector2(Mathf.Abs(PlayerController.instance.Velocity.x), PlayerController.instance.transform.position.y));
+        }
+        foreach (KeyCode key in keys)
+            Input.SetKey(key, false);
+        return top;
+    }
+
+    public static float JumpHeight(float holdSeconds) {
+        float start = PlayerController.instance.transform.position.y;
+        float top = Hold(holdSeconds, KeyCode.Space).y;
+        Engine.RunUntil(() => PlayerController.instance.Velocity.y < 0f, 3f);
+        top = Mathf.Max(top, PlayerController.instance.transform.position.y);
+        Engine.RunUntil(() => PlayerController.instance.Grounded, 3f);
+        Engine.Step(5);
+        return top - start;
+    }
+
+    public static void Teleport(float x, float y, float settle = 0.5f) {
+        PlayerController.instance.transform.position = new Vector3(x, y);
+        PlayerController.instance.Velocity = Vector2.zero;
+        Engine.RunFor(settle);
+    }
+
+    static void KeyboardPlay() {
+        PlayerController player = PlayerController.instance;
+        Print("standing");
+        Console.WriteLine("walk right: top speed {0:F2} (walk cap {1})", Hold(1.5f, KeyCode.RightArrow).x, player.walkMaxSpeed);
+        Print("after walking right");
+        Engine.RunFor(0.5f);
+        Hold(0.4f, KeyCode.LeftArrow);
+        Print("after walking left");
+        Console.WriteLine("run right: top speed {0:F2} (run cap {1})", Hold(1.5f, KeyCode.RightArrow, KeyCode.F).x, player.runMaxSpeed);
+        Print("after running");
+        Engine.RunFor(1f);
+        Console.WriteLine("tapped jump rises {0:F2}, held jump rises {1:F2}", JumpHeight(0.02f), JumpHeight(0.6f));
+        Print("landed");
+
+        Input.SetKey(KeyCode.DownArrow, true);
+        Engine.Step(2);
+        Console.WriteLine("down held: head collider on {0}", player.HeadCollider.enabled);
+        Input.SetKey(KeyCode.DownArrow, false);
+        Engine.Step(2);
+        Console.WriteLine("down released: head collider on {0}", player.HeadCollider.enabled);
+
+        Teleport(17f, 0.7f);
+        Hold(4.5f, KeyCode.RightArrow);
+        Engine.RunFor(0.5f);
+        Print("walked up the slope");
+
+        Teleport(10f, 0.7f);
+        JumpHeight(0.6f);
+        Print("jumped through the platform");
+
+        Teleport(38.5f, 8f, 0f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => player.SlidingWall, 3f);
+        Engine.RunFor(0.3f);
+        Print("sliding down the wall");
+        AudioSource slideSound = GameObject.Find("slidingWallSmoke").GetComponent<AudioSource>();
+        Transform smoke = GameObject.Find("RedySmoke").transform;
+        Console.WriteLine("wall slide: smoke puffs {0}, sound {1} playing {2}", smoke.childCount, slideSound.clip.name, slideSound.isPlaying);
+        // Each puff's animation ends with the VanishSmoke event.
+        foreach (Transform puff in smoke)
+            puff.SendMessage("VanishSmoke");
+        Input.SetKey(KeyCode.Space, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.Space, false);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Engine.RunFor(0.2f);
+        Print("wall jump");
+    }
+
+    static void DoubleJump() {
+        PlayerController player = PlayerController.instance;
+        Hold(0.3f, KeyCode.Space);
+        Print("first jump");
+        Engine.Step(3);
+        Hold(0.05f, KeyCode.Space);
+        Print("second jump in the air");
+        Engine.RunUntil(() => player.Grounded, 3f);
+        Engine.Step(5);
+        Print("landed");
+    }
+
+    static void StageCamera() {
+        PlayerController player = PlayerController.instance;
+        CameraFollow cam = Camera.main.GetComponent<CameraFollow>();
+        Transform parallax = GameObject.Find("ParallaxMountains").transform;
+        Func<string> camera = () => string.Format("camera ({0:F2}, {1:F2}) size {2:F2}, anchor ({3:F2}, {4:F2}), parallax x {5:F2}",
+            cam.transform.position.x, cam.transform.position.y, Camera.main.orthographicSize, player.cameraFollowAnchor.position.x, player.cameraFollowAnchor.position.y, parallax.position.x);
+        AudioSource bgm = SoundManager.instance.bgmSource;
+        Console.WriteLine("start: {0}; music {1} playing {2}", camera(), bgm.clip ? bgm.clip.name : "none", bgm.isPlaying);
+        Hold(3f, KeyCode.RightArrow, KeyCode.F);
+        Engine.RunFor(1f);
+        Console.WriteLine("after running right: {0}", camera());
+        Teleport(-19f, 0.7f);
+        Engine.RunFor(2f);
+        Console.WriteLine("at the left end: {0}", camera());
+        Vector3 before = cam.transform.position;
+        cam.StartCoroutine(cam.ShakeCamera(0.5f, 0.3f));
+        Engine.Step(3);
+        Console.WriteLine("shaking: moved {0:F2} from ({1:F2}, {2:F2})", Vector3.Distance(cam.transform.position, before), before.x, before.y);
+        Engine.RunFor(1f);
+        Console.WriteLine("after the shake: {0}", camera());
+        cam.ZoomInOut(3f);
+        Engine.RunFor(3f);
+        Console.WriteLine("zoomed in: {0}", camera());
+        cam.RevertCameraSize();
+        Engine.RunFor(3f);
+        Console.WriteLine("size reverted: {0}", camera());
+        cam.MoveTo(new Vector3(30f, 4f));
+        Console.WriteLine("MoveTo (30, 4): {0}", camera());
+        Engine.RunFor(2f);
+        Console.WriteLine("music {0} playing {1}", bgm.clip.name, bgm.isPlaying);
     }
 }

@@ -18,6 +18,8 @@ public static class Scenes {
             BuildTitle();
         else if (sceneName.StartsWith("world"))
             MainCamera(Vector3.zero);
+        else if (sceneName == "w1s1")
+            BuildStage();
     }
 
     #region Helpers
@@ -74,7 +76,7 @@ public static class Scenes {
             else if (field.FieldType == typeof(RuntimeAnimatorController))
                 field.SetValue(inventory, new RuntimeAnimatorController(field.Name));
             else if (field.FieldType == typeof(PhysicsMaterial2D))
-                field.SetValue(inventory, new PhysicsMaterial2D(field.Name));
+                field.SetValue(inventory, new PhysicsMaterial2D(field.Name) { friction = field.Name == "zeroFriction" ? 0f : 0.4f });
         }
     }
 
@@ -98,7 +100,15 @@ public static class Scenes {
         Fill(go.AddComponent<AnimInventory>());
         Fill(go.AddComponent<MaterialInventory>());
         go.AddComponent<SpriteInventory>();
-        go.AddComponent<PrefabInventory>();
+        PrefabInventory prefabs = go.AddComponent<PrefabInventory>();
+        // Prefabs are templates under an inactive holder: they never run, their clones do.
+        Transform holder = Make("Prefabs", Vector3.zero, go.transform).transform;
+        holder.gameObject.SetActive(false);
+        prefabs.playerCamAnchor = Make("playerCamAnchor", Vector3.zero, holder).AddComponent<PlayerCameraAnchor>().gameObject;
+        prefabs.pongpong_smoke = Make("pongpong_smoke", Vector3.zero, holder);
+        Art(prefabs.pongpong_smoke, 0.4f, 0.4f);
+        prefabs.pongpong_smoke.AddComponent<Animator>();
+        prefabs.pongpong_smoke.AddComponent<PongpongSmoke>();
         go.AddComponent<ScreenFader>().fadeTexture = new Texture2D(1, 1);
         go.AddComponent<AdManager>();
         go.AddComponent<VibeManager>();
@@ -209,6 +219,150 @@ public static class Scenes {
         player.lifeupPopSpeed = 5f;
         player.lifeupStayTime = 0.5f;
         return player;
+    }
+    #endregion
+
+    #region Stage
+    /// <summary>
+    /// Stage "w1s1": flat ground from x -20 to 60, a slope from x 20 up to a ledge at x 32, a
+    /// one-way platform, a wall, the stage camera inside its outline, a parallax layer and the player.
+    /// </summary>
+    static void BuildStage() {
+        GameObject stage = Make("StageManager", Vector3.zero);
+        StageManager manager = stage.AddComponent<StageManager>();
+
+        GameObject cam = Make("Main Camera", new Vector3(0f, 3f, -10f));
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>().orthographicSize = 5f;
+        CameraFollow follow = cam.AddComponent<CameraFollow>();
+        follow.xMargin = 0.5f;
+        follow.yMargin = 1.5f;
+        follow.xSmooth = 5f;
+        follow.ySmooth = 5f;
+        follow.ySmoothMax = 8f;
+        manager.stageCamera = follow;
+        stage.SetActive(true);
+        cam.SetActive(true);
+
+        // The outline the camera must stay inside.
+        Outline("outlineLeft", new Vector3(-21f, 5f), new Vector2(2f, 30f));
+        Outline("outlineRight", new Vector3(61f, 5f), new Vector2(2f, 30f));
+        Outline("outlineBottom", new Vector3(20f, -6f), new Vector2(84f, 2f));
+        Outline("outlineTop", new Vector3(20f, 16f), new Vector2(84f, 2f));
+
+        Tagged(Solid("Ground", new Vector3(20f, -0.5f), new Vector2(80f, 1f), "Ground"), "Ground");
+        GameObject slope = Make("Slope", Vector3.zero, null, "Slope");
+        slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(20f, 0f), new Vector2(32f, 3f) };
+        Tagged(slope, "Ground").SetActive(true);
+        Tagged(Solid("Ledge", new Vector3(34.5f, 1.5f), new Vector2(5f, 3f), "Ground"), "Ground");
+        GameObject platform = Make("Platform", new Vector3(10f, 2.85f), null, "Platform");
+        Box(platform, new Vector2(4f, 0.3f)).usedByEffector = true;
+        platform.AddComponent<PlatformEffector2D>().useOneWay = true;
+        Tagged(platform, "Platform").SetActive(true);
+        Tagged(Solid("Wall", new Vector3(40.5f, 5f), new Vector2(1f, 10f), "Ground"), "Ground");
+
+        GameObject parallax = Make("ParallaxMountains", new Vector3(0f, 3f, 5f));
+        Art(parallax, 20f, 6f);
+        Parallaxing layer = parallax.AddComponent<Parallaxing>();
+        layer.parallaxScale = 0.5f;
+        layer.minX = -100f;
+
+        StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
+        parallax.SetActive(true);
+    }
+
+    static GameObject Tagged(GameObject go, string tag) {
+        go.tag = tag;
+        return go;
+    }
+
+    static void Outline(string name, Vector3 position, Vector2 size) {
+        Solid(name, position, size, "ScreenOutline").GetComponent<BoxCollider2D>().isTrigger = true;
+    }
+
+    /// <summary>
+    /// The stage player: a dynamic body whose mini and girl part sets each have a head, body, arm
+    /// and foot (the colliders are on the head, body and feet), a round slope foot, a ground check
+    /// point, grab and kick points, and the effect objects the controller drives.
+    /// </summary>
+    public static GameObject StagePlayer(Vector3 position) {
+        GameObject go = Make("Player", position, null, "Player");
+        go.tag = "Player";
+        Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+        body.gravityScale = 2.5f;
+        body.drag = 1f;
+        body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        go.AddComponent<PlayerWallSlide>();
+        PlayerController player = go.AddComponent<PlayerController>();
+        player.movementForce = 20f;
+        player.runForce = 20f;
+        player.walkMaxSpeed = 4f;
+        player.runMaxSpeed = 7f;
+        player.jumpForce = 11f;
+        player.doubleJumpForce = 10f;
+        player.hangJumpForce = 25f;
+        player.jumpHangTime = 1f;
+        player.doubleJumpDelay = 0.1f;
+        player.minVelocityY = -20f;
+        player.wallJumpForce = new Vector2(6f, 11f);
+        player.climbJumpForce = new Vector2(4f, 9f);
+        player.climbSpeed = 3f;
+        player.slopeClimbAddSpeed = 0.3f;
+        player.slopeDescendDragSpeed = 0.2f;
+        player.wallSlideDrag = 10f;
+        player.endingSpeedMplr = 1.5f;
+
+        foreach (string form in new[] { "mini", "girl" }) {
+            Transform head = Part(go, "head_" + form, new Vector2(0f, 0.4f), new Vector2(0.6f, 0.4f));
+            head.gameObject.AddComponent<PlayerHead>();
+            Transform bodyPart = Part(go, "body_" + form, Vector2.zero, new Vector2(0.6f, 0.6f));
+            Transform arm = Part(go, "arm_" + form, Vector2.zero, Vector2.zero);
+            Transform foot = Part(go, "foot_" + form, new Vector2(0f, -0.45f), new Vector2(0.4f, 0.3f));
+            foot.gameObject.AddComponent<PlayerFoot>();
+            // The round slope foot reaches 0.05 below the box foot, so it meets a slope first.
+            Transform footSlope = Make("footSlope_" + form, position + new Vector3(0f, -0.45f), go.transform, "Player").transform;
+            footSlope.gameObject.AddComponent<CircleCollider2D>().radius = 0.2f;
+            Transform groundCheck = Make("groundCheck_" + form, position + new Vector3(0f, -0.5f), go.transform).transform;
+            Transform grab = Make("grabPos_" + form, position + new Vector3(0.5f, 0.2f), go.transform).transform;
+            Transform kick = Make("kickPos_" + form, position + new Vector3(0.5f, -0.3f), go.transform).transform;
+            kick.gameObject.AddComponent<Animator>();
+            if (form == "mini") {
+                player.head_mini = head; player.body_mini = bodyPart; player.arm_mini = arm; player.foot_mini = foot;
+                player.footSlope_mini = footSlope; player.groundCheck_mini = groundCheck; player.grabPos_mini = grab; player.kickPos_mini = kick;
+            }
+            else {
+                player.head_girl = head; player.body_girl = bodyPart; player.arm_girl = arm; player.foot_girl = foot;
+                player.footSlope_girl = footSlope; player.groundCheck_girl = groundCheck; player.grabPos_girl = grab; player.kickPos_girl = kick;
+                player.shootPos_girl = Make("shootPos_girl", position + new Vector3(0.5f, 0.1f), go.transform).transform;
+            }
+        }
+        player.jumpPongPong = Make("jumpPongPong", position + new Vector3(0f, -0.6f), go.transform).transform;
+        player.jumpPongPong.gameObject.AddComponent<Animator>();
+        player.catWaterAction = Make("catWaterAction", position, go.transform).transform;
+        player.catWaterAction.gameObject.AddComponent<Animator>();
+        player.starShield = Make("starShield", position, go.transform).transform;
+        player.changeCharacter = Make("changeCharacter", position, go.transform).transform;
+        player.changeCharacter.gameObject.AddComponent<PlayerChangeCharacter>();
+        player.life1up = Make("life1up", position + Vector3.up, go.transform).transform;
+        player.life1upMask = Make("life1upMask", position + Vector3.up, go.transform).transform;
+
+        GameObject smoke = Make("slidingWallSmoke", position + new Vector3(0.3f, 0f), go.transform);
+        PongpongSmokeMaker smokeMaker = smoke.AddComponent<PongpongSmokeMaker>();
+        smokeMaker.smokeLocalPos_mini = smokeMaker.smokeLocalPos_girl = new Vector3(0.3f, 0f);
+        smokeMaker.smokeInterval = 0.15f;
+        smoke.AddComponent<AudioSource>();
+        smoke.AddComponent<PlayerSlidingSmoke>();
+        return go;
+    }
+
+    static Transform Part(GameObject player, string name, Vector2 offset, Vector2 colliderSize) {
+        GameObject part = Make(name, player.transform.position + (Vector3)offset, player.transform, "Player");
+        part.tag = "Player";
+        Art(part, 0.6f, 0.4f);
+        part.AddComponent<Animator>();
+        if (colliderSize != Vector2.zero)
+            Box(part, colliderSize);
+        return part.transform;
     }
     #endregion
 }

@@ -196,8 +196,8 @@ public class CameraFollow : MonoBehaviourExtend {
 		// X
 		if(midLeftHit || midRightHit) {
 			// An outline inside the view pins the camera x, because min and max are set to the
-			// same value.
-			if(midLeftHit.point.x > followAnchor.position.x) {
+			// same value. The left hit is used only when there is one.
+			if(midLeftHit && (!midRightHit || midLeftHit.point.x > followAnchor.position.x)) {
 				minXandY.x = transform.position.x - (screenWidth - midLeftHit.distance);
 				maxXandY.x = transform.position.x - (screenWidth - midLeftHit.distance);
 			}

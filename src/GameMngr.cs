@@ -153,7 +153,8 @@ public class GameMngr : MonoBehaviourExtend {
     // Ground and platforms without slopes: what counts as a wall.
     public static LayerMask FlatWalkableLayer { get { return LayerMask.GetMask("Ground", "Platform"); } }
     public static LayerMask WalkableLayer { get { return LayerMask.GetMask("Ground", "Platform", "Slope"); } }
-    public static LayerMask PlayerCanGetOnLayer { get { return LayerMask.GetMask("Ground", "Platform", "Slope", "Enemy", "Bouncer"); } }
+    // Footing other than the ground: enemies and bouncers.
+    public static LayerMask PlayerCanGetOnLayer { get { return LayerMask.GetMask("Enemy", "Bouncer"); } }
     public static LayerMask PlayerStuckLayer { get { return GroundLayer; } }
     public static LayerMask ItemHitLayer { get { return WalkableLayer; } }
     public static LayerMask ItemFlipLayer { get { return FlatWalkableLayer; } }

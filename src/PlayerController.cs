@@ -860,10 +860,10 @@ public class PlayerController : MonoBehaviourExtend
         }
         else
         {
-            // On flat ground, the probe is a thin box skinWidth tall, 0.05 above the foot bottom
+            // On flat ground, the probe is a thin box skinWidth tall, 0.05 below the foot bottom
             // and 0.04 narrower than the foot. The narrower width keeps walls beside the player
             // from counting as ground.
-            Vector2 groundCheckPos = new Vector2(Player.FootCollider.bounds.center.x, Player.FootCollider.bounds.min.y + 0.05f);
+            Vector2 groundCheckPos = new Vector2(Player.FootCollider.bounds.center.x, Player.FootCollider.bounds.min.y - 0.05f);
             grounded = Physics2D.OverlapBox(groundCheckPos, new Vector2(Player.FootCollider.bounds.size.x - 0.04f, skinWidth), 0f, GameMngr.WalkableLayer);
         }
 

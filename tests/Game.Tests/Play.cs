@@ -20,6 +20,15 @@ public static class Play {
         Engine.Step();
     }
 
+    /// <summary>
+    /// Starts stage w1s1 with the player in the given form, standing on the ground.
+    /// </summary>
+    public static PlayerController Stage(PlayerCharacterState form) {
+        Start("title");
+        Program.StartStage(form);
+        return PlayerController.instance;
+    }
+
     public static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
     public static void Click(Vector3 worldPosition) {
