@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class Program {
     public static void Main() {
+        UnityEngine.Random.InitState(1);
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-example");
         if (Directory.Exists(Application.persistentDataPath))
             Directory.Delete(Application.persistentDataPath, true);

@@ -13,8 +13,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Keeps the parameters the scripts set (bool, float, int, trigger) so they can be read back. There are no
-    /// states or clips: animation events are fired by the harness with SendMessage. A trigger stays set until
-    /// ResetTrigger (nothing consumes it); GetBool also reports a set trigger, as Unity does.
+    /// states or clips: animation events are fired by the harness with SendMessage. A trigger stays set (nothing
+    /// consumes it); GetBool also reports a set trigger, as Unity does.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -51,9 +51,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => Floats[name] = value;
         public float GetFloat(string name) => Floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetInteger(string name, int value) => Ints[name] = value;
-        public int GetInteger(string name) => Ints.TryGetValue(name, out var v) ? v : 0;
         public void SetTrigger(string name) => Triggers.Add(name);
-        public void ResetTrigger(string name) => Triggers.Remove(name);
 
         /// <summary>"Base Layer" is 0; any other name gets the next index on first use (stable for this Animator).</summary>
         public int GetLayerIndex(string layerName)
@@ -72,8 +70,5 @@ namespace UnityEngine
             if (layerWeights == null) layerWeights = new Dictionary<int, float>();
             layerWeights[layerIndex] = weight;
         }
-
-        public float GetLayerWeight(int layerIndex) =>
-            layerIndex == 0 ? 1f : layerWeights != null && layerWeights.TryGetValue(layerIndex, out var w) ? w : 0f;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (isPlaying, a settable persistentDataPath, device calls that do nothing).
+// Stand-in for the Unity engine: Application (isPlaying, a settable persistentDataPath).
 using System;
 using System.IO;
 
@@ -22,12 +22,5 @@ namespace UnityEngine
             }
             set => s_PersistentDataPath = value;
         }
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        /// <summary>Device stand-in: does nothing.</summary>
-        public static void OpenURL(string url) { }
-        /// <summary>Device stand-in: does nothing.</summary>
-        public static void Quit() { }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true)]
@@ -38,11 +37,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -10,9 +10,6 @@ namespace UnityEngine
         AudioClip() { }
 
         public float length => m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f;
-        public int samples => m_Samples;
-        public int channels => m_Channels;
-        public int frequency => m_Frequency;
 
         /// <summary>Unity's signature; here it makes a blank clip whose length is lengthSamples / frequency seconds.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
@@ -33,7 +30,6 @@ namespace UnityEngine
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
@@ -47,17 +43,6 @@ namespace UnityEngine
                 if (!playing || m_Clip == null) return false;
                 if (m_Loop || m_Pitch == 0f) return true;
                 return Elapsed < m_Clip.length / Math.Abs(m_Pitch);
-            }
-        }
-
-        /// <summary>Seconds into the clip (0 when stopped).</summary>
-        public float time
-        {
-            get
-            {
-                if (m_Clip == null || (!playing && !paused)) return 0f;
-                float t = (paused ? pausedElapsed : Elapsed) * Math.Abs(m_Pitch);
-                return m_Clip.length > 0f ? (m_Loop ? t % m_Clip.length : Math.Min(t, m_Clip.length)) : 0f;
             }
         }
 
@@ -86,8 +71,6 @@ namespace UnityEngine
 
         public void Stop() { playing = false; paused = false; }
 
-        /// <summary>A one-shot plays over the source's clip; nothing is recorded and isPlaying does not change.</summary>
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

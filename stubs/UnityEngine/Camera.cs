@@ -23,16 +23,10 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         /// <summary>Screen.width / Screen.height unless set.</summary>
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = -1f;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         float HalfHeight => orthographicSize;
         float HalfWidth => orthographicSize * aspect;

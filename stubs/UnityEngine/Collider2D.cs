@@ -35,8 +35,6 @@ namespace UnityEngine
         }
 
         public bool IsTouching(Collider2D collider) => collider != null && Physics2D.Touching(this, collider, Physics2D.AllLayers);
-        public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers) => Physics2D.Touching(this, null, layerMask);
-        public bool OverlapPoint(Vector2 point) => PhysGeo.Collide(PhysShape.Circle(point, 0f), GetShape(), Vector2.zero).sep <= PhysGeo.QueryTol;
 
         internal abstract PhysShape GetShape();
 
@@ -80,8 +78,6 @@ namespace UnityEngine
             get => (Vector2[])m_Points.Clone();
             set { if (value != null && value.Length >= 2) m_Points = (Vector2[])value.Clone(); }
         }
-        public int pointCount => m_Points.Length;
-        public int edgeCount => m_Points.Length - 1;
 
         internal override PhysShape GetShape()
         {

@@ -14,14 +14,6 @@ namespace UnityEngine
         public Rigidbody2D otherRigidbody { get; internal set; }
         /// <summary>Velocity of the other body minus the receiver's (before the contact was solved).</summary>
         public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled { get; internal set; } = true;
-
-        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null;
-        public Transform transform => gameObject != null ? gameObject.transform : null;
-        public int contactCount => m_Contacts.Length;
-        public ContactPoint2D[] contacts => (ContactPoint2D[])m_Contacts.Clone();
-
-        public ContactPoint2D GetContact(int index) => m_Contacts[index];
 
         /// <summary>Fills up to contacts.Length points and returns how many were written.</summary>
         public int GetContacts(ContactPoint2D[] contacts)
@@ -47,7 +39,6 @@ namespace UnityEngine
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public Rigidbody2D otherRigidbody { get; internal set; }
-        public bool enabled => true;
     }
 
     public struct RaycastHit2D

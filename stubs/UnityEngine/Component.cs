@@ -16,22 +16,14 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.m_Transform;
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName, null);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
 
         // Hooks for the engine's own components (other parts of the stand-in): called for every component at the
         // moments a MonoBehaviour would get Awake, OnEnable, OnDisable and OnDestroy. Renderers count as enabled.
@@ -59,8 +51,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        public static void print(object message) => Debug.Log(message);
-
         /// <summary>Runs the routine at once to its first yield; resumed by the engine each frame after Update.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -77,11 +67,6 @@ namespace UnityEngine
         {
             if (routine == null) return;
             foreach (var co in m_Coroutines.ToArray()) if (co.m_Root == routine) CoroutineRunner.Stop(co);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.m_Owner == this) CoroutineRunner.Stop(routine);
         }
 
         public void StopAllCoroutines()

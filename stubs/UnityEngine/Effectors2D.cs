@@ -15,11 +15,6 @@ namespace UnityEngine
     public class PlatformEffector2D : Effector2D
     {
         public bool useOneWay { get; set; } = true;
-        public bool useOneWayGrouping { get; set; }
-        public bool useSideFriction { get; set; }
-        public bool useSideBounce { get; set; }
         public float surfaceArc { get; set; } = 180f;
-        public float sideArc { get; set; } = 1f;
-        public float rotationalOffset { get; set; }
     }
 }

@@ -14,12 +14,7 @@ namespace UnityEngine
         int m_Layer;
         string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool register)
         {
@@ -32,7 +27,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get => m_Layer; set => m_Layer = value; }
         public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
-        public bool CompareTag(string tag) => m_Tag == tag;
 
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -65,7 +59,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public T[] GetComponents<T>() => m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray();
 
@@ -90,15 +83,6 @@ namespace UnityEngine
                 foreach (var c in t.m_GameObject.m_Components) if (!c.m_Destroyed && c is T r) return r;
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-                if (includeInactive || t.m_GameObject.activeInHierarchy)
-                    list.AddRange(t.m_GameObject.m_Components.Where(c => !c.m_Destroyed).OfType<T>());
-            return list.ToArray();
         }
 
         /// <summary>This object and its descendants, depth first (active ones only unless includeInactive).</summary>
@@ -146,11 +130,5 @@ namespace UnityEngine
             foreach (var g in Engine.Objects) if (g.m_Name == name && g.activeInHierarchy) return g;
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            Engine.Objects.FirstOrDefault(g => g.m_Tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.Objects.Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
     }
 }

@@ -7,14 +7,9 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
+        Space = 32,
+        F = 102, G = 103,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -25,14 +20,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-
-        public Touch(int fingerId, Vector2 position, TouchPhase phase, Vector2 deltaPosition = default)
-        {
-            this.fingerId = fingerId; this.position = position; this.phase = phase; this.deltaPosition = deltaPosition;
-            deltaTime = 0f; tapCount = 1;
-        }
     }
 
     /// <summary>
@@ -89,7 +76,6 @@ namespace UnityEngine
 
         public static int touchCount => s_Touches.Length;
         public static Touch GetTouch(int index) => s_Touches[index];
-        public static Touch[] touches => s_Touches.ToArray();
 
         // ---- engine ----
         internal static void BeginFrame()

@@ -16,7 +16,6 @@ namespace UnityEngine
         public Rigidbody2D connectedBody { get => m_ConnectedBody; set { m_ConnectedBody = value; AutoConfigure(); } }
         /// <summary>False (default): the colliders of the two joined bodies do not collide.</summary>
         public bool enableCollision { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
 
         internal virtual void AutoConfigure() { }
         internal abstract void Apply(float dt);
@@ -29,8 +28,6 @@ namespace UnityEngine
 
         /// <summary>Local to this body.</summary>
         public Vector2 anchor { get => m_Anchor; set { m_Anchor = value; AutoConfigure(); } }
-        /// <summary>Local to the connected body (world point when there is none).</summary>
-        public Vector2 connectedAnchor { get => m_ConnectedAnchor; set => m_ConnectedAnchor = value; }
         /// <summary>While true, connectedAnchor is set (when anchor or connectedBody changes) so that both anchors meet
         /// where the bodies are at that moment.</summary>
         public bool autoConfigureConnectedAnchor { get => m_AutoConfigure; set { m_AutoConfigure = value; AutoConfigure(); } }
@@ -52,12 +49,8 @@ namespace UnityEngine
     public sealed class SliderJoint2D : AnchoredJoint2D
     {
         public float angle { get; set; }
-        public bool autoConfigureAngle { get; set; } = true;
         public bool useLimits { get; set; }
-        public bool useMotor { get; set; }
         public JointTranslationLimits2D limits { get; set; }
-
-        public float jointTranslation => Vector2.Dot(WorldConnectedAnchor - WorldAnchor, Axis);
 
         Vector2 Axis { get { float a = angle * Mathf.Deg2Rad; return new Vector2((float)Math.Cos(a), (float)Math.Sin(a)); } }
 

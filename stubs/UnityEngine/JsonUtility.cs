@@ -102,15 +102,5 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, s_Compact);
-
-        /// <summary>Sets the fields named in the JSON; the others keep their values.</summary>
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            using var doc = JsonDocument.Parse(json);
-            foreach (var f in Fields(objectToOverwrite.GetType()))
-                if (doc.RootElement.TryGetProperty(f.Name, out var e))
-                    f.SetValue(objectToOverwrite, e.Deserialize(f.FieldType, s_Compact));
-        }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
             names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
         }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
@@ -28,12 +26,6 @@ namespace UnityEngine
                 for (int i = 8; i < 32; i++) if (names[i] == null) { names[i] = layerName; return i; }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return "";
-            lock (gate) return names[layer] ?? "";
         }
 
         public static int GetMask(params string[] layerNames)

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine: UnityEngine.Object (fake null, Destroy, Instantiate, DontDestroyOnLoad, Find).
+// Stand-in for the Unity engine: UnityEngine.Object (fake null, Destroy, Instantiate, DontDestroyOnLoad).
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -52,11 +51,6 @@ namespace UnityEngine
             if (!Alive(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (Alive(obj)) Engine.DestroyNow(obj);
-        }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -72,25 +66,7 @@ namespace UnityEngine
             return original;
         }
 
-        public static T Instantiate<T>(T original) where T : Object =>
-            (T)Engine.Clone(Check(original), null, false, default, default, true);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Engine.Clone(Check(original), null, true, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Engine.Clone(Check(original), parent, true, position, rotation, true);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)Engine.Clone(Check(original), parent, false, default, default, false);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Engine.Clone(Check(original), parent, false, default, default, instantiateInWorldSpace);
-
-        // ---- finding ----
-        /// <summary>The first live component of type T on an active GameObject (or an active GameObject when T is GameObject).</summary>
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            if (typeof(T) == typeof(GameObject))
-                return Engine.Objects.Where(g => g.activeInHierarchy).Cast<T>().ToArray();
-            return Engine.Live<T>().ToArray();
-        }
     }
 }

@@ -41,8 +41,6 @@ namespace UnityEngine
             var k = PairKey.Of(collider1, collider2, false);
             if (ignore) s_Ignored.Add(k); else s_Ignored.Remove(k);
         }
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) =>
-            !(collider1 is null) && !(collider2 is null) && s_Ignored.Contains(PairKey.Of(collider1, collider2, false));
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -116,16 +114,11 @@ namespace UnityEngine
 
         /// <summary>The angle is ignored (axis-aligned box).</summary>
         public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => First(QBox(point, size), layerMask);
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) =>
-            new List<Collider2D>(Overlaps(QBox(point, size), layerMask)).ToArray();
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => First(PhysShape.Circle(point, radius), layerMask);
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
-            new List<Collider2D>(Overlaps(PhysShape.Circle(point, radius), layerMask)).ToArray();
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => First(PhysShape.Circle(point, 0f), layerMask);
 
         /// <summary>True when the collider touched (collision or trigger) a collider of those layers in the last step.</summary>
         public static bool IsTouchingLayers(Collider2D collider, int layerMask = AllLayers) => Touching(collider, null, layerMask);
-        public static bool IsTouching(Collider2D collider1, Collider2D collider2) => Touching(collider1, collider2, AllLayers);
 
         internal static bool Touching(Collider2D c, Collider2D other, int layerMask)
         {

@@ -33,15 +33,8 @@ namespace UnityEngine
         static void Set(string key, object value) { Data[key] = value; Save(); }
         static T Get<T>(string key, T defaultValue) => Data.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
 
         public static void Save()
         {

@@ -32,10 +32,5 @@ namespace UnityEngine
 
         /// <summary>An int in [min, max): max excluded; min when max &lt;= min.</summary>
         public static int Range(int min, int max) => max <= min ? min : (int)(min + (long)(Next() % (uint)((long)max - min)));
-
-        public static Vector2 insideUnitCircle
-        {
-            get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-        }
     }
 }

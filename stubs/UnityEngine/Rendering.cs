@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
     public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteDrawMode { Simple = 0 }
 
     public class Texture : Object
     {
@@ -30,11 +30,7 @@ namespace UnityEngine
 
         Sprite() { }
 
-        public Texture2D texture => m_Texture;
         public Rect rect => m_Rect;
-        public Rect textureRect => m_Rect;
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
         public Vector4 border => m_Border;
 
         /// <summary>Local bounds in world units: the rect's size over pixels per unit, placed by the pivot (z size 0.2 as Unity's).</summary>
@@ -47,10 +43,6 @@ namespace UnityEngine
                 return new Bounds(center, size);
             }
         }
-
-        /// <summary>Unity's factory: pivot is normalized (0..1) over the rect.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
         {
@@ -74,7 +66,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
+    public enum SpriteMeshType { Tight = 1 }
 
     public class Renderer : Component
     {
@@ -121,9 +113,7 @@ namespace UnityEngine
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
         public SpriteMaskInteraction maskInteraction { get => m_MaskInteraction; set => m_MaskInteraction = value; }
-        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
 
         /// <summary>The drawn size (used by Sliced/Tiled draw modes); the sprite's size until set.</summary>
         public Vector2 size
@@ -157,7 +147,5 @@ namespace UnityEngine
     /// <summary>In Unity a Renderer; here a Behaviour as the project uses it (enabled, sprite).</summary>
     public sealed class SpriteMask : Behaviour
     {
-        [SerializeField] Sprite m_Sprite;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
     }
 }

@@ -10,9 +10,8 @@ namespace UnityEngine
     {
         None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7
     }
-    public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
-    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
+    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
+    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1 }
 
     /// <summary>Moved by Physics2D.Simulate each fixed step: Dynamic bodies integrate gravity, forces and drag and are
     /// pushed out of solid colliders; Kinematic bodies move by velocity; Static bodies stay.</summary>
@@ -35,8 +34,6 @@ namespace UnityEngine
         public RigidbodyConstraints2D constraints { get; set; }
         public CollisionDetectionMode2D collisionDetectionMode { get; set; }
         public RigidbodyInterpolation2D interpolation { get; set; }
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
-        public bool useAutoMass { get; set; }
 
         public RigidbodyType2D bodyType
         {
@@ -57,7 +54,6 @@ namespace UnityEngine
             get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0;
             set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation;
         }
-        public float mass { get => m_Mass; set => m_Mass = Math.Max(value, 1e-4f); }
         public float inertia
         {
             get
@@ -104,7 +100,6 @@ namespace UnityEngine
         public void Sleep() { m_Sleeping = true; m_Velocity = Vector2.zero; m_AngularVelocity = 0f; m_Force = Vector2.zero; m_Torque = 0f; }
         public void WakeUp() => m_Sleeping = false;
         public bool IsSleeping() => m_Sleeping;
-        public bool IsAwake() => !m_Sleeping;
 
         internal bool Dynamic => m_BodyType == RigidbodyType2D.Dynamic;
         internal float InvMass =>

@@ -5,20 +5,16 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene : IEquatable<Scene>
     {
         readonly string m_Name;
         internal Scene(string name) { m_Name = name; }
         public string name => m_Name ?? "";
-        public bool isLoaded => m_Name != null;
-        public bool IsValid() => m_Name != null;
         public bool Equals(Scene other) => m_Name == other.m_Name;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => (m_Name ?? "").GetHashCode();
-        public static bool operator ==(Scene a, Scene b) => a.Equals(b);
-        public static bool operator !=(Scene a, Scene b) => !a.Equals(b);
         public override string ToString() => name;
     }
 
@@ -35,7 +31,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() => s_Active;
-        public static int sceneCount => 1;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)

@@ -13,9 +13,6 @@ namespace UnityEngine
         /// <summary>The frame's delta (fixedDeltaTime inside FixedUpdate and the physics step).</summary>
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
-        public static float unscaledTime => (float)s_Time;
-        public static float fixedTime => (float)s_FixedTime;
-        public static float realtimeSinceStartup => (float)s_Time;
         public static int frameCount => s_FrameCount;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         /// <summary>The length of every frame the Engine runs (default 1/60 s).</summary>

@@ -19,9 +19,7 @@ namespace UnityEngine
 
         // ---- local values ----
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
         // ---- world values (through the parent chain) ----
         public Vector3 position
@@ -34,20 +32,14 @@ namespace UnityEngine
             get => m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
             set => m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         /// <summary>Product of the local scales up the chain (rotation ignored).</summary>
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-
-        public Vector3 right { get => rotation * Vector3.right; }
-        public Vector3 up { get => rotation * Vector3.up; }
-        public Vector3 forward { get => rotation * Vector3.forward; }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
             return m_Parent == null ? v : m_Parent.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -57,18 +49,14 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo) =>
             position += relativeTo == Space.World ? translation : rotation * translation;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
         // ---- hierarchy ----
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
 
         public void SetParent(Transform parent) => SetParent(parent, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -136,7 +124,6 @@ namespace UnityEngine
             s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>Enumerates the direct children by index, as Unity does.</summary>
         public IEnumerator GetEnumerator()
@@ -149,19 +136,10 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
-        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         RectTransform() { }
 
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        public Vector2 anchoredPosition
-        {
-            get => new Vector2(m_LocalPosition.x, m_LocalPosition.y);
-            set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
-        }
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }
 }

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>Runtime listeners only (no persistent Inspector calls); Instantiate does not copy them.</summary>
@@ -18,26 +17,13 @@ namespace UnityEngine.Events
         internal List<Delegate> Calls => m_Calls ?? (m_Calls = new List<Delegate>());
 
         internal void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        internal void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
         public void RemoveAllListeners() => Calls.Clear();
-        // A copy, so a listener may add or remove listeners while the event runs.
-        internal Delegate[] Snapshot() => Calls.ToArray();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (var d in Snapshot()) ((UnityAction)d)(); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }
 
@@ -49,25 +35,15 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-        public virtual void Use() { m_Used = true; }
-        public virtual bool used => m_Used;
     }
 
     public class BaseEventData : AbstractEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
     }
 
     /// <summary>
@@ -88,7 +64,6 @@ namespace UnityEngine.EventSystems
             set => s_Current = value;
         }
 
-        public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
     }
 }
@@ -97,68 +72,30 @@ namespace UnityEngine.UI
 {
     public class Image : Behaviour
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         [SerializeField] float m_AlphaHitTestMinimumThreshold;
-        [SerializeField] Type m_Type;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public float alphaHitTestMinimumThreshold { get => m_AlphaHitTestMinimumThreshold; set => m_AlphaHitTestMinimumThreshold = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }
 
-    /// <summary>A button is clicked by invoking onClick (the harness does it; there is no UI pointer routing).</summary>
+    /// <summary>A button keeps its onClick listeners; there is no UI pointer routing.</summary>
     public class Button : Behaviour
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        [SerializeField] bool m_Interactable = true;
 
         public ButtonClickedEvent onClick { get => m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); set => m_OnClick = value; }
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
     }
 
-    /// <summary>A value between minValue and maxValue; setting it (when it changes) raises onValueChanged.</summary>
+    /// <summary>A slider whose value runs from 0 to 1.</summary>
     public class Slider : Behaviour
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
+        [SerializeField] float m_Value;
 
-        [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers, m_Interactable = true;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public float value { get => m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => m_MaxValue == m_MinValue ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-        public SliderEvent onValueChanged { get => m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); set => m_OnValueChanged = value; }
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
-        void Set(float input, bool notify)
-        {
-            float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
-            if (v == m_Value) return;
-            m_Value = v;
-            if (notify) onValueChanged.Invoke(v);
-        }
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
     }
 }
 

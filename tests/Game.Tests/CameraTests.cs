@@ -41,5 +41,6 @@ public class CameraTests {
         Engine.RunFor(2f);
         Assert.True(bgm.isPlaying);
         Assert.Equal("bgm_stage", bgm.clip.name);
+        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -12,9 +12,8 @@ using Xunit;
 public static class Play {
     public static void Start(string scene, bool freshSave = true) {
         Engine.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
-        if (freshSave && Directory.Exists(Application.persistentDataPath))
-            Directory.Delete(Application.persistentDataPath, true);
+        if (freshSave)
+            FreshSave();
         Scenes.Register();
         SceneManager.LoadScene(scene);
         Engine.Step();
@@ -24,9 +23,15 @@ public static class Play {
     /// Starts stage w1s1 with the player in the given form, standing on the ground.
     /// </summary>
     public static PlayerController Stage(PlayerCharacterState form) {
-        Start("title");
+        FreshSave();
         Program.StartStage(form);
         return PlayerController.instance;
+    }
+
+    static void FreshSave() {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
+        if (Directory.Exists(Application.persistentDataPath))
+            Directory.Delete(Application.persistentDataPath, true);
     }
 
     public static string Scene { get { return SceneManager.GetActiveScene().name; } }

@@ -22,9 +22,11 @@ public class StageTests {
         Input.SetKey(KeyCode.DownArrow, true);
         Engine.Step(2);
         Assert.False(player.HeadCollider.enabled);
+        Assert.True(player.Head.GetComponent<Animator>().GetBool("SitDown"));
         Input.SetKey(KeyCode.DownArrow, false);
         Engine.Step(2);
         Assert.True(player.HeadCollider.enabled);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -48,6 +50,7 @@ public class StageTests {
         Assert.InRange(player.Velocity.y, -4f, 0f);
         Assert.True(GameObject.Find("RedySmoke").transform.childCount > 0);
         Assert.True(GameObject.Find("slidingWallSmoke").GetComponent<AudioSource>().isPlaying);
+        Assert.True(player.Body.GetComponent<Animator>().GetBool("SlidingWall"));
         Input.SetKey(KeyCode.Space, true);
         Engine.Step();
         Input.SetKey(KeyCode.Space, false);
@@ -55,6 +58,7 @@ public class StageTests {
         Engine.RunFor(0.2f);
         Assert.Equal(PlayerMoveState.wallJump, player.MoveState);
         Assert.True(player.Velocity.x < 0f && !player.FacingRight);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
