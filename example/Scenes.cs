@@ -17,7 +17,7 @@ public static class Scenes {
         if (sceneName == "title")
             BuildTitle();
         else if (sceneName.StartsWith("world"))
-            MainCamera(Vector3.zero);
+            MainCamera(Vector3.zero).gameObject.SetActive(true);
         else if (sceneName == "w1s1")
             BuildStage();
     }
@@ -55,12 +55,12 @@ public static class Scenes {
         return go;
     }
 
+    // Left inactive, so that scripts added beside it get their fields before Awake.
     public static Camera MainCamera(Vector3 position) {
         GameObject go = Make("Main Camera", new Vector3(position.x, position.y, -10f));
         go.tag = "MainCamera";
         Camera cam = go.AddComponent<Camera>();
         cam.orthographicSize = 5f;
-        go.SetActive(true);
         return cam;
     }
 
@@ -121,7 +121,7 @@ public static class Scenes {
     static readonly Vector2[] letterTargets = { new Vector2(-3f, 3f), new Vector2(-1.5f, 3f), new Vector2(0f, 3f), new Vector2(1.5f, 3f), new Vector2(-1f, 1.6f), new Vector2(1.2f, 1.6f) };
 
     static void BuildTitle() {
-        MainCamera(Vector3.zero);
+        MainCamera(Vector3.zero).gameObject.SetActive(true);
         Solid("Ground", new Vector3(0f, -4.5f), new Vector2(60f, 1f), "Ground");
 
         GameObject title = Make("TitleManager", Vector3.zero);
@@ -231,9 +231,7 @@ public static class Scenes {
         GameObject stage = Make("StageManager", Vector3.zero);
         StageManager manager = stage.AddComponent<StageManager>();
 
-        GameObject cam = Make("Main Camera", new Vector3(0f, 3f, -10f));
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>().orthographicSize = 5f;
+        GameObject cam = MainCamera(new Vector3(0f, 3f)).gameObject;
         CameraFollow follow = cam.AddComponent<CameraFollow>();
         follow.xMargin = 0.5f;
         follow.yMargin = 1.5f;

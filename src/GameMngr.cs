@@ -197,7 +197,7 @@ public class GameMngr : MonoBehaviourExtend {
     }
 
     public static void GoWorld() {
-        instance.GetComponent<ScreenFader>().FadeTo("world" + CurWorld);
+        instance.Fader.FadeTo("world" + CurWorld);
     }
 
     public static void ChangeWorld(int world, int startStage) {

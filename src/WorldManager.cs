@@ -26,7 +26,8 @@ public class WorldManager : MonoBehaviourExtend {
     public System.Action SetGroundIgnored = delegate { };
     public System.Action SetGroundActive = delegate { };
 
-    float touchLockTimer;
+    // Time.time until which the map ignores taps.
+    float touchLockEnd;
 
     public bool IsDirty { get; set; }
     public bool IsStageDirty { get; set; }
@@ -35,10 +36,6 @@ public class WorldManager : MonoBehaviourExtend {
     void Awake() {
         instance = this;
         DontDestroyOnLoad(gameObject);
-    }
-
-    void Update() {
-        touchLockTimer -= Time.deltaTime;
     }
 
     public StageInfo GetStageInfo(string stageName) {
@@ -89,6 +86,6 @@ public class WorldManager : MonoBehaviourExtend {
     }
 
     public void SetTouchLockTimer() {
-        touchLockTimer = touchLockTime;
+        touchLockEnd = Time.time + touchLockTime;
     }
 }
