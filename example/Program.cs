@@ -35,6 +35,21 @@ public static class Program {
         Console.WriteLine("== Stage camera");
         StartStage(PlayerCharacterState.girl);
         StageCamera();
+
+        Console.WriteLine("== Touch pad in stage w1s1, as the girl");
+        StartStage(PlayerCharacterState.girl);
+        TouchPad();
+        Console.WriteLine("== Pad layout editor");
+        PadLayout();
+        Console.WriteLine("== Music and options");
+        Music();
+        Console.WriteLine("== Lives from ads");
+        StartWorld();
+        LifeUp();
+        Console.WriteLine("== Donations");
+        Donate();
+        Console.WriteLine("== Review prompt");
+        ReviewPrompt();
     }
 
     static void StartTitle() {
@@ -242,4 +257,231 @@ public static class Program {
         Engine.RunFor(2f);
         Console.WriteLine("music {0} playing {1}", bgm.clip.name, bgm.isPlaying);
     }
+
+    #region Menus
+    public static void StartWorld() {
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("world1");
+        Engine.Step();
+        Engine.RunFor(0.5f);
+    }
+
+    static bool Shown(string name) {
+        return GameObject.Find(name) != null;
+    }
+
+    // A click at a screen point (the UI's units are screen pixels).
+    public static void ClickAt(Vector3 screen) {
+        Input.SetMouse(screen, true);
+        Engine.Step();
+        Input.SetMouse(screen, false);
+        Engine.Step();
+    }
+
+    public static void ClickUi(string name) {
+        ClickAt(GameObject.Find(name).transform.position);
+    }
+
+    public static void ClickSlider(string name, float value) {
+        RectTransform slider = (RectTransform)GameObject.Find(name).transform;
+        ClickAt(slider.position + new Vector3((value - 0.5f) * slider.rect.width, 0f));
+    }
+
+    public static void DragUi(string name, Vector3 to) {
+        Input.SetMouse(GameObject.Find(name).transform.position, true);
+        Engine.Step();
+        Input.SetMouse(to, true);
+        Engine.Step();
+        Input.SetMouse(to, false);
+        Engine.Step();
+    }
+
+    public static Vector3 PadPoint(string pad) {
+        return Camera.main.WorldToScreenPoint(GameObject.Find("pad_" + pad).transform.position);
+    }
+
+    /// <summary>
+    /// Puts a finger on each named pad (a touch screen), or lifts them; one frame passes.
+    /// </summary>
+    public static void TouchPads(bool held, params string[] pads) {
+        GameMngr.pointerId = 0;
+        Input.SetTouches(Array.ConvertAll(pads, pad => new Touch() { fingerId = Array.IndexOf(pads, pad), position = PadPoint(pad), phase = held ? TouchPhase.Began : TouchPhase.Ended }));
+        Engine.Step();
+        if (!held)
+            GameMngr.pointerId = -1;
+    }
+
+    // Drags a finger from the run pad onto the jump pad and holds it there.
+    public static void DragRunPadOntoJump() {
+        Vector3 from = PadPoint("run"), to = PadPoint("jump");
+        TouchPads(true, "run");
+        for (int i = 1; i <= 10; i++) {
+            Input.SetTouches(new Touch() { fingerId = 0, position = Vector3.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
+            Engine.Step();
+        }
+    }
+
+    static string Viewport(Vector3 screen) {
+        Vector3 v = Camera.main.ScreenToViewportPoint(screen);
+        return string.Format("({0:F2}, {1:F2})", v.x, v.y);
+    }
+
+    static void TouchPad() {
+        PlayerController player = PlayerController.instance;
+        float x = player.transform.position.x;
+        Input.SetMouse(PadPoint("right"), true);
+        float top = Hold(1.5f).x;
+        Console.WriteLine("mouse on the right pad: top speed {0:F2}, moved {1:F2} right, {2}", top, player.transform.position.x - x, player.MoveState);
+        Input.SetMouse(PadPoint("right"), false);
+        Engine.Step(2);
+        Console.WriteLine("mouse released: {0}", player.MoveState);
+        TouchPads(true, "left");
+        Hold(0.4f);
+        TouchPads(false, "left");
+        Console.WriteLine("left pad touched: facing right {0}", player.FacingRight);
+        TouchPads(true, "right", "run");
+        top = Hold(1.5f).x;
+        TouchPads(false, "right", "run");
+        Console.WriteLine("right and run pads touched: top speed {0:F2} (run cap {1}); released: {2}", top, player.runMaxSpeed, player.MoveState);
+        Engine.RunFor(1f);
+        float y = player.transform.position.y;
+        TouchPads(true, "jump");
+        top = Hold(0.6f).y;
+        TouchPads(false, "jump");
+        Engine.RunUntil(() => player.Grounded, 3f);
+        Console.WriteLine("jump pad held 0.6 s: rose {0:F2}, landed {1}", top - y, player.Grounded);
+        TouchPads(true, "down");
+        Engine.Step();
+        Console.WriteLine("down pad touched: head collider on {0}", player.HeadCollider.enabled);
+        TouchPads(false, "down");
+        Engine.Step();
+        Console.WriteLine("down pad lifted: head collider on {0}", player.HeadCollider.enabled);
+        // As a ladder's trigger does while the player stands in it.
+        player.CanClimb = true;
+        TouchPads(true, "up");
+        Hold(0.3f);
+        Console.WriteLine("up pad at a ladder: {0}, vertical speed {1:F2}", player.MoveState, player.Velocity.y);
+        TouchPads(false, "up");
+        player.CanClimb = false;
+        Engine.RunUntil(() => player.Grounded, 3f);
+        TouchPads(true, "shoot");
+        Console.WriteLine("shoot pad touched: the player reads shoot held {0}", GameMngr.IsTouchingShoot);
+        TouchPads(false, "shoot");
+        Engine.RunFor(0.5f);
+
+        Vector3 home = PadPoint("run");
+        y = player.transform.position.y;
+        DragRunPadOntoJump();
+        Console.WriteLine("run pad dragged onto the jump pad: run pad at {0}, jump held {1}, rising {2}", Viewport(PadPoint("run")), GameMngr.IsTouchingJump, player.transform.position.y > y);
+        TouchPads(false, "jump");
+        Engine.RunFor(0.5f);
+        Console.WriteLine("finger lifted: jump held {0}, run pad back home {1}", GameMngr.IsTouchingJump, Vector3.Distance(PadPoint("run"), home) < 1f);
+
+        ClickUi("btnOption");
+        TouchPads(true, "right");
+        Console.WriteLine("right pad touched under the open options: right held {0}", GameMngr.IsTouchingRight);
+        TouchPads(false, "right");
+        ClickUi("btnOptionClose");
+    }
+
+    static void PadLayout() {
+        ClickUi("btnOption");
+        ClickUi("btnPadLayout");
+        Engine.Step();
+        Console.WriteLine("layout editor open {0}, options open {1}, stage pads shown {2}", Shown("buttonSetting"), Shown("userOption"), GameObject.Find("pad_jump").GetComponent<SpriteRenderer>().enabled);
+        Console.WriteLine("jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
+        DragUi("padUI_jump", new Vector3(2500f, -300f));
+        Console.WriteLine("dragged off the screen: jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
+        DragUi("padUI_jump", new Vector3(1400f, 500f));
+        Console.WriteLine("dragged: jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
+        ClickUi("btnSave");
+        Console.WriteLine("saved jump ({0:F2}, {1:F2}); stage jump pad at {2}; editor open {3}, options open {4}, pads shown {5}", GameMngr.UserPadPosition.jumpX, GameMngr.UserPadPosition.jumpY,
+            Viewport(PadPoint("jump")), Shown("buttonSetting"), Shown("userOption"), GameObject.Find("pad_jump").GetComponent<SpriteRenderer>().enabled);
+        StartStage(PlayerCharacterState.girl);
+        Console.WriteLine("new run: stage jump pad at {0}", Viewport(PadPoint("jump")));
+        ClickUi("btnOption");
+        ClickUi("btnPadLayout");
+        ClickUi("btnRevert");
+        Console.WriteLine("reverted: jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
+        ClickUi("btnSave");
+        Console.WriteLine("saved jump ({0:F2}, {1:F2}); stage jump pad at {2}", GameMngr.UserPadPosition.jumpX, GameMngr.UserPadPosition.jumpY, Viewport(PadPoint("jump")));
+    }
+
+    static string Music(AudioSource source) {
+        string clip = source.clip ? source.clip.name : "none";
+        int theme = Array.FindIndex(SoundInventory.instance.bgm_stage, info => info.clip == source.clip);
+        return string.Format("{0}{1} playing {2}, volume {3:F2}, muted {4}", clip, theme >= 0 ? "[" + theme + "]" : "", source.isPlaying, source.volume, source.mute);
+    }
+
+    static void Music() {
+        StartTitle();
+        Engine.RunFor(1.5f);
+        AudioSource bgm = SoundManager.instance.bgmSource;
+        Console.WriteLine("title: {0}", Music(bgm));
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        bool faded = Engine.RunUntil(() => bgm.volume < 0.02f, 2f);
+        Console.WriteLine("world: faded out {0}, back in {1}: {2}", faded, Engine.RunUntil(() => bgm.volume >= 1f, 3f), Music(bgm));
+        StartStage(PlayerCharacterState.girl);
+        Engine.RunFor(1.5f);
+        bgm = SoundManager.instance.bgmSource;
+        Console.WriteLine("stage w1s1 ({0}): {1}", StageManager.instance.GetCurTheme(), Music(bgm));
+        GameMngr.PauseGame();
+        Engine.RunFor(1.5f);
+        Console.WriteLine("paused: {0}", Music(bgm));
+        GameMngr.ResumeGame();
+        Engine.RunFor(1.5f);
+        Console.WriteLine("resumed: {0}", Music(bgm));
+
+        StartWorld();
+        bgm = SoundManager.instance.bgmSource;
+        ClickUi("btnOption");
+        ClickSlider("bgmSlider", 0.3f);
+        ClickSlider("efxSlider", 0.6f);
+        Console.WriteLine("sliders at 0.3 and 0.6: saved {0:F2} and {1:F2}; music volume {2:F2}, effects volume {3:F2}", GameMngr.BgmVolumn, GameMngr.EfxVolumn, bgm.volume, SoundManager.instance.efxSource.volume);
+        ClickUi("btnMuteBgm");
+        ClickUi("btnMuteEfx");
+        Console.WriteLine("mute buttons: music muted {0}, effects muted {1}; saved {2}, {3}", bgm.mute, SoundManager.instance.efxSource.mute, GameMngr.MuteBgm, GameMngr.MuteEfx);
+        StartTitle();
+        Engine.RunFor(1.5f);
+        Console.WriteLine("new run, title: music {0}; effects volume {1:F2}, muted {2}", Music(SoundManager.instance.bgmSource), SoundManager.instance.efxSource.volume, SoundManager.instance.efxSource.mute);
+    }
+
+    static void LifeUp() {
+        int lives = GameMngr.PlayerLife;
+        ClickAt(Camera.main.WorldToScreenPoint(GameObject.Find("Life1UpBox").transform.position));
+        Engine.RunUntil(() => GameMngr.PlayerLife > lives, 3f);
+        Console.WriteLine("1-up box clicked: rewarded ad watched, lives {0} -> {1}", lives, GameMngr.PlayerLife);
+        Input.SetMouse(Vector3.zero, false);
+        Engine.RunFor(1f);
+        // What the map does when a stage box is entered with no lives left.
+        UserMenu.instance.SetActiveLifeAlert(true);
+        Console.WriteLine("out-of-lives panel open {0}, map player locked {1}", Shown("lifeAlert"), PlayerInMap.instance.LockUserInputMove);
+        lives = GameMngr.PlayerLife;
+        ClickUi("btn3up");
+        Engine.RunUntil(() => GameMngr.PlayerLife >= lives + 3, 6f);
+        Engine.RunFor(1f);
+        Console.WriteLine("its button: rewarded ad watched, lives {0} -> {1}; panel open {2}, map player locked {3}", lives, GameMngr.PlayerLife, Shown("lifeAlert"), PlayerInMap.instance.LockUserInputMove);
+    }
+
+    static void Donate() {
+        ClickUi("btnDonate");
+        Console.WriteLine("donate button: donate panel open {0}", Shown("donatePanel"));
+        ClickUi("btnDonate1");
+        Engine.Step();
+        Console.WriteLine("donate 1: billing answered unpaid; thanks panel open {0}, donate panel open {1}", Shown("thanksPanel"), Shown("donatePanel"));
+        ClickUi("btnDonateClose");
+        Engine.Step();
+        Console.WriteLine("close: donate panel open {0}, map player locked {1}", Shown("donatePanel"), PlayerInMap.instance.LockUserInputMove);
+    }
+
+    static void ReviewPrompt() {
+        // What a stage box does after the clear of a stage marked suggestReview, unless rated.
+        UserMenu.instance.SetActiveReviewAlert(true);
+        Console.WriteLine("review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
+        ClickUi("btnReviewLater");
+        Console.WriteLine("later: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
+    }
+    #endregion
 }

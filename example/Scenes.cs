@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The host's part: there are no scene files, so this builds on each scene load what the scene
@@ -20,6 +21,8 @@ public static class Scenes {
             MainCamera(Vector3.zero).gameObject.SetActive(true);
         else if (sceneName == "w1s1")
             BuildStage();
+        if (sceneName != "title")
+            BuildMenus(sceneName.StartsWith("world"));
     }
 
     #region Helpers
@@ -115,6 +118,164 @@ public static class Scenes {
         go.AddComponent<GameMngr>();
         go.SetActive(true);
     }
+
+    #region Menus
+    /// <summary>
+    /// The screen-space canvas of a world or stage scene (UI units are screen pixels of 1920x1080):
+    /// the option button and the user options (volume sliders, mutes), the review alert; on the map
+    /// the lives and the donations, in a stage the pad layout editor.
+    /// </summary>
+    static void BuildMenus(bool world) {
+        GameObject canvas = Make("Canvas", Vector3.zero);
+        UserMenu menu = canvas.AddComponent<UserMenu>();
+        Transform ui = canvas.transform;
+        UiButton("btnOption", ui, new Vector2(1860f, 1020f), () => menu.SetActiveUserOption(true));
+
+        GameObject option = Ui("userOption", ui, new Vector2(960f, 540f), new Vector2(1920f, 1080f));
+        UserOptionManager options = option.AddComponent<UserOptionManager>();
+        options.bgmSlider = VolumeSlider("bgmSlider", option.transform, 700f, AudioVolumnSlider.AudioType.bgm);
+        options.efxSlider = VolumeSlider("efxSlider", option.transform, 600f, AudioVolumnSlider.AudioType.effect);
+        UiButton("btnMuteBgm", option.transform, new Vector2(1360f, 700f), options.ToggleMuteBgm);
+        UiButton("btnMuteEfx", option.transform, new Vector2(1360f, 600f), options.ToggleMuteEfx);
+        UiButton("btnOptionClose", option.transform, new Vector2(1400f, 830f), () => menu.SetActiveUserOption(false));
+        menu.userOption = option;
+        menu.userOptionManager = options;
+
+        menu.reviewAlert = Ui("reviewAlert", ui, new Vector2(960f, 540f), new Vector2(800f, 400f));
+        UiButton("btnReviewLater", menu.reviewAlert.transform, new Vector2(960f, 420f), () => menu.SetActiveReviewAlert(false));
+
+        if (world) {
+            BuildLifeUp(menu);
+            BuildDonate(ui);
+        }
+        else
+            BuildPadLayout(menu, option);
+        option.SetActive(false);
+        menu.reviewAlert.SetActive(false);
+        canvas.SetActive(true);
+    }
+
+    // A UI element with a blank image; it stays active, as its parent is.
+    public static GameObject Ui(string name, Transform parent, Vector2 pixels, Vector2 size) {
+        GameObject go = Make(name, pixels, parent);
+        go.AddComponent<RectTransform>().sizeDelta = size;
+        go.AddComponent<Image>().sprite = Sprite.Create(name, size.x / 100f, size.y / 100f);
+        return go;
+    }
+
+    static Button UiButton(string name, Transform parent, Vector2 pixels, UnityEngine.Events.UnityAction onClick = null) {
+        Button button = Ui(name, parent, pixels, new Vector2(160f, 80f)).AddComponent<Button>();
+        if (onClick != null)
+            button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    static Slider VolumeSlider(string name, Transform parent, float y, AudioVolumnSlider.AudioType type) {
+        GameObject go = Ui(name, parent, new Vector2(960f, y), new Vector2(600f, 60f));
+        go.AddComponent<AudioVolumnSlider>().audioType = type;
+        return go.AddComponent<Slider>();
+    }
+
+    /// <summary>
+    /// The 1-up box on the map and the out-of-lives panel, whose button shows a rewarded ad.
+    /// </summary>
+    static void BuildLifeUp(UserMenu menu) {
+        // The map player stands in for the world map's own until that is built here.
+        if (!PlayerInMap.instance) {
+            Solid("Ground", new Vector3(0f, -4.5f), new Vector2(60f, 1f), "Ground");
+            MapPlayer(new Vector3(0f, -3.5f)).gameObject.SetActive(true);
+        }
+        GameObject box = Make("Life1UpBox", new Vector3(5f, 2f));
+        Art(box, 1f, 1f);
+        Box(box, Vector2.one);
+        box.AddComponent<Life1UpBox>();
+        box.SetActive(true);
+
+        GameObject alert = Ui("lifeAlert", menu.transform, new Vector2(960f, 540f), new Vector2(800f, 400f));
+        alert.SetActive(false);
+        LifeUpManager lifeUp = alert.AddComponent<LifeUpManager>();
+        lifeUp.lifeAlertPanel = alert;
+        lifeUp.btn3up = UiButton("btn3up", alert.transform, new Vector2(960f, 420f));
+        menu.lifeAlert = alert;
+    }
+
+    /// <summary>
+    /// The donate button and panel, the store's purchases and the thanks panel.
+    /// </summary>
+    static void BuildDonate(Transform ui) {
+        GameObject donate = Make("donate", new Vector3(960f, 540f), ui);
+        donate.AddComponent<RectTransform>();
+        donate.SetActive(false);
+        DonateManager manager = donate.AddComponent<DonateManager>();
+        manager.donatePanel = Ui("donatePanel", donate.transform, new Vector2(960f, 540f), new Vector2(900f, 500f));
+        manager.btnDonate1 = UiButton("btnDonate1", manager.donatePanel.transform, new Vector2(800f, 500f));
+        manager.btnDonate10 = UiButton("btnDonate10", manager.donatePanel.transform, new Vector2(1120f, 500f));
+        manager.btnClose = UiButton("btnDonateClose", manager.donatePanel.transform, new Vector2(1340f, 720f));
+        UiButton("btnDonate", ui, new Vector2(1740f, 1020f), () => donate.SetActive(true));
+
+        ThanksManager thanks = ui.gameObject.AddComponent<ThanksManager>();
+        thanks.panel = Ui("thanksPanel", ui, new Vector2(960f, 540f), new Vector2(800f, 400f));
+        UiButton("btnThanksClose", thanks.panel.transform, new Vector2(960f, 420f), thanks.ClosePanel);
+        thanks.panel.SetActive(false);
+        ui.gameObject.AddComponent<IAPManager>().donateManager = manager;
+    }
+
+    static readonly MonoBehaviourExtend.ControllButtonType[] padTypes = (MonoBehaviourExtend.ControllButtonType[])Enum.GetValues(typeof(MonoBehaviourExtend.ControllButtonType));
+
+    /// <summary>
+    /// The stage's control pad: a sprite per button under the camera, placed from the saved layout;
+    /// the run pad is draggable onto the jump and shoot pads.
+    /// </summary>
+    static void BuildPad(Transform cam) {
+        if (!ControllPadManager.instance)
+            Make("ControllPadManager", Vector3.zero).AddComponent<ControllPadManager>().gameObject.SetActive(true);
+        ControllPad[] pads = Array.ConvertAll(padTypes, type => {
+            GameObject go = Make("pad_" + type, cam.position, null, "ControllPad");
+            Art(go, 1.2f, 1.2f);
+            Box(go, new Vector2(1.2f, 1.2f), true);
+            go.transform.SetParent(cam);
+            ControllPad pad = go.AddComponent<ControllPad>();
+            pad.buttonType = type;
+            pad.triggerType = pad.overlapTriggerType = ControllPad.TriggerTyper.continuous;
+            return pad;
+        });
+        ControllPad run = pads[(int)MonoBehaviourExtend.ControllButtonType.run];
+        run.dragable = true;
+        run.dragBounds = Box(Make("padDragBounds", cam.position, cam, "Ignore Raycast"), Vector2.one, true);
+        run.dragBoundsMargin = new Vector2(0.3f, 0.3f);
+        run.dragContact1 = pads[(int)MonoBehaviourExtend.ControllButtonType.jump].GetComponent<Collider2D>();
+        run.dragContact2 = pads[(int)MonoBehaviourExtend.ControllButtonType.shoot].GetComponent<Collider2D>();
+        // The run pad fits its drag box around the others, so it is placed last.
+        Array.ForEach(pads, pad => pad.gameObject.SetActive(pad != run));
+        run.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// The pad layout editor, opened from the user options: an image per pad button that can be
+    /// dragged, and Revert, Save and Close.
+    /// </summary>
+    static void BuildPadLayout(UserMenu menu, GameObject option) {
+        GameObject panel = Ui("buttonSetting", menu.transform, new Vector2(960f, 540f), new Vector2(1920f, 1080f));
+        panel.SetActive(false);
+        ButtonSettingManager manager = panel.AddComponent<ButtonSettingManager>();
+        manager.buttonSettingPanel = panel;
+        manager.btnRevert = UiButton("btnRevert", panel.transform, new Vector2(760f, 900f));
+        manager.btnSave = UiButton("btnSave", panel.transform, new Vector2(960f, 900f));
+        manager.btnClose = UiButton("btnLayoutClose", panel.transform, new Vector2(1160f, 900f));
+        // In the order left, right, up, down, run, jump, shoot, as Save reads them.
+        manager.padButtons = Array.ConvertAll(padTypes, type => {
+            ControllPadUI pad = Ui("padUI_" + type, panel.transform, Vector2.zero, new Vector2(130f, 130f)).AddComponent<ControllPadUI>();
+            pad.buttonType = type;
+            return pad;
+        });
+        UiButton("btnPadLayout", option.transform, new Vector2(960f, 350f), () => {
+            panel.SetActive(true);
+            menu.SetActiveUserOption(false);
+            menu.UserOptionMngr.IsChildPanelOpened = true;
+            StageManager.instance.StageCamera.SetControllPadButtons(false);
+        });
+    }
+    #endregion
 
     #region Title
     public static readonly string[] Letters = { "R", "E", "D", "Y", "AND", "FOREST" };
@@ -241,6 +402,7 @@ public static class Scenes {
         manager.stageCamera = follow;
         stage.SetActive(true);
         cam.SetActive(true);
+        BuildPad(cam.transform);
 
         // The outline the camera must stay inside.
         Outline("outlineLeft", new Vector3(-21f, 5f), new Vector2(2f, 30f));

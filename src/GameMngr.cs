@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The persistent game manager. Its members are static: the saved state (loaded at start, saved
@@ -44,6 +45,11 @@ public class GameMngr : MonoBehaviourExtend {
         Load();
         paused = false;
         SoundMngr.SetSoundVolumn();
+        // The first scene is the title: its music starts with the game.
+        if (SceneManager.GetActiveScene().name == "title") {
+            SoundMngr.PlayTitleBgm();
+            SoundMngr.FadeInBgm();
+        }
     }
 
     static void Load() {

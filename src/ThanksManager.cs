@@ -15,4 +15,11 @@ public class ThanksManager : MonoBehaviourExtend {
     public void OpenPanel() {
         panel.SetActive(true);
     }
+
+    // The donate panel leaves the map player locked for this panel; closing it unlocks.
+    public void ClosePanel() {
+        panel.SetActive(false);
+        if (MapPlayer)
+            MapPlayer.LockUserInputMove = false;
+    }
 }

@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// The map's menus: the user options and the review alert. Closing one gives the map player its
-/// input back.
+/// The map's menus: the user options, the review alert and the out-of-lives alert. Closing one
+/// gives the map player its input back.
 /// </summary>
 public class UserMenu : MonoBehaviourExtend {
     public static UserMenu instance = null;
 
     public GameObject userOption;
     public GameObject reviewAlert;
+    public GameObject lifeAlert;
     public UserOptionManager userOptionManager;
 
     public UserOptionManager UserOptionMngr { get { return userOptionManager; } }
@@ -23,6 +24,10 @@ public class UserMenu : MonoBehaviourExtend {
 
     public void SetActiveReviewAlert(bool active) {
         SetActivePanel(reviewAlert, active);
+    }
+
+    public void SetActiveLifeAlert(bool active) {
+        SetActivePanel(lifeAlert, active);
     }
 
     void SetActivePanel(GameObject panel, bool active) {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The user options: music and effect volumes, and the help panel opened from them.
+/// The user options: music and effect volumes and mutes, and the help panel opened from them.
 /// </summary>
 public class UserOptionManager : MonoBehaviourExtend {
     public Slider bgmSlider;
@@ -20,6 +20,16 @@ public class UserOptionManager : MonoBehaviourExtend {
     public void ChangeExfVolumn() {
         GameMngr.EfxVolumn = efxSlider.value;
         SoundMngr.EfxVolumnChange();
+    }
+
+    public void ToggleMuteBgm() {
+        GameMngr.MuteBgm = !GameMngr.MuteBgm;
+        SoundMngr.MuteBgm = GameMngr.MuteBgm;
+    }
+
+    public void ToggleMuteEfx() {
+        GameMngr.MuteEfx = !GameMngr.MuteEfx;
+        SoundMngr.MuteEfx = GameMngr.MuteEfx;
     }
 
     public void SetActiveHelpPanel(bool active, int page) {

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Stand-in only: runs frames headless. One frame: pending Starts; fixed steps (FixedUpdate, Physics2D.Simulate,
-    /// WaitForFixedUpdate); Update; coroutines; mouse messages; LateUpdate; OnGUI; deferred destroys; a pending scene load.
+    /// WaitForFixedUpdate); UI pointer events; Update; coroutines; mouse messages; LateUpdate; OnGUI; deferred destroys; a pending scene load.
     /// </summary>
     public static class Engine
     {
@@ -89,6 +89,7 @@ namespace UnityEngine
                     finally { Time.s_InFixed = false; }
                 }
                 RunStarts();
+                EventSystems.EventSystem.ProcessPointer();
                 Pass(Msg.Update);
                 CoroutineRunner.RunPass();
                 MouseMessages();

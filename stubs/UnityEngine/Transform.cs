@@ -140,6 +140,7 @@ namespace UnityEngine
         RectTransform() { }
 
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }
 }
