@@ -267,7 +267,7 @@ public static class Program {
         Engine.RunFor(0.5f);
     }
 
-    static bool Shown(string name) {
+    public static bool Shown(string name) {
         return GameObject.Find(name) != null;
     }
 
@@ -385,10 +385,15 @@ public static class Program {
         ClickUi("btnOptionClose");
     }
 
-    static void PadLayout() {
+    // Opens the pad layout editor from the user options; its images take their places a frame later.
+    public static void OpenPadLayout() {
         ClickUi("btnOption");
         ClickUi("btnPadLayout");
         Engine.Step();
+    }
+
+    static void PadLayout() {
+        OpenPadLayout();
         Console.WriteLine("layout editor open {0}, options open {1}, stage pads shown {2}", Shown("buttonSetting"), Shown("userOption"), GameObject.Find("pad_jump").GetComponent<SpriteRenderer>().enabled);
         Console.WriteLine("jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
         DragUi("padUI_jump", new Vector3(2500f, -300f));
@@ -400,8 +405,7 @@ public static class Program {
             Viewport(PadPoint("jump")), Shown("buttonSetting"), Shown("userOption"), GameObject.Find("pad_jump").GetComponent<SpriteRenderer>().enabled);
         StartStage(PlayerCharacterState.girl);
         Console.WriteLine("new run: stage jump pad at {0}", Viewport(PadPoint("jump")));
-        ClickUi("btnOption");
-        ClickUi("btnPadLayout");
+        OpenPadLayout();
         ClickUi("btnRevert");
         Console.WriteLine("reverted: jump image at {0}", Viewport(GameObject.Find("padUI_jump").transform.position));
         ClickUi("btnSave");
