@@ -396,7 +396,8 @@ public class StageBox : MonoBehaviourExtend
                 GameMngr.SetRevivalInfo(string.Empty, Vector2.zero, new bool[3]);
             Fader.FadeTo(stageName);
         }
-        else if (GameMngr.PlayerLife <= 0) {
+        else if (GameMngr.PlayerLife <= 0)
+        {
             Debug.Log("playerLife : " + GameMngr.PlayerLife);
             UserMenu.SetActiveLifeAlert(true);
         }
