@@ -389,28 +389,7 @@ public static class Scenes {
     /// one-way platform, a wall, the stage camera inside its outline, a parallax layer and the player.
     /// </summary>
     static void BuildStage() {
-        GameObject stage = Make("StageManager", Vector3.zero);
-        StageManager manager = stage.AddComponent<StageManager>();
-
-        GameObject cam = MainCamera(new Vector3(0f, 3f)).gameObject;
-        CameraFollow follow = cam.AddComponent<CameraFollow>();
-        follow.xMargin = 0.5f;
-        follow.yMargin = 1.5f;
-        follow.xSmooth = 5f;
-        follow.ySmooth = 5f;
-        follow.ySmoothMax = 8f;
-        manager.stageCamera = follow;
-        stage.SetActive(true);
-        cam.SetActive(true);
-        BuildPad(cam.transform);
-
-        // The outline the camera must stay inside.
-        Outline("outlineLeft", new Vector3(-21f, 5f), new Vector2(2f, 30f));
-        Outline("outlineRight", new Vector3(61f, 5f), new Vector2(2f, 30f));
-        Outline("outlineBottom", new Vector3(20f, -6f), new Vector2(84f, 2f));
-        Outline("outlineTop", new Vector3(20f, 16f), new Vector2(84f, 2f));
-
-        Tagged(Solid("Ground", new Vector3(20f, -0.5f), new Vector2(80f, 1f), "Ground"), "Ground");
+        StageBase(new Vector3(0f, 3f), -20f, 60f);
         GameObject slope = Make("Slope", Vector3.zero, null, "Slope");
         slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(20f, 0f), new Vector2(32f, 3f) };
         Tagged(slope, "Ground").SetActive(true);
@@ -429,6 +408,36 @@ public static class Scenes {
 
         StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
         parallax.SetActive(true);
+    }
+
+    /// <summary>
+    /// What every stage holds: its StageManager, the stage camera starting at cameraStart, the
+    /// control pad, the outline the camera must stay inside and flat ground from left to right
+    /// with its top at y 0.
+    /// </summary>
+    public static StageManager StageBase(Vector3 cameraStart, float left, float right) {
+        GameObject stage = Make("StageManager", Vector3.zero);
+        StageManager manager = stage.AddComponent<StageManager>();
+
+        GameObject cam = MainCamera(cameraStart).gameObject;
+        CameraFollow follow = cam.AddComponent<CameraFollow>();
+        follow.xMargin = 0.5f;
+        follow.yMargin = 1.5f;
+        follow.xSmooth = 5f;
+        follow.ySmooth = 5f;
+        follow.ySmoothMax = 8f;
+        manager.stageCamera = follow;
+        stage.SetActive(true);
+        cam.SetActive(true);
+        BuildPad(cam.transform);
+
+        float middle = (left + right) / 2f, width = right - left;
+        Outline("outlineLeft", new Vector3(left - 1f, 5f), new Vector2(2f, 30f));
+        Outline("outlineRight", new Vector3(right + 1f, 5f), new Vector2(2f, 30f));
+        Outline("outlineBottom", new Vector3(middle, -6f), new Vector2(width + 4f, 2f));
+        Outline("outlineTop", new Vector3(middle, 16f), new Vector2(width + 4f, 2f));
+        Tagged(Solid("Ground", new Vector3(middle, -0.5f), new Vector2(width, 1f), "Ground"), "Ground");
+        return manager;
     }
 
     static GameObject Tagged(GameObject go, string tag) {
