@@ -35,6 +35,9 @@ public static class Program {
         Console.WriteLine("== Stage camera");
         StartStage(PlayerCharacterState.girl);
         StageCamera();
+
+        Console.WriteLine("== Bricks");
+        Bricks();
     }
 
     static void StartTitle() {
@@ -241,5 +244,60 @@ public static class Program {
         Console.WriteLine("MoveTo (30, 4): {0}", camera());
         Engine.RunFor(2f);
         Console.WriteLine("music {0} playing {1}", bgm.clip.name, bgm.isPlaying);
+    }
+
+    // Jumps from under the brick with a tap and returns how high the brick bounced.
+    public static float Bump(string brick) {
+        Transform t = GameObject.Find(brick).transform;
+        float start = t.position.y, top = start;
+        Teleport(t.position.x, 0.7f, 0.3f);
+        Input.SetKey(KeyCode.Space, true);
+        for (int frame = 0; frame < 90; frame++) {
+            Engine.Step();
+            if (frame == 5)
+                Input.SetKey(KeyCode.Space, false);
+            if (t)
+                top = Mathf.Max(top, t.position.y);
+        }
+        return top - start;
+    }
+
+    static string Smoke(string brick) {
+        Transform smoke = GameObject.Find(brick).transform.Find("smokePos");
+        return smoke.GetComponent<Animator>().GetBool("Smoke") ? "smoke" : "no smoke";
+    }
+
+    static void Bricks() {
+        StartStage(PlayerCharacterState.mini);
+        Console.WriteLine("mini bumps the breakable brick: bounce {0:F2}, {1}, brick still there {2}", Bump("breakBrick"), Smoke("breakBrick"), GameObject.Find("breakBrick") != null);
+        Console.WriteLine("mini bumps the item brick: bounce {0:F2}, item out: {1}", Bump("itemBrick0"), GameObject.Find("item_potion") != null ? "potion" : "none");
+        StartStage(PlayerCharacterState.girl);
+        Teleport(Scenes.BreakBrickX, 0.7f, 0.3f);
+        Hold(0.1f, KeyCode.Space);
+        Engine.RunUntil(() => GameObject.Find("breakBrick") == null, 1f);
+        Transform pieces = GameObject.Find("stonebreak-parts").transform;
+        Console.WriteLine("girl bumps the breakable brick: brick gone, {0} pieces flying", pieces.childCount);
+        Engine.RunFor(1.5f);
+        Console.WriteLine("pieces left after they reach the ground: {0}", pieces.childCount);
+        for (int i = 1; i <= 4; i++)
+            Console.WriteLine("coin brick bump {0}: bounce {1:F2}, coins {2}", i, Bump("coinBrick"), GameMngr.CoinCount);
+        Console.WriteLine("girl bumps the item brick: item out: {0}", Bump("itemBrick1") > 0f && GameObject.Find("item_carrot") != null ? "carrot" : "none");
+        Bump("ladderBrick");
+        // Each vine piece's grow animation ends with the GrowEnd event.
+        BlockController ladder = GameObject.Find("ladderBrick").GetComponent<BlockController>();
+        LadderBrick[] vine = null;
+        Engine.RunUntil(() => {
+            vine = ladder.transform.parent.GetComponentsInChildren<LadderBrick>();
+            foreach (LadderBrick piece in vine)
+                piece.SendMessage("GrowEnd");
+            return ladder.LadderGrowEnd;
+        }, 10f);
+        Console.WriteLine("ladder brick: vine of {0} pieces grown up to y {1:F2}", vine.Length, vine[vine.Length - 1].transform.position.y);
+        PlayerController player = PlayerController.instance;
+        Teleport(ladder.transform.position.x, 3.7f);
+        Hold(1f, KeyCode.UpArrow);
+        Print("climbing up the vine");
+        Hold(0.5f, KeyCode.DownArrow);
+        Print("climbing down the vine");
     }
 }

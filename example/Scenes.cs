@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The host's part: there are no scene files, so this builds on each scene load what the scene
@@ -224,7 +225,7 @@ public static class Scenes {
 
     #region Stage
     /// <summary>
-    /// Stage "w1s1": flat ground from x -20 to 60, a slope from x 20 up to a ledge at x 32, a
+    /// Stage "w1s1": flat ground from x -20 to 150, a slope from x 20 up to a ledge at x 32, a
     /// one-way platform, a wall, the stage camera inside its outline, a parallax layer and the player.
     /// </summary>
     static void BuildStage() {
@@ -244,11 +245,11 @@ public static class Scenes {
 
         // The outline the camera must stay inside.
         Outline("outlineLeft", new Vector3(-21f, 5f), new Vector2(2f, 30f));
-        Outline("outlineRight", new Vector3(61f, 5f), new Vector2(2f, 30f));
-        Outline("outlineBottom", new Vector3(20f, -6f), new Vector2(84f, 2f));
-        Outline("outlineTop", new Vector3(20f, 16f), new Vector2(84f, 2f));
+        Outline("outlineRight", new Vector3(151f, 5f), new Vector2(2f, 30f));
+        Outline("outlineBottom", new Vector3(65f, -6f), new Vector2(174f, 2f));
+        Outline("outlineTop", new Vector3(65f, 16f), new Vector2(174f, 2f));
 
-        Tagged(Solid("Ground", new Vector3(20f, -0.5f), new Vector2(80f, 1f), "Ground"), "Ground");
+        Tagged(Solid("Ground", new Vector3(65f, -0.5f), new Vector2(170f, 1f), "Ground"), "Ground");
         GameObject slope = Make("Slope", Vector3.zero, null, "Slope");
         slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(20f, 0f), new Vector2(32f, 3f) };
         Tagged(slope, "Ground").SetActive(true);
@@ -267,6 +268,7 @@ public static class Scenes {
 
         StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
         parallax.SetActive(true);
+        StageObjects(PlayerController.instance);
     }
 
     static GameObject Tagged(GameObject go, string tag) {
@@ -361,6 +363,287 @@ public static class Scenes {
         if (colliderSize != Vector2.zero)
             Box(part, colliderSize);
         return part.transform;
+    }
+    #endregion
+
+    #region Stage objects
+    // Where the stage objects stand in w1s1, right of the wall (x 41) on the ground (top y 0).
+    public static readonly float[] ItemBrickX = { 46f, 50f, 54f, 58f, 62f };
+    public const float BreakBrickX = 66f, CoinBrickX = 70f, LadderBrickX = 74f, BrickBottom = 2.5f;
+    public const float CoinX = 78f, CandyX = 82f, WaterX = 86f, AcornWallX = 96f, AcornWalnutX = 90f;
+    public const float ShieldWalnutX = 104f, BouncerX = 110f, StoolX = 116f, FloatX = 126f, BoxX = 134f;
+
+    /// <summary>
+    /// The stage objects of w1s1 and the HUD: bricks of each kind, ground coins, a cotton candy, a
+    /// cat water trigger, walnuts with a wall for the acorns, a bouncer, a stool on waypoints, a
+    /// floating cloud and a box that holds the player; and the player's star shield.
+    /// </summary>
+    static void StageObjects(PlayerController player) {
+        StageObjectAssets();
+        GameObject shield = player.starShield.gameObject;
+        Art(shield, 1.4f, 1.4f);
+        shield.AddComponent<Animator>();
+        shield.AddComponent<AudioSource>();
+        CircleCollider2D shieldCollider = shield.AddComponent<CircleCollider2D>();
+        shieldCollider.radius = 0.8f;
+        shieldCollider.isTrigger = true;
+        shield.AddComponent<StarShieldController>().shieldTime = 4f;
+
+        BlockController.PickupType[] items = { BlockController.PickupType.carrot, BlockController.PickupType.carrot, BlockController.PickupType.mouse, BlockController.PickupType.acorn, BlockController.PickupType.star };
+        for (int i = 0; i < items.Length; i++) {
+            BlockController itemBrick = Brick("itemBrick" + i, ItemBrickX[i], BlockController.BlockType.blockPickup, items[i], 1);
+            itemBrick.itemDependsOnPlayer = items[i] == BlockController.PickupType.carrot;
+            itemBrick.transform.parent.gameObject.SetActive(true);
+        }
+        BlockController breakBrick = Brick("breakBrick", BreakBrickX, BlockController.BlockType.blockBreakable, BlockController.PickupType.none, 1);
+        breakBrick.bumpableCntMiniMultiplier = 3;
+        breakBrick.breakBlock = PrefabInventory.instance.transform.Find("Prefabs/stonebreak-parts").gameObject;
+        breakBrick.transform.parent.gameObject.SetActive(true);
+        Brick("coinBrick", CoinBrickX, BlockController.BlockType.blockCoin, BlockController.PickupType.coin, 3).transform.parent.gameObject.SetActive(true);
+        BlockController ladderBrick = Brick("ladderBrick", LadderBrickX, BlockController.BlockType.blockLadder, BlockController.PickupType.ladder, 1);
+        ladderBrick.ladderTheme = StageTheme.mountain;
+        ladderBrick.ladderEndPos = Make("ladderEndPos", new Vector3(LadderBrickX, 8f), ladderBrick.transform).transform;
+        ladderBrick.transform.parent.gameObject.SetActive(true);
+
+        for (int i = 0; i < 3; i++) {
+            GameObject coin = Make("coin" + i, new Vector3(CoinX + i, 0.5f));
+            Art(coin, 0.5f, 0.5f);
+            coin.AddComponent<CircleCollider2D>().isTrigger = true;
+            CoinController coinController = coin.AddComponent<CoinController>();
+            coinController.coinType = CoinController.CoinType.onGround;
+            coinController.alphaSpeed = 4f;
+            coin.SetActive(true);
+        }
+
+        GameObject candy = Make("cottoncandy_red", new Vector3(CandyX, 0.6f));
+        Art(candy, 0.6f, 0.6f);
+        candy.AddComponent<Animator>();
+        Box(candy, new Vector2(0.6f, 0.6f), true);
+        candy.AddComponent<CottonCandy>().candyColor = CottonCandy.CottoncandyColor.red;
+        candy.SetActive(true);
+
+        GameObject water = Make("catWaterActionTrigger", new Vector3(WaterX, 0.5f));
+        Art(water, 1f, 1f);
+        Box(water, new Vector2(1f, 1f), true);
+        CatWaterActionTrigger waterTrigger = water.AddComponent<CatWaterActionTrigger>();
+        waterTrigger.actionTriggerTime = 0.5f;
+        waterTrigger.afterActionPos = Make("afterActionPos", new Vector3(WaterX + 2f, 0.5f), water.transform).transform;
+        water.SetActive(true);
+
+        Tagged(Solid("acornWall", new Vector3(AcornWallX + 0.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
+        Walnut("walnut_acorn", AcornWalnutX).SetActive(true);
+        Walnut("walnut_shield", ShieldWalnutX).SetActive(true);
+
+        GameObject bouncer = Make("bouncer_sunflower", new Vector3(BouncerX, 0.25f), null, "Bouncer");
+        Art(bouncer, 1f, 0.5f);
+        Box(bouncer, new Vector2(1f, 0.5f));
+        BouncerController bounce = bouncer.AddComponent<BouncerController>();
+        bounce.bounceForce = new Vector2(0f, 14f);
+        bounce.bounceAnimInterval = 0.05f;
+        bounce.hasExitTime = true;
+        bounce.exitTime = 1f;
+        bounce.bounceAudio = AudioClip.Create("bouncer", 44100, 1, 44100, false);
+        bouncer.SetActive(true);
+
+        GameObject path = Make("stoolPath", Vector3.zero);
+        float[] pathX = { StoolX, StoolX + 6f };
+        for (int i = 0; i < pathX.Length; i++) {
+            WayPoint point = Make("wayPoint" + i, new Vector3(pathX[i], 1.5f), path.transform).AddComponent<WayPoint>();
+            point.startPoint = i == 0;
+            point.stayTime = 0.3f;
+        }
+        GameObject stool = Tagged(Make("stool", new Vector3(StoolX, 1.5f), null, "Platform"), "Platform");
+        Art(stool, 2f, 0.4f);
+        Box(stool, new Vector2(2f, 0.4f));
+        stool.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        StoolController stoolController = stool.AddComponent<StoolController>();
+        stoolController.speed = 2f;
+        stoolController.moveCondition = StoolMoveCondition.playerOnTop;
+        stoolController.pathLineGroup = path.transform;
+        path.SetActive(true);
+        stool.SetActive(true);
+
+        GameObject cloud = Make("floatingCloud", new Vector3(FloatX, 4f));
+        Art(cloud, 2f, 1f);
+        FloatingObject floating = cloud.AddComponent<FloatingObject>();
+        floating.speed = 2f;
+        floating.distance = 2f;
+        cloud.SetActive(true);
+
+        HoldingBox().SetActive(true);
+        Hud().SetActive(true);
+    }
+
+    /// <summary>
+    /// A brick under its own group object (a breakable brick destroys its group): an edge outline
+    /// collider, the smoke and the pickup points.
+    /// </summary>
+    static BlockController Brick(string name, float x, BlockController.BlockType type, BlockController.PickupType pickup, int bumps) {
+        Vector3 position = new Vector3(x, BrickBottom + 0.25f);
+        GameObject group = Make(name + "Group", position);
+        GameObject go = Tagged(Make(name, position, group.transform, "Ground"), "Ground");
+        Art(go, 1f, 0.5f);
+        go.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-0.5f, -0.25f), new Vector2(0.5f, -0.25f), new Vector2(0.5f, 0.25f), new Vector2(-0.5f, 0.25f), new Vector2(-0.5f, -0.25f) };
+        BlockController block = go.AddComponent<BlockController>();
+        block.blockType = type;
+        block.pickupType = pickup;
+        block.bumpableCnt = bumps;
+        block.breakSprite = Sprite.Create(name + "_spent", 1f, 0.5f);
+        block.smokePos = Make("smokePos", position + new Vector3(0f, -0.3f), go.transform).transform;
+        block.smokePos.gameObject.AddComponent<Animator>();
+        block.pickupPos = Make("pickupPos", position + Vector3.up * 0.6f, go.transform).transform;
+        return block;
+    }
+
+    /// <summary>
+    /// A plain walnut enemy that stands still, for the acorn and the star shield to hit.
+    /// </summary>
+    static GameObject Walnut(string name, float x) {
+        GameObject go = Tagged(Make(name, new Vector3(x, 0.4f), null, "Enemy"), "Enemy");
+        Art(go, 0.8f, 0.8f);
+        Box(go, new Vector2(0.8f, 0.8f));
+        go.AddComponent<Animator>();
+        Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+        body.gravityScale = 2.5f;
+        body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        EnemyContoller enemy = go.AddComponent<EnemyContoller>();
+        enemy.groundCheck = Make("groundCheck", new Vector3(x, 0f), go.transform).transform;
+        enemy.enemyMovingType = EnemyMovingType.stop;
+        enemy.initState = EnemyState.idle;
+        enemy.enemyDeadType = EnemyDeadType.knockBack;
+        enemy.enemyPower = 1;
+        return go;
+    }
+
+    /// <summary>
+    /// The box that takes in a player falling into its mouth and holds it on a slide joint until
+    /// it jumps out: its floor (the joint collider) and inside trigger wake when the player enters.
+    /// </summary>
+    static GameObject HoldingBox() {
+        GameObject go = Make("enemy_nepenthes", new Vector3(BoxX, 1f), null, "Platform");
+        Art(go, 1.2f, 2f);
+        Box(go, new Vector2(1.2f, 2f), true);
+        go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+        EdgeCollider2D floor = go.AddComponent<EdgeCollider2D>();
+        floor.points = new[] { new Vector2(-0.6f, -0.6f), new Vector2(0.6f, -0.6f) };
+        EnemyContoller enemy = go.AddComponent<EnemyContoller>();
+        enemy.groundCheck = Make("groundCheck", new Vector3(BoxX, 0f), go.transform).transform;
+        enemy.enemyType = EnemyContoller.EnemyType.fly;
+        enemy.enemyMovingType = EnemyMovingType.stop;
+        enemy.offCollisionAction = true;
+        enemy.hasSlideJoint = true;
+        Box(Make("mouth", new Vector3(BoxX, 1.2f), go.transform), new Vector2(1.2f, 2.4f), true);
+        SlideJointController joint = go.AddComponent<SlideJointController>();
+        joint.playerInBox = go.transform;
+        joint.playerPos = Make("playerPos", new Vector3(BoxX, 1.3f), go.transform).transform;
+        joint.playerMask = Make("playerMask", new Vector3(BoxX, 1f), go.transform).transform;
+        joint.playerMask.gameObject.AddComponent<SpriteMask>();
+        go.AddComponent<PlayerInBox>().jointCollider = floor;
+        return go;
+    }
+
+    /// <summary>
+    /// The HUD: digits of the lives, coins and remaining time, and the cotton candy status icons.
+    /// </summary>
+    static GameObject Hud() {
+        GameObject hud = Make("GameInfo", Vector3.zero);
+        GameInfoNumber.InfoType[] types = { GameInfoNumber.InfoType.life, GameInfoNumber.InfoType.coin, GameInfoNumber.InfoType.time };
+        foreach (GameInfoNumber.InfoType type in types) {
+            foreach (GameInfoNumber.DigitGroup digit in new[] { GameInfoNumber.DigitGroup._100, GameInfoNumber.DigitGroup._10, GameInfoNumber.DigitGroup._1 }) {
+                GameObject number = Make(type.ToString() + (int)digit, Vector3.zero, hud.transform);
+                number.AddComponent<Image>();
+                GameInfoNumber info = number.AddComponent<GameInfoNumber>();
+                info.infoType = type;
+                info.digitGroup = digit;
+            }
+        }
+        CottoncandyStatus status = Make("CottoncandyStatus", Vector3.zero, hud.transform).AddComponent<CottoncandyStatus>();
+        status.red = Make("red", Vector3.zero, status.transform).AddComponent<Image>();
+        status.blue = Make("blue", Vector3.zero, status.transform).AddComponent<Image>();
+        status.purple = Make("purple", Vector3.zero, status.transform).AddComponent<Image>();
+        return hud;
+    }
+
+    /// <summary>
+    /// The sprites the stage objects animate through and the prefabs they spawn, made once under
+    /// the kept GameManager's prefab holder.
+    /// </summary>
+    static void StageObjectAssets() {
+        SpriteInventory sprites = SpriteInventory.instance;
+        PrefabInventory prefabs = PrefabInventory.instance;
+        if (prefabs.item_potion != null)
+            return;
+        sprites.coinIdle = Sheet("coinIdle", 4);
+        sprites.bouncerSunflowerBounce = Sheet("bouncerSunflowerBounce", 3);
+        sprites.bouncerBangbangBounce = Sheet("bouncerBangbangBounce", 3);
+        sprites.gameInfoNumbers = Sheet("gameInfoNumber", 10);
+
+        Transform holder = prefabs.transform.Find("Prefabs");
+        prefabs.item_potion = Item(holder, "item_potion", ItemType.potion);
+        prefabs.item_carrot = Item(holder, "item_carrot", ItemType.carrot);
+        prefabs.item_mouse = Item(holder, "item_mouse", ItemType.mouse);
+        prefabs.item_acorn = Item(holder, "item_acorn", ItemType.acorn);
+        prefabs.item_star = Item(holder, "item_star", ItemType.star);
+
+        prefabs.item_coin = Make("item_coin", Vector3.zero, holder);
+        Art(prefabs.item_coin, 0.5f, 0.5f);
+        CoinController coin = prefabs.item_coin.AddComponent<CoinController>();
+        coin.coinType = CoinController.CoinType.inBlock;
+        coin.alphaSpeed = 4f;
+
+        prefabs.ladder_vine = Make("ladder_vine", Vector3.zero, holder);
+        Art(prefabs.ladder_vine, 0.6f, 0.64f);
+        prefabs.ladder_vine.AddComponent<Animator>();
+        Box(prefabs.ladder_vine, new Vector2(0.6f, 0.64f), true);
+        prefabs.ladder_vine.AddComponent<LadderBrick>();
+
+        GameObject parts = Make("stonebreak-parts", Vector3.zero, holder);
+        for (int i = 0; i < 4; i++) {
+            GameObject part = Make("stonePart" + i, new Vector3(i % 2 * 0.5f - 0.25f, i / 2 * 0.25f - 0.125f), parts.transform, "Item");
+            Art(part, 0.3f, 0.3f);
+            Box(part, new Vector2(0.3f, 0.3f), true);
+            part.AddComponent<Rigidbody2D>().gravityScale = 2f;
+            part.AddComponent<StoneBreakPart>().breakForce = new Vector2(i % 2 * 4f - 2f, 4f + i / 2 * 2f);
+        }
+
+        prefabs.starShieldCollider = Make("starShieldCollider", Vector3.zero, holder);
+        prefabs.starShieldCollider.AddComponent<CircleCollider2D>().isTrigger = true;
+        prefabs.starShieldCollider.AddComponent<StarShieldCollider>();
+
+        prefabs.shootingItem_acorn = Tagged(Make("shootingItem_acorn", Vector3.zero, holder, "PlayerWeapon"), "PlayerWeapon");
+        Art(prefabs.shootingItem_acorn, 0.4f, 0.4f);
+        prefabs.shootingItem_acorn.AddComponent<Rigidbody2D>().gravityScale = 1f;
+        prefabs.shootingItem_acorn.AddComponent<CircleCollider2D>().radius = 0.2f;
+        GameObject kill = Make("enemyKillCol", Vector3.zero, prefabs.shootingItem_acorn.transform, "PlayerWeapon");
+        CircleCollider2D killCollider = kill.AddComponent<CircleCollider2D>();
+        killCollider.radius = 0.25f;
+        killCollider.isTrigger = true;
+        ShootingItemController acorn = prefabs.shootingItem_acorn.AddComponent<ShootingItemController>();
+        acorn.enemyKillCol = killCollider;
+        acorn.shootForce = new Vector2(10f, 3f);
+    }
+
+    static Sprite[] Sheet(string name, int count) {
+        Sprite[] sheet = new Sprite[count];
+        for (int i = 0; i < count; i++)
+            sheet[i] = Sprite.Create(name + "_" + i, 1f, 1f);
+        return sheet;
+    }
+
+    static GameObject Item(Transform holder, string name, ItemType type) {
+        GameObject go = Tagged(Make(name, Vector3.zero, holder, "Item"), "PickupItem");
+        Art(go, 0.6f, 0.6f);
+        PickupItemController item = go.AddComponent<PickupItemController>();
+        item.item = type;
+        item.popupForce = new Vector2(1.5f, 6f);
+        item.speed = 1.5f;
+        item.colGround = Box(go, new Vector2(0.5f, 0.5f));
+        item.colTrigger = go.AddComponent<CircleCollider2D>();
+        item.colTrigger.radius = 0.3f;
+        item.colTrigger.isTrigger = true;
+        item.groundCheck = Make("groundCheck", new Vector3(0f, -0.25f), go.transform).transform;
+        return go;
     }
     #endregion
 }
