@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The start: loads the title as the engine would, plays it frame by frame, feeds the input a
@@ -38,6 +39,14 @@ public static class Program {
 
         Console.WriteLine("== Bricks");
         Bricks();
+        Console.WriteLine("== Coins, cotton candy and the HUD");
+        CoinsCandyHud();
+        Console.WriteLine("== Pickups change the form; the star shield; the cat's water action");
+        Pickups();
+        Console.WriteLine("== Bouncer, stool, floating cloud and the holding box");
+        BouncersAndPlatforms();
+        Console.WriteLine("== The squirrel's acorns");
+        Acorns();
     }
 
     static void StartTitle() {
@@ -299,5 +308,143 @@ public static class Program {
         Print("climbing up the vine");
         Hold(0.5f, KeyCode.DownArrow);
         Print("climbing down the vine");
+    }
+
+    // The digits a HUD number shows, from its hundreds image to its ones image.
+    public static string Hud(GameInfoNumber.InfoType type) {
+        return string.Concat(Array.ConvertAll(new[] { 100, 10, 1 }, d => GameObject.Find("hud_" + type + d).GetComponent<Image>().sprite.name.Substring("gameInfoNumber_".Length)));
+    }
+
+    static void CoinsCandyHud() {
+        StartStage(PlayerCharacterState.girl);
+        PlayerController player = PlayerController.instance;
+        GameMngr.CoinCount = player.lifeupCoinCount - 2;
+        int lives = GameMngr.PlayerLife;
+        Engine.Step();
+        Console.WriteLine("HUD: lives {0}, coins {1}, time {2}", Hud(GameInfoNumber.InfoType.life), Hud(GameInfoNumber.InfoType.coin), Hud(GameInfoNumber.InfoType.time));
+        Teleport(Scenes.CoinX - 2f, 0.7f, 0.2f);
+        Hold(1.2f, KeyCode.RightArrow);
+        Console.WriteLine("walked over 3 coins from {0}: coins {1}, lives {2} -> {3}", player.lifeupCoinCount - 2, GameMngr.CoinCount, lives, GameMngr.PlayerLife);
+        Console.WriteLine("HUD: lives {0}, coins {1}, time {2}", Hud(GameInfoNumber.InfoType.life), Hud(GameInfoNumber.InfoType.coin), Hud(GameInfoNumber.InfoType.time));
+        Engine.RunFor(0.5f);
+        Console.WriteLine("ground coins left: {0}", Array.FindAll(new[] { "coin0", "coin1", "coin2" }, c => GameObject.Find(c) != null).Length);
+        CottoncandyStatus status = GameObject.Find("CottoncandyStatus").GetComponent<CottoncandyStatus>();
+        Console.WriteLine("before the candy: red candy {0}, HUD red {1}", player.Cottoncandy[0], status.red.enabled);
+        Hold(0.6f, KeyCode.RightArrow);
+        GameObject candy = GameObject.Find("cottoncandy_red");
+        Console.WriteLine("touched the candy: red candy {0}, HUD red {1} blue {2} purple {3}, vanishing {4}", player.Cottoncandy[0], status.red.enabled, status.blue.enabled, status.purple.enabled, candy.GetComponent<Animator>().GetBool("Vanish"));
+        // The vanish animation ends with the Vanished event.
+        candy.SendMessage("Vanished");
+        Engine.Step();
+        Console.WriteLine("after its vanish animation the candy is gone: {0}", GameObject.Find("cottoncandy_red") == null);
+    }
+
+    // Walks right into the item that a brick let out; returns whether the stage froze for a change.
+    public static bool Collect(string item) {
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => GameObject.Find(item) == null, 5f);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Engine.Step();
+        bool frozen = StageManager.instance.Freezing;
+        Engine.RunUntil(() => !StageManager.instance.Freezing, 3f);
+        Engine.RunFor(0.3f);
+        return frozen;
+    }
+
+    static void Pickups() {
+        StartStage(PlayerCharacterState.mini);
+        PlayerController player = PlayerController.instance;
+        string[] items = { "item_potion", "item_carrot", "item_mouse" };
+        for (int i = 0; i < items.Length; i++) {
+            PlayerCharacterState before = player.CharacterState;
+            Bump("itemBrick" + i);
+            bool frozen = Collect(items[i]);
+            Console.WriteLine("{0} picks up {1}: stage frozen during the change {2}, now {3}, stage frozen {4}", before, items[i], frozen, player.CharacterState, StageManager.instance.Freezing);
+        }
+
+        Teleport(Scenes.WaterX - 2.5f, 0.7f, 0.2f);
+        Hold(1f, KeyCode.RightArrow);
+        Console.WriteLine("cat holds right into the water trigger: water action {0}, physics on {1}", player.IsCatWater, player.Rb2dSimulated);
+        // The water action's animation ends with the WaterActionFinished event.
+        player.SendMessage("WaterActionFinished");
+        Engine.Step();
+        Print("after the water action");
+
+        Bump("itemBrick3");
+        Console.WriteLine("{0} picks up item_acorn: stage frozen during the change {1}, now {2}", PlayerCharacterState.cat, Collect("item_acorn"), player.CharacterState);
+        Bump("itemBrick4");
+        Collect("item_star");
+        StarShieldController shield = player.starShield.GetComponent<StarShieldController>();
+        // The catch animation switches the shield on with the StarShieldOn event.
+        shield.SendMessage("StarShieldOn");
+        Console.WriteLine("star picked up: super {0}, shield shown {1}", player.IsSuper, shield.gameObject.activeSelf);
+        EnemyContoller walnut = GameObject.Find("walnut_shield").GetComponent<EnemyContoller>();
+        Teleport(Scenes.ShieldWalnutX - 2f, 0.7f, 0.1f);
+        Hold(0.6f, KeyCode.RightArrow);
+        Console.WriteLine("the shield touches a walnut: walnut {0}, player {1}", walnut.State, player.State);
+        Animator anim = shield.GetComponent<Animator>();
+        Engine.RunUntil(() => anim.GetBool("ShieldOffSoon"), 5f);
+        Console.WriteLine("the shield warns it ends soon: super {0}", player.IsSuper);
+        Engine.RunUntil(() => !player.IsSuper, 5f);
+        Console.WriteLine("the shield ended: super {0}, ShieldOn {1}", player.IsSuper, anim.GetBool("ShieldOn"));
+    }
+
+    static void BouncersAndPlatforms() {
+        StartStage(PlayerCharacterState.girl);
+        PlayerController player = PlayerController.instance;
+        foreach (bool jumpHeld in new[] { false, true }) {
+            Teleport(Scenes.BouncerX, 3f, 0f);
+            Console.WriteLine("falling on the bouncer{0}: rises to y {1:F2}", jumpHeld ? " with jump held" : "", (jumpHeld ? Hold(1.5f, KeyCode.Space) : Hold(1.5f)).y);
+            Engine.RunUntil(() => player.Grounded, 3f);
+        }
+
+        Transform stool = GameObject.Find("stool").transform;
+        Teleport(Scenes.StoolX, 2.5f);
+        Console.WriteLine("stepped on the stool at x {0:F2}: on a moving object {1}", stool.position.x, player.IsOnMovingObject);
+        Engine.RunFor(2f);
+        Console.WriteLine("2 s later: stool x {0:F2}, player x {1:F2}", stool.position.x, player.transform.position.x);
+        Engine.RunFor(3f);
+        Console.WriteLine("3 s later, on the way back: stool x {0:F2}, player x {1:F2}", stool.position.x, player.transform.position.x);
+
+        Transform cloud = GameObject.Find("floatingCloud").transform;
+        float min = cloud.position.x, max = min;
+        for (float t = 0f; t < 4f; t += Time.captureDeltaTime) {
+            Engine.Step();
+            min = Mathf.Min(min, cloud.position.x);
+            max = Mathf.Max(max, cloud.position.x);
+        }
+        Console.WriteLine("floating cloud from x {0:F2}: swings between {1:F2} and {2:F2}", Scenes.FloatX, min, max);
+
+        Teleport(Scenes.BoxX, 4f, 0f);
+        Engine.RunUntil(() => player.IsConnectedToEnemy, 3f);
+        Engine.RunFor(0.5f);
+        Print("fell into the box");
+        Console.WriteLine("held: in the box {0}, body shown {1}", player.IsInEnemyBox, player.Body.GetComponent<SpriteRenderer>().enabled);
+        Hold(0.5f, KeyCode.Space, KeyCode.RightArrow);
+        Engine.RunFor(0.5f);
+        Print("jumped out of the box");
+        Console.WriteLine("let out: held {0}, in the box {1}, body shown {2}", player.IsConnectedToEnemy, player.IsInEnemyBox, player.Body.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    static void Acorns() {
+        StartStage(PlayerCharacterState.squirrel);
+        Teleport(Scenes.AcornWallX - 3f, 0.7f);
+        Input.SetKey(KeyCode.G, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.G, false);
+        Transform acorn = GameObject.Find("shootingItem_acorn").transform;
+        Console.WriteLine("G: an acorn flies from x {0:F2} facing {1}", acorn.position.x, acorn.localScale.x);
+        Engine.RunUntil(() => acorn.localScale.x < 0f, 2f);
+        Console.WriteLine("it bounced off the wall at x {0:F2}: now facing {1}", acorn.position.x, acorn.localScale.x);
+        EnemyContoller walnut = GameObject.Find("walnut_acorn").GetComponent<EnemyContoller>();
+        Engine.RunUntil(() => !acorn, 5f);
+        Console.WriteLine("after its ground bounces the acorn is gone: {0}", !acorn);
+        Hold(0.1f, KeyCode.LeftArrow);
+        Hold(0.05f, KeyCode.G);
+        acorn = GameObject.Find("shootingItem_acorn").transform;
+        Console.WriteLine("turned left, G again: an acorn flies from x {0:F2} toward the walnut at x {1:F2}", acorn.position.x, walnut.transform.position.x);
+        Engine.RunUntil(() => walnut.State == EnemyState.dead, 2f);
+        Engine.Step();
+        Console.WriteLine("walnut {0}, acorn gone {1}", walnut.State, !acorn);
     }
 }

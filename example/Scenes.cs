@@ -424,7 +424,7 @@ public static class Scenes {
 
         GameObject water = Make("catWaterActionTrigger", new Vector3(WaterX, 0.5f));
         Art(water, 1f, 1f);
-        Box(water, new Vector2(1f, 1f), true);
+        Box(water, new Vector2(3f, 1f), true);
         CatWaterActionTrigger waterTrigger = water.AddComponent<CatWaterActionTrigger>();
         waterTrigger.actionTriggerTime = 0.5f;
         waterTrigger.afterActionPos = Make("afterActionPos", new Vector3(WaterX + 2f, 0.5f), water.transform).transform;
@@ -436,7 +436,7 @@ public static class Scenes {
 
         GameObject bouncer = Make("bouncer_sunflower", new Vector3(BouncerX, 0.25f), null, "Bouncer");
         Art(bouncer, 1f, 0.5f);
-        Box(bouncer, new Vector2(1f, 0.5f));
+        FlatForFeet(player, Box(bouncer, new Vector2(1f, 0.5f)));
         BouncerController bounce = bouncer.AddComponent<BouncerController>();
         bounce.bounceForce = new Vector2(0f, 14f);
         bounce.bounceAnimInterval = 0.05f;
@@ -454,7 +454,7 @@ public static class Scenes {
         }
         GameObject stool = Tagged(Make("stool", new Vector3(StoolX, 1.5f), null, "Platform"), "Platform");
         Art(stool, 2f, 0.4f);
-        Box(stool, new Vector2(2f, 0.4f));
+        FlatForFeet(player, Box(stool, new Vector2(2f, 0.4f)));
         stool.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         StoolController stoolController = stool.AddComponent<StoolController>();
         stoolController.speed = 2f;
@@ -470,8 +470,16 @@ public static class Scenes {
         floating.distance = 2f;
         cloud.SetActive(true);
 
-        HoldingBox().SetActive(true);
+        GameObject box = HoldingBox();
+        FlatForFeet(player, box.GetComponent<PlayerInBox>().jointCollider);
+        box.SetActive(true);
         Hud().SetActive(true);
+    }
+
+    // The player's round slope feet meet slopes only: on these flat things its box feet stand.
+    static void FlatForFeet(PlayerController player, Collider2D flat) {
+        Physics2D.IgnoreCollision(flat, player.footSlope_mini.GetComponent<Collider2D>());
+        Physics2D.IgnoreCollision(flat, player.footSlope_girl.GetComponent<Collider2D>());
     }
 
     /// <summary>
@@ -499,9 +507,9 @@ public static class Scenes {
     /// A plain walnut enemy that stands still, for the acorn and the star shield to hit.
     /// </summary>
     static GameObject Walnut(string name, float x) {
-        GameObject go = Tagged(Make(name, new Vector3(x, 0.4f), null, "Enemy"), "Enemy");
-        Art(go, 0.8f, 0.8f);
-        Box(go, new Vector2(0.8f, 0.8f));
+        GameObject go = Tagged(Make(name, new Vector3(x, 0.5f), null, "Enemy"), "Enemy");
+        Art(go, 1f, 1f);
+        Box(go, new Vector2(1f, 1f));
         go.AddComponent<Animator>();
         Rigidbody2D body = go.AddComponent<Rigidbody2D>();
         body.gravityScale = 2.5f;
@@ -520,24 +528,24 @@ public static class Scenes {
     /// it jumps out: its floor (the joint collider) and inside trigger wake when the player enters.
     /// </summary>
     static GameObject HoldingBox() {
-        GameObject go = Make("enemy_nepenthes", new Vector3(BoxX, 1f), null, "Platform");
-        Art(go, 1.2f, 2f);
-        Box(go, new Vector2(1.2f, 2f), true);
+        GameObject go = Make("enemy_nepenthes", new Vector3(BoxX, 0.7f), null, "Platform");
+        Art(go, 1.2f, 1.4f);
+        Box(go, new Vector2(1.2f, 1.4f), true);
         go.AddComponent<Animator>();
         go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
         EdgeCollider2D floor = go.AddComponent<EdgeCollider2D>();
-        floor.points = new[] { new Vector2(-0.6f, -0.6f), new Vector2(0.6f, -0.6f) };
+        floor.points = new[] { new Vector2(-0.6f, -0.5f), new Vector2(0.6f, -0.5f) };
         EnemyContoller enemy = go.AddComponent<EnemyContoller>();
         enemy.groundCheck = Make("groundCheck", new Vector3(BoxX, 0f), go.transform).transform;
         enemy.enemyType = EnemyContoller.EnemyType.fly;
         enemy.enemyMovingType = EnemyMovingType.stop;
         enemy.offCollisionAction = true;
         enemy.hasSlideJoint = true;
-        Box(Make("mouth", new Vector3(BoxX, 1.2f), go.transform), new Vector2(1.2f, 2.4f), true);
+        Box(Make("mouth", new Vector3(BoxX, 0.8f), go.transform), new Vector2(1.2f, 1.6f), true);
         SlideJointController joint = go.AddComponent<SlideJointController>();
         joint.playerInBox = go.transform;
-        joint.playerPos = Make("playerPos", new Vector3(BoxX, 1.3f), go.transform).transform;
-        joint.playerMask = Make("playerMask", new Vector3(BoxX, 1f), go.transform).transform;
+        joint.playerPos = Make("playerPos", new Vector3(BoxX, 0.9f), go.transform).transform;
+        joint.playerMask = Make("playerMask", new Vector3(BoxX, 0.7f), go.transform).transform;
         joint.playerMask.gameObject.AddComponent<SpriteMask>();
         go.AddComponent<PlayerInBox>().jointCollider = floor;
         return go;
@@ -551,7 +559,7 @@ public static class Scenes {
         GameInfoNumber.InfoType[] types = { GameInfoNumber.InfoType.life, GameInfoNumber.InfoType.coin, GameInfoNumber.InfoType.time };
         foreach (GameInfoNumber.InfoType type in types) {
             foreach (GameInfoNumber.DigitGroup digit in new[] { GameInfoNumber.DigitGroup._100, GameInfoNumber.DigitGroup._10, GameInfoNumber.DigitGroup._1 }) {
-                GameObject number = Make(type.ToString() + (int)digit, Vector3.zero, hud.transform);
+                GameObject number = Make("hud_" + type + (int)digit, Vector3.zero, hud.transform);
                 number.AddComponent<Image>();
                 GameInfoNumber info = number.AddComponent<GameInfoNumber>();
                 info.infoType = type;
@@ -621,7 +629,7 @@ public static class Scenes {
         killCollider.isTrigger = true;
         ShootingItemController acorn = prefabs.shootingItem_acorn.AddComponent<ShootingItemController>();
         acorn.enemyKillCol = killCollider;
-        acorn.shootForce = new Vector2(10f, 3f);
+        acorn.shootForce = new Vector2(10f, 1f);
     }
 
     static Sprite[] Sheet(string name, int count) {
