@@ -276,6 +276,21 @@ public static class Program {
         return smoke.GetComponent<Animator>().GetBool("Smoke") ? "smoke" : "no smoke";
     }
 
+    // Bumps the ladder brick and lets its vine grow; each piece's grow animation ends with the
+    // GrowEnd event.
+    public static LadderBrick[] GrowVine() {
+        Bump("ladderBrick");
+        BlockController ladder = GameObject.Find("ladderBrick").GetComponent<BlockController>();
+        LadderBrick[] vine = null;
+        Engine.RunUntil(() => {
+            vine = ladder.transform.parent.GetComponentsInChildren<LadderBrick>();
+            foreach (LadderBrick piece in vine)
+                piece.SendMessage("GrowEnd");
+            return ladder.LadderGrowEnd;
+        }, 10f);
+        return vine;
+    }
+
     static void Bricks() {
         StartStage(PlayerCharacterState.mini);
         Console.WriteLine("mini bumps the breakable brick: bounce {0:F2}, {1}, brick still there {2}", Bump("breakBrick"), Smoke("breakBrick"), GameObject.Find("breakBrick") != null);
@@ -291,19 +306,9 @@ public static class Program {
         for (int i = 1; i <= 4; i++)
             Console.WriteLine("coin brick bump {0}: bounce {1:F2}, coins {2}", i, Bump("coinBrick"), GameMngr.CoinCount);
         Console.WriteLine("girl bumps the item brick: item out: {0}", Bump("itemBrick1") > 0f && GameObject.Find("item_carrot") != null ? "carrot" : "none");
-        Bump("ladderBrick");
-        // Each vine piece's grow animation ends with the GrowEnd event.
-        BlockController ladder = GameObject.Find("ladderBrick").GetComponent<BlockController>();
-        LadderBrick[] vine = null;
-        Engine.RunUntil(() => {
-            vine = ladder.transform.parent.GetComponentsInChildren<LadderBrick>();
-            foreach (LadderBrick piece in vine)
-                piece.SendMessage("GrowEnd");
-            return ladder.LadderGrowEnd;
-        }, 10f);
+        LadderBrick[] vine = GrowVine();
         Console.WriteLine("ladder brick: vine of {0} pieces grown up to y {1:F2}", vine.Length, vine[vine.Length - 1].transform.position.y);
-        PlayerController player = PlayerController.instance;
-        Teleport(ladder.transform.position.x, 3.7f);
+        Teleport(Scenes.LadderBrickX, 3.7f);
         Hold(1f, KeyCode.UpArrow);
         Print("climbing up the vine");
         Hold(0.5f, KeyCode.DownArrow);
