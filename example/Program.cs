@@ -281,12 +281,16 @@ public static class Program {
     public static LadderBrick[] GrowVine() {
         Bump("ladderBrick");
         BlockController ladder = GameObject.Find("ladderBrick").GetComponent<BlockController>();
+        return GrowVine(ladder.transform.parent, () => ladder.LadderGrowEnd);
+    }
+
+    public static LadderBrick[] GrowVine(Transform holder, Func<bool> grown) {
         LadderBrick[] vine = null;
         Engine.RunUntil(() => {
-            vine = ladder.transform.parent.GetComponentsInChildren<LadderBrick>();
+            vine = holder.GetComponentsInChildren<LadderBrick>();
             foreach (LadderBrick piece in vine)
                 piece.SendMessage("GrowEnd");
-            return ladder.LadderGrowEnd;
+            return grown();
         }, 10f);
         return vine;
     }
@@ -313,6 +317,13 @@ public static class Program {
         Print("climbing up the vine");
         Hold(0.5f, KeyCode.DownArrow);
         Print("climbing down the vine");
+        GrowLadderTrigger portal = GameObject.Find("growLadderTrigger").GetComponent<GrowLadderTrigger>();
+        Input.SetKey(KeyCode.UpArrow, true);
+        vine = GrowVine(portal.transform, () => portal.LadderTriggered);
+        Input.SetKey(KeyCode.UpArrow, false);
+        Console.WriteLine("climbing into the vine portal grew a vine of {0} pieces up to y {1:F2}", vine.Length, vine[vine.Length - 1].transform.position.y);
+        Engine.RunUntil(() => portal.IsLadderTriggerEnd, 3f);
+        Print("carried up the new vine");
     }
 
     // The digits a HUD number shows, from its hundreds image to its ones image.

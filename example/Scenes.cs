@@ -404,6 +404,13 @@ public static class Scenes {
         ladderBrick.ladderTheme = StageTheme.mountain;
         ladderBrick.ladderEndPos = Make("ladderEndPos", new Vector3(LadderBrickX, 8f), ladderBrick.transform).transform;
         ladderBrick.transform.parent.gameObject.SetActive(true);
+        // Climbing into this trigger near the vine's top grows another vine above it.
+        GameObject portal = Make("growLadderTrigger", new Vector3(LadderBrickX, 8.1f));
+        Box(portal, new Vector2(1f, 0.6f), true);
+        GrowLadderTrigger grow = portal.AddComponent<GrowLadderTrigger>();
+        grow.underBlock = Make("underBlock", new Vector3(LadderBrickX, 8.5f), portal.transform).transform;
+        grow.ladderEndPos = Make("ladderEndPos", new Vector3(LadderBrickX, 12f), portal.transform).transform;
+        portal.SetActive(true);
 
         for (int i = 0; i < 3; i++) {
             GameObject coin = Make("coin" + i, new Vector3(CoinX + i, 0.5f));
@@ -593,6 +600,13 @@ public static class Scenes {
         prefabs.item_mouse = Item(holder, "item_mouse", ItemType.mouse);
         prefabs.item_acorn = Item(holder, "item_acorn", ItemType.acorn);
         prefabs.item_star = Item(holder, "item_star", ItemType.star);
+
+        // The vine portal's brick: hidden, its outline only a trigger.
+        BlockController vineBrick = Brick("stone_vineladder", 0f, BlockController.BlockType.blockLadder, BlockController.PickupType.ladder, 1);
+        vineBrick.GetComponent<EdgeCollider2D>().isTrigger = true;
+        prefabs.stone_vineladder = vineBrick.transform.parent.gameObject;
+        prefabs.stone_vineladder.transform.SetParent(holder);
+        prefabs.stone_vineladder.SetActive(true);
 
         prefabs.item_coin = Make("item_coin", Vector3.zero, holder);
         Art(prefabs.item_coin, 0.5f, 0.5f);

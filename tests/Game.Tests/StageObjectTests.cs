@@ -28,6 +28,13 @@ public class StageObjectTests {
         y = player.transform.position.y;
         Program.Hold(0.5f, KeyCode.DownArrow);
         Assert.True(player.transform.position.y < y - 1f);
+
+        GrowLadderTrigger portal = GameObject.Find("growLadderTrigger").GetComponent<GrowLadderTrigger>();
+        Input.SetKey(KeyCode.UpArrow, true);
+        Program.GrowVine(portal.transform, () => portal.LadderTriggered);
+        Input.SetKey(KeyCode.UpArrow, false);
+        Assert.True(Engine.RunUntil(() => portal.IsLadderTriggerEnd, 3f));
+        Assert.True(player.transform.position.y > 10f);
         Assert.Empty(Engine.Exceptions);
     }
 
