@@ -35,6 +35,11 @@ public static class Program {
         Console.WriteLine("== Stage camera");
         StartStage(PlayerCharacterState.girl);
         StageCamera();
+
+        Console.WriteLine("== The world map and entering a stage");
+        MapAndEnter();
+        Console.WriteLine("== Unlocking after a clear");
+        ClearAndUnlock();
     }
 
     static void StartTitle() {
@@ -242,4 +247,120 @@ public static class Program {
         Engine.RunFor(2f);
         Console.WriteLine("music {0} playing {1}", bgm.clip.name, bgm.isPlaying);
     }
+
+    #region World
+    static StageBox Box(int stage) {
+        return WorldManager.instance.GetStageBox(stage);
+    }
+
+    static string BoxState(StageBox box) {
+        Transform score = box.score;
+        return string.Format("{0}: number {1}-{2}, theme {3}, {4}{5}", box.stageName,
+            box.worldNumObj.GetComponent<SpriteRenderer>().sprite ? box.worldNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
+            box.stageNumObj.GetComponent<SpriteRenderer>().sprite ? box.stageNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
+            (StageTheme)box.GetStageInfo.stageTheme, box.GetStageInfo.unlocked ? "unlocked" : "locked",
+            score.gameObject.activeSelf ? string.Format(", best score {0} shown at height {1:F2}", box.GetStageInfo.scoreMax, score.localPosition.y) : "");
+    }
+
+    static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+    // Taps the stage box where it shows, with the mouse.
+    public static void TapBox(StageBox box) {
+        Vector3 screen = Camera.main.WorldToScreenPoint(box.stageBox.position);
+        Input.SetMouse(screen, true);
+        Engine.Step();
+        Input.SetMouse(screen, false);
+        Engine.Step();
+    }
+
+    static void MapAndEnter() {
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        PlayerInMap player = PlayerInMap.instance;
+        Engine.Step();
+        Engine.RunUntil(() => Box(1).playerEntered, 5f);
+        for (int i = 1; i <= 3; i++)
+            Console.WriteLine(BoxState(Box(i)));
+        Console.WriteLine("the player walked onto the current stage {0}: at {1}, on it {2}", GameMngr.CurStageName, Pos(player.transform), Box(1).playerEntered);
+        TapBox(Box(1));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        Console.WriteLine("tap on it: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+    }
+
+    static readonly System.Collections.Generic.HashSet<Animator> started = new System.Collections.Generic.HashSet<Animator>(), played = new System.Collections.Generic.HashSet<Animator>();
+
+    // What a clip does: an animator set off by that trigger sends its clip's event once, a frame
+    // after it started.
+    static bool Clip(Transform t, string trigger, string clipEvent) {
+        Animator anim = t ? t.GetComponent<Animator>() : null;
+        if (!anim || !anim.GetBool(trigger) || started.Add(anim) || !played.Add(anim))
+            return false;
+        t.SendMessage(clipEvent);
+        return true;
+    }
+
+    /// <summary>
+    /// Runs the map until done, playing the map's clips: the candy shade's pop, the ways' build,
+    /// the canon's shot and the vine bricks' growth.
+    /// </summary>
+    public static bool RunMap(Func<bool> done, float maxSeconds) {
+        return Engine.RunUntil(() => {
+            for (int i = 1; i <= 3 && WorldManager.instance; i++) {
+                StageBox box = Box(i);
+                if (!box)
+                    continue;
+                if (Clip(box.candyShade, "PopShade", "ShadeOn"))
+                    Console.WriteLine("{0}: the candy shade pops", box.stageName);
+                if (Clip(box.way, "OpenWay", "WayBuilt"))
+                    Console.WriteLine("{0}: its way is built", box.stageName);
+                if (box.StageBoss && Clip(box.StageBoss.wayEndWorld, "OpenWay", "WayBuilt"))
+                    Console.WriteLine("{0}: the way to the next world is built", box.stageName);
+            }
+            GameObject fake = GameObject.Find("fakeStage");
+            if (fake && Clip(fake.GetComponent<FakeStageBox>().way, "OpenWay", "WayBuilt"))
+                Console.WriteLine("the decoy box's way is built");
+            GameObject canon = GameObject.Find("canonPortalTrigger");
+            if (canon && Clip(canon.transform, "Shoot", "ShootPlayer"))
+                Console.WriteLine("the canon shoots");
+            GameObject vine = GameObject.Find("vineLadderPortalTrigger");
+            if (vine)
+                foreach (Transform brick in vine.transform)
+                    if (brick.GetComponent<LadderBrick>())
+                        brick.SendMessage("GrowEnd");
+            return done();
+        }, maxSeconds);
+    }
+
+    /// <summary>
+    /// In the stage: marks it cleared with that score and candies as a clear does, and goes back
+    /// to the world until its fade has ended.
+    /// </summary>
+    public static void ClearStageAndReturn(int score, bool candies) {
+        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        info.cleared = true;
+        info.clearTimes++;
+        info.score = info.scoreMax = score;
+        info.cottoncandy_red = info.cottoncandy_blue = info.cottoncandy_purple = candies;
+        WorldManager.instance.IsStageDirty = true;
+        WorldManager.instance.LiftScore = true;
+        GameMngr.GoWorld();
+        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
+        Engine.Step();
+    }
+
+    static void ClearAndUnlock() {
+        PlayerInMap player = PlayerInMap.instance;
+        ClearStageAndReturn(85, true);
+        StageBox box = Box(1);
+        Console.WriteLine("back on the map: player at {0} on {1}, score shown {2}, input locked {3}", Pos(PlayerInMap.instance.transform), box.stageName, box.score.gameObject.activeSelf, PlayerInMap.instance.LockUserInputMove);
+        RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
+        Console.WriteLine("the fade ends: the player jumps from {0}", Pos(PlayerInMap.instance.transform));
+        RunMap(() => box.IsBoxBounced, 5f);
+        Console.WriteLine("it hits the box, which bounces: score shown {0} at height {1:F2}", box.score.gameObject.activeSelf, box.score.localPosition.y);
+        RunMap(() => !PlayerInMap.instance.LockUserInputMove, 10f);
+        Console.WriteLine("the score lifted to {0:F2}; candies red {1} blue {2} purple {3}", box.score.localPosition.y, box.candyRed.gameObject.activeSelf, box.candyBlue.gameObject.activeSelf, box.candyPurple.gameObject.activeSelf);
+        Console.WriteLine(BoxState(Box(2)));
+    }
+    #endregion
 }

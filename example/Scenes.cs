@@ -17,8 +17,10 @@ public static class Scenes {
         if (sceneName == "title")
             BuildTitle();
         else if (sceneName.StartsWith("world"))
-            MainCamera(Vector3.zero).gameObject.SetActive(true);
+            BuildWorld(int.Parse(sceneName.Substring("world".Length)));
         else if (sceneName == "w1s1")
+            BuildStage();
+        else if (sceneName == "w1s2" || sceneName == "w1s3")
             BuildStage();
     }
 
@@ -77,6 +79,10 @@ public static class Scenes {
                 field.SetValue(inventory, new RuntimeAnimatorController(field.Name));
             else if (field.FieldType == typeof(PhysicsMaterial2D))
                 field.SetValue(inventory, new PhysicsMaterial2D(field.Name) { friction = field.Name == "zeroFriction" ? 0f : 0.4f });
+            else if (field.FieldType == typeof(Sprite))
+                field.SetValue(inventory, Sprite.Create(field.Name, 1f, 1f));
+            else if (field.FieldType == typeof(Sprite[]))
+                field.SetValue(inventory, Array.ConvertAll(new int[4], i => Sprite.Create(field.Name + "_" + i, 1f, 1f)));
         }
     }
 
@@ -99,7 +105,7 @@ public static class Scenes {
         Fill(go.AddComponent<SoundInventory>());
         Fill(go.AddComponent<AnimInventory>());
         Fill(go.AddComponent<MaterialInventory>());
-        go.AddComponent<SpriteInventory>();
+        Fill(go.AddComponent<SpriteInventory>());
         PrefabInventory prefabs = go.AddComponent<PrefabInventory>();
         // Prefabs are templates under an inactive holder: they never run, their clones do.
         Transform holder = Make("Prefabs", Vector3.zero, go.transform).transform;
@@ -219,6 +225,210 @@ public static class Scenes {
         player.lifeupPopSpeed = 5f;
         player.lifeupStayTime = 0.5f;
         return player;
+    }
+    #endregion
+
+    #region World
+    public static readonly Vector3[] BoxPositions = { new Vector3(-4f, -4f), new Vector3(6f, -4f), new Vector3(22f, 6f) };
+
+    /// <summary>
+    /// World n: the ground floor (y -5 to 5) and the sky floor (5 to 15) with their backgrounds,
+    /// stage boxes 1 and 2 on the ground and the boss box 3 on the sky, a canon portal with its
+    /// jump trigger right of stage 2 and a vine ladder portal left of stage 1, both from stage 2
+    /// up to stage 3, the world change triggers at both ends, the map player left of stage 1, the
+    /// map camera and the swipe area.
+    /// </summary>
+    static void BuildWorld(int world) {
+        GameObject manager = Make("WorldManager", Vector3.zero);
+        WorldManager worldManager = manager.AddComponent<WorldManager>();
+        ScreenMinMax bounds = Make("ScreenMinMax", Vector3.zero).AddComponent<ScreenMinMax>();
+        bounds.ground = bounds.sky = true;
+        bounds.groundMin = Make("groundMin", new Vector3(-14f, -5f), bounds.transform).transform;
+        bounds.groundMax = Make("groundMax", new Vector3(34f, 5f), bounds.transform).transform;
+        bounds.skyMin = Make("skyMin", new Vector3(-14f, 5f), bounds.transform).transform;
+        bounds.skyMax = Make("skyMax", new Vector3(34f, 15f), bounds.transform).transform;
+        bounds.underMin = Make("underMin", new Vector3(-14f, -15f), bounds.transform).transform;
+        bounds.underMax = Make("underMax", new Vector3(34f, -5f), bounds.transform).transform;
+        worldManager.screenMinMax = bounds;
+        GameObject cam = MainCamera(Vector3.zero).gameObject;
+        CameraFollowInMap follow = cam.AddComponent<CameraFollowInMap>();
+        follow.ySmoothBtwFloorSlow = 2f;
+        worldManager.cameraFollow = follow;
+        worldManager.worldTriggers.Add(WorldTrigger("nextWorld", new Vector3(32f, 5.75f), 1));
+        worldManager.worldTriggers.Add(WorldTrigger("prvWorld", new Vector3(-12f, -4.25f), -1));
+        manager.SetActive(true);
+        bounds.gameObject.SetActive(true);
+        cam.SetActive(true);
+
+        Floor("map_ground", world, new Vector3(10f, -4.5f), 48f, StageTheme.mountain).AddComponent<ColliderInSyncSpriteHeight>();
+        Floor("map_sky", world, new Vector3(11f, 5.5f), 46f, StageTheme.sky);
+        StageBox[] boxes = new StageBox[BoxPositions.Length];
+        for (int i = 0; i < boxes.Length; i++)
+            boxes[i] = StageBoxAt(world, i + 1, BoxPositions[i]);
+        BossStage boss = boxes[2].gameObject.AddComponent<BossStage>();
+        boss.wayEndWorld = Piece("wayEndWorld", BoxPositions[2] + new Vector3(1.5f, 0.1f), boxes[2].transform, true).transform;
+        boss.wayEndWorld_extend = Piece("wayEndWorld_extend", BoxPositions[2] + new Vector3(3f, 0.1f), boxes[2].transform).transform;
+        foreach (StageBox box in boxes)
+            box.gameObject.SetActive(true);
+
+        // The canon stands on the ground; the jump trigger before it throws the player in, and it
+        // shoots the player up onto the sky floor.
+        StagePortal canon = Portal("canonPortal", StagePortalType.canon, new Vector3(12f, -3.5f), new Vector2(1f, 1f), boxes[1], boxes[2]);
+        canon.actionTrigger.gameObject.layer = LayerMask.NameToLayer("Ground");
+        canon.actionTrigger.gameObject.AddComponent<Animator>();
+        PortalActionTrigger canonTrigger = canon.actionTrigger.GetComponent<PortalActionTrigger>();
+        canonTrigger.playerPos = Make("playerPos", new Vector3(12f, -3.5f), canon.actionTrigger).transform;
+        canonTrigger.landingPos = Make("landingPos", new Vector3(12f, 6f), canon.actionTrigger).transform;
+        canonTrigger.playerMask = Make("canonMask", new Vector3(12f, -3.5f), canon.actionTrigger).transform;
+        canonTrigger.playerMask.gameObject.AddComponent<SpriteMask>();
+        GameObject jump = Make("JumpTrigger", new Vector3(10f, -4.25f), canon.transform);
+        Box(jump, new Vector2(1f, 0.5f), true);
+        canon.jumpTrigger = jump.AddComponent<JumpTrigger>();
+        canon.jumpTrigger.jumpToPos = Make("jumpToPos", new Vector3(12f, -3f), jump.transform).transform;
+        canon.fakeStage = FakeBox(world, new Vector3(16f, 6f));
+        boxes[1].openPortalAfterClear = true;
+        boxes[1].portal = canon.transform;
+
+        // The vine ladder left of stage 1 grows up to the sky floor.
+        StagePortal ladder = Portal("vineLadderPortal", StagePortalType.vineLadder, new Vector3(-10f, -4.25f), new Vector2(1f, 0.5f), boxes[1], boxes[2]);
+        PortalActionTrigger ladderTrigger = ladder.actionTrigger.GetComponent<PortalActionTrigger>();
+        ladderTrigger.playerPos = Make("playerPos", new Vector3(-10f, -4f), ladder.actionTrigger).transform;
+        ladderTrigger.landingPos = Make("landingPos", new Vector3(-10f, 6f), ladder.actionTrigger).transform;
+        LadderPrefab();
+        VineLadderPortal vine = ladder.actionTrigger.gameObject.AddComponent<VineLadderPortal>();
+        vine.ladderTheme = StageTheme.mountain;
+        vine.ladderEndPos = Make("ladderEndPos", new Vector3(-10f, 6f), ladder.actionTrigger).transform;
+        canon.gameObject.SetActive(true);
+        ladder.gameObject.SetActive(true);
+        foreach (WorldChangeTrigger trigger in worldManager.worldTriggers)
+            trigger.gameObject.SetActive(true);
+
+        GameObject scroll = Make("MapScroll", new Vector3(10f, 5f));
+        Box(scroll, new Vector2(50f, 22f), true);
+        scroll.AddComponent<ScrollController>();
+        scroll.SetActive(true);
+        GameObject sign = Make("WorldSign", new Vector3(-7f, 3f));
+        Art(sign, 2f, 1f);
+        sign.AddComponent<FixedSizeObject>();
+        sign.SetActive(true);
+        MapPlayer(new Vector3(-8f, -4f + GameMngr.redyHeight / 2f + 0.015f)).gameObject.SetActive(true);
+    }
+
+    // The vine brick template, under the managers' inactive prefab holder.
+    static void LadderPrefab() {
+        if (PrefabInventory.instance.ladder_vine)
+            return;
+        GameObject brick = Make("ladder_vine", Vector3.zero, GameMngr.instance.transform.Find("Prefabs"));
+        Art(brick, 0.64f, 0.64f);
+        Box(brick, new Vector2(0.64f, 0.64f), true);
+        brick.AddComponent<Animator>();
+        brick.AddComponent<LadderBrick>();
+        PrefabInventory.instance.ladder_vine = brick;
+    }
+
+    static GameObject Piece(string name, Vector3 position, Transform parent, bool animated = false) {
+        GameObject go = Make(name, position, parent);
+        Art(go, 0.5f, 0.5f);
+        if (animated) {
+            go.AddComponent<Animator>();
+            go.AddComponent<StageWay>();
+        }
+        return go;
+    }
+
+    static GameObject Floor(string name, int world, Vector3 position, float width, StageTheme theme) {
+        GameObject go = Make(name, position, null, "Ground");
+        Art(go, width, 1f);
+        Box(go, new Vector2(width, 1f));
+        MapBackground background = go.AddComponent<MapBackground>();
+        background.worldNum = world;
+        background.theme = theme;
+        go.AddComponent<MapBackgroundInEditor>().sprites = SpriteInventory.instance;
+        go.SetActive(true);
+        return go;
+    }
+
+    /// <summary>
+    /// A stage box standing at position (the floor line): its circle, the box above it with the
+    /// numbers, the score, the candy shade and candies, and the way to it.
+    /// </summary>
+    static StageBox StageBoxAt(int world, int stage, Vector3 position) {
+        GameObject go = Make("w" + world + "s" + stage, position);
+        StageBox box = go.AddComponent<StageBox>();
+        box.stageName = go.name;
+        box.stageTheme = StageTheme.mountain;
+        box.boss = stage == BoxPositions.Length;
+        box.way = Piece("way", position + new Vector3(-1.5f, 0.1f), go.transform, true).transform;
+        box.stageCircle = Piece("stageCircle", position + new Vector3(0f, 0.2f), go.transform).transform;
+        Box(box.stageCircle.gameObject, new Vector2(1.2f, 0.4f), true);
+        box.stageBox = Make("stageBox", position + new Vector3(0f, 3f), go.transform, "Ground").transform;
+        Art(box.stageBox.gameObject, 1f, 1f);
+        Box(box.stageBox.gameObject, new Vector2(1f, 1f));
+        box.worldNumObj = Piece("worldNum", position + new Vector3(-0.2f, 3f), box.stageBox).transform;
+        box.stageNumObj = Piece("stageNum", position + new Vector3(0.2f, 3f), box.stageBox).transform;
+        box.candyShade = Piece("candyShade", position + new Vector3(0f, 3.8f), box.stageBox).transform;
+        box.candyShade.gameObject.AddComponent<Animator>();
+        box.candyShade.gameObject.AddComponent<CottoncandyShade>();
+        box.candyRed = Piece("candyRed", position + new Vector3(-0.4f, 3.8f), box.stageBox).transform;
+        box.candyBlue = Piece("candyBlue", position + new Vector3(0f, 3.8f), box.stageBox).transform;
+        box.candyPurple = Piece("candyPurple", position + new Vector3(0.4f, 3.8f), box.stageBox).transform;
+        box.score = Piece("score", position + new Vector3(0.85f, 3f), box.stageBox).transform;
+        Box(box.score.gameObject, new Vector2(0.5f, 0.5f));
+        ScoreBox score = box.score.gameObject.AddComponent<ScoreBox>();
+        score.margin = new Vector2(0.1f, 0.1f);
+        score.speed = 10f;
+        score.liftDelayTime = 0.3f;
+        score.digitLeft = Piece("digitLeft", box.score.position + new Vector3(-0.1f, 0f), box.score).transform;
+        score.digitRight = Piece("digitRight", box.score.position + new Vector3(0.1f, 0f), box.score).transform;
+        score.digitCenter = Piece("digitCenter", box.score.position, box.score).transform;
+        go.AddComponent<StageBoxInEditor>().sprites = SpriteInventory.instance;
+        go.AddComponent<SelectionBaseObject>();
+        go.AddComponent<SnapGridInEditor>();
+        go.AddComponent<SetParentInEditor>().parentName = "Stages";
+        return box;
+    }
+
+    /// <summary>
+    /// A portal between two boxes; its action trigger is a box of the given size at position.
+    /// </summary>
+    static StagePortal Portal(string name, StagePortalType type, Vector3 position, Vector2 size, StageBox prv, StageBox next) {
+        GameObject go = Make(name, position);
+        StagePortal portal = go.AddComponent<StagePortal>();
+        portal.portalType = type;
+        portal.prvStage = prv;
+        portal.nextStage = next;
+        GameObject trigger = Make(name + "Trigger", position, go.transform);
+        Art(trigger, size.x, size.y);
+        Box(trigger, size, type != StagePortalType.canon);
+        trigger.AddComponent<PortalActionTrigger>().portalType = type;
+        portal.actionTrigger = trigger.transform;
+        return portal;
+    }
+
+    static FakeStageBox FakeBox(int world, Vector3 position) {
+        GameObject go = Make("fakeStage", position);
+        FakeStageBox fake = go.AddComponent<FakeStageBox>();
+        fake.stageName = "w" + world + "s3";
+        fake.stageTheme = StageTheme.mountain;
+        fake.way = Piece("way", position + new Vector3(-1.5f, 0.1f), go.transform, true).transform;
+        fake.stageCircle = Piece("stageCircle", position + new Vector3(0f, 0.2f), go.transform).transform;
+        fake.stageBox = Piece("stageBox", position + new Vector3(0f, 3f), go.transform).transform;
+        fake.worldNumObj = Piece("worldNum", position + new Vector3(-0.2f, 3f), fake.stageBox).transform;
+        fake.stageNumObj = Piece("stageNum", position + new Vector3(0.2f, 3f), fake.stageBox).transform;
+        go.AddComponent<FakeStageBoxInEditor>().sprites = SpriteInventory.instance;
+        go.SetActive(true);
+        return fake;
+    }
+
+    // An invisible edge of the map: its placeholder sprite goes on load.
+    static WorldChangeTrigger WorldTrigger(string name, Vector3 position, int addWorldNum) {
+        GameObject go = Make(name, position);
+        Art(go, 1f, 0.5f);
+        go.AddComponent<RemoveSpriteOnLoad>();
+        Box(go, new Vector2(1f, 0.5f), true);
+        WorldChangeTrigger trigger = go.AddComponent<WorldChangeTrigger>();
+        trigger.addWorldNum = addWorldNum;
+        return trigger;
     }
     #endregion
 

@@ -1,9 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The world map's manager: the stage infos and boxes of the world, the current stage, the map
-/// floors and the world triggers. It is kept into a stage of its world.
+/// floors and the world triggers. It is kept into a stage of its world and takes the scene's
+/// references again when the world loads back. It takes the map taps: a tap on an unlocked box
+/// walks the player there, a tap on the current box enters its stage.
 /// </summary>
 public class WorldManager : MonoBehaviourExtend {
     public static WorldManager instance = null;
@@ -28,14 +32,49 @@ public class WorldManager : MonoBehaviourExtend {
 
     // Time.time until which the map ignores taps.
     float touchLockEnd;
+    // Set when the world loads back after a cleared stage, until the current box starts its clear.
+    bool clearPending;
 
     public bool IsDirty { get; set; }
     public bool IsStageDirty { get; set; }
     public bool LiftScore { get; set; }
 
     void Awake() {
+        if (instance && instance != this) {
+            // The world loaded back: the kept manager takes this scene's references.
+            instance.screenMinMax = screenMinMax;
+            instance.cameraFollow = cameraFollow;
+            instance.worldTriggers = worldTriggers;
+            instance.clearPending = instance.IsStageDirty;
+            enabled = false;
+            Destroy(gameObject);
+            return;
+        }
         instance = this;
         DontDestroyOnLoad(gameObject);
+    }
+
+    void Update() {
+        if (!MapPlayer || MapPlayer.LockUserInputMove || Time.time < touchLockEnd)
+            return;
+        bool touched = Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began;
+        if (!touched && !Input.GetMouseButtonDown(0) || EventSystem.current.IsPointerOverGameObject(GameMngr.pointerId))
+            return;
+        Vector3 point = Camera.main.ScreenToWorldPoint(touched ? (Vector3)Input.GetTouch(0).position : Input.mousePosition);
+        StageBox box = stageBoxs.Find(b => b.GetStageInfo.unlocked && b.StageBoxColBounds.Contains(new Vector3(point.x, point.y, b.StageBoxColBounds.center.z)));
+        if (box == null)
+            return;
+        if (box == curStage) {
+            IsStageDirty = false;
+            LiftScore = false;
+            box.GoEnterStage();
+            return;
+        }
+        // Walking reaches a box on the player's floor; one on another floor is reached through
+        // the portals on the way, which make it the current stage.
+        if (GetMapFloor(box.transform.position.y) == MapPlayer.PlayerFloor)
+            SetCurStage(box);
+        MapPlayer.GoMoveTo(box.transform.position);
     }
 
     public StageInfo GetStageInfo(string stageName) {
@@ -64,6 +103,17 @@ public class WorldManager : MonoBehaviourExtend {
         GameMngr.UpdateCurrentStage(GameMngr.CurWorld, playerStage);
         if (placePlayer)
             MapPlayer.SetPosition(stageBox.transform.position, true);
+        if (clearPending) {
+            clearPending = false;
+            if (stageBox.GetStageInfo.cleared)
+                StartCoroutine(PlayClear(stageBox));
+        }
+    }
+
+    // The box's clear unlocks what follows it; the progress is saved once it has played.
+    IEnumerator PlayClear(StageBox stageBox) {
+        yield return stageBox.StartCoroutine(stageBox.ClearStage());
+        GameMngr.Save();
     }
 
     /// <summary>
