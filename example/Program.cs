@@ -40,6 +40,22 @@ public static class Program {
         MapAndEnter();
         Console.WriteLine("== Unlocking after a clear");
         ClearAndUnlock();
+        Console.WriteLine("== Walking to another box, and no lives left");
+        WalkAndEnter();
+        Console.WriteLine("== A portal opens after a clear");
+        ClearStage2();
+        Console.WriteLine("== Map camera");
+        MapCamera();
+        Console.WriteLine("== Through the canon to the boss box; its clear opens the next world");
+        CanonAndBoss();
+        Console.WriteLine("== Saved progress, after the game is started again");
+        int lives = GameMngr.PlayerLife;
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        SavedProgress(lives);
+        Console.WriteLine("== World change");
+        WorldChange();
     }
 
     static void StartTitle() {
@@ -255,6 +271,9 @@ public static class Program {
 
     static string BoxState(StageBox box) {
         Transform score = box.score;
+        if (box.boss)
+            return string.Format("{0}: boss box, theme {1}, {2}{3}", box.stageName, (StageTheme)box.GetStageInfo.stageTheme, box.GetStageInfo.unlocked ? "unlocked" : "locked",
+                box.score.gameObject.activeSelf ? ", best score " + box.GetStageInfo.scoreMax : "");
         return string.Format("{0}: number {1}-{2}, theme {3}, {4}{5}", box.stageName,
             box.worldNumObj.GetComponent<SpriteRenderer>().sprite ? box.worldNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
             box.stageNumObj.GetComponent<SpriteRenderer>().sprite ? box.stageNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
@@ -349,6 +368,12 @@ public static class Program {
         Engine.Step();
     }
 
+    // The clear on the map: it locks the input once the fade has ended and unlocks it at its end.
+    public static void PlayClear() {
+        RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
+        RunMap(() => !PlayerInMap.instance.LockUserInputMove, 10f);
+    }
+
     static void ClearAndUnlock() {
         PlayerInMap player = PlayerInMap.instance;
         ClearStageAndReturn(85, true);
@@ -356,11 +381,104 @@ public static class Program {
         Console.WriteLine("back on the map: player at {0} on {1}, score shown {2}, input locked {3}", Pos(PlayerInMap.instance.transform), box.stageName, box.score.gameObject.activeSelf, PlayerInMap.instance.LockUserInputMove);
         RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
         Console.WriteLine("the fade ends: the player jumps from {0}", Pos(PlayerInMap.instance.transform));
-        RunMap(() => box.IsBoxBounced, 5f);
-        Console.WriteLine("it hits the box, which bounces: score shown {0} at height {1:F2}", box.score.gameObject.activeSelf, box.score.localPosition.y);
+        RunMap(() => box.score.gameObject.activeSelf, 5f);
+        Console.WriteLine("it hits the box (bounced {0}): the score shows at height {1:F2}", box.IsBoxBounced, box.score.localPosition.y);
         RunMap(() => !PlayerInMap.instance.LockUserInputMove, 10f);
         Console.WriteLine("the score lifted to {0:F2}; candies red {1} blue {2} purple {3}", box.score.localPosition.y, box.candyRed.gameObject.activeSelf, box.candyBlue.gameObject.activeSelf, box.candyPurple.gameObject.activeSelf);
         Console.WriteLine(BoxState(Box(2)));
+    }
+
+    static void WalkAndEnter() {
+        PlayerInMap player = PlayerInMap.instance;
+        TapBox(Box(2));
+        RunMap(() => Box(2).playerEntered, 5f);
+        Console.WriteLine("tap on w1s2: the player walks to {0}, current stage {1}", Pos(player.transform), GameMngr.CurStageName);
+        int lives = GameMngr.PlayerLife;
+        GameMngr.AddLife(-lives);
+        TapBox(Box(2));
+        Engine.RunFor(1f);
+        Console.WriteLine("tap on it with {0} lives: scene {1}", GameMngr.PlayerLife, Scene);
+        GameMngr.AddLife(lives);
+        TapBox(Box(2));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        Console.WriteLine("tap on it with {0} lives: scene {1}, current stage {2}", GameMngr.PlayerLife, Scene, GameMngr.CurStageName);
+    }
+
+    static void ClearStage2() {
+        ClearStageAndReturn(100, false);
+        StagePortal canon = GameObject.Find("canonPortal").GetComponent<StagePortal>();
+        Console.WriteLine("back on the map: canon portal open {0}, decoy box shown {1}", canon.IsPortalActive, canon.fakeStage.gameObject.activeSelf);
+        PlayClear();
+        Console.WriteLine("after the clear: canon portal open {0}, decoy box shown {1}; {2}", canon.IsPortalActive, canon.fakeStage.gameObject.activeSelf, BoxState(Box(2)));
+        Console.WriteLine(BoxState(Box(3)));
+    }
+
+    static void CanonAndBoss() {
+        PlayerInMap player = PlayerInMap.instance;
+        TapBox(Box(3));
+        RunMap(() => player.isInPortal, 5f);
+        Console.WriteLine("tap on w1s3: the player walks and jumps into the canon at {0}", Pos(player.transform));
+        RunMap(() => Box(3).playerEntered, 10f);
+        Console.WriteLine("the canon carries it to {0} on floor {1}; current stage {2}, {3}", Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName, Cam());
+        TapBox(Box(3));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        ClearStageAndReturn(42, false);
+        WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
+        PlayClear();
+        RunMap(() => Box(3).StageBoss.wayEndWorld_extend.gameObject.activeSelf, 3f);
+        Console.WriteLine("after the boss clear: world 2 unlocked {0}, next world trigger active {1}; {2}", GameMngr.GetWorldUnlocked(2), next.IsActive, BoxState(Box(3)));
+    }
+
+    static string Cam() {
+        CameraFollowInMap follow = WorldManager.instance.cameraFollow;
+        return string.Format("camera {0} (x limits {1:F2} to {2:F2})", Pos(follow.transform), follow.MinX, follow.MaxX);
+    }
+
+    // A finger from one screen point to another over some frames; the mouse follows it.
+    public static void Swipe(Vector2 from, Vector2 to, int frames) {
+        Input.SetTouches(new Touch() { position = from, phase = TouchPhase.Began });
+        Input.SetMouse(from, true);
+        Engine.Step();
+        for (int i = 1; i <= frames; i++) {
+            Vector2 at = Vector2.Lerp(from, to, (float)i / frames);
+            Input.SetTouches(new Touch() { position = at, phase = TouchPhase.Moved });
+            Input.SetMouse(at, true);
+            Engine.Step();
+        }
+        Input.SetTouches(new Touch() { position = to, phase = TouchPhase.Ended });
+        Input.SetMouse(to, false);
+        Engine.Step();
+    }
+
+    static void MapCamera() {
+        PlayerInMap player = PlayerInMap.instance;
+        Console.WriteLine("player on floor {0} at {1}: {2}", player.PlayerFloor, Pos(player.transform), Cam());
+        Swipe(new Vector2(Screen.width * 0.8f, Screen.height * 0.3f), new Vector2(Screen.width * 0.2f, Screen.height * 0.3f), 10);
+        Engine.RunFor(2f);
+        Console.WriteLine("finger swiped leftwards: {0}", Cam());
+        Swipe(new Vector2(Screen.width * 0.2f, Screen.height * 0.3f), new Vector2(Screen.width * 0.9f, Screen.height * 0.3f), 10);
+        Engine.RunFor(2f);
+        Console.WriteLine("finger swiped rightwards: {0}", Cam());
+        foreach (string floor in new[] { "map_ground", "map_sky" })
+            Console.WriteLine("{0} shows {1}", floor, GameObject.Find(floor).GetComponent<SpriteRenderer>().sprite.name);
+        Console.WriteLine("editor helpers left in play: {0}", GameObject.Find("w1s1").GetComponent<StageBoxInEditor>() || GameObject.Find("map_ground").GetComponent<MapBackgroundInEditor>()
+            || GameObject.Find("w1s1").GetComponent<SnapGridInEditor>());
+    }
+
+    static void SavedProgress(int lives) {
+        Engine.Step();
+        RunMap(() => Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f);
+        Console.WriteLine("the player walks from the world's start to the current box: at {0}, current stage {1}", Pos(PlayerInMap.instance.transform), GameMngr.CurStageName);
+        for (int i = 1; i <= 3; i++)
+            Console.WriteLine(BoxState(Box(i)) + (Box(i).GetStageInfo.cleared ? ", cleared" : ""));
+        Console.WriteLine("lives {0} (before {1}), current stage {2}, world 2 unlocked {3}", GameMngr.PlayerLife, lives, GameMngr.CurStageName, GameMngr.GetWorldUnlocked(2));
+    }
+
+    static void WorldChange() {
+        PlayerInMap player = PlayerInMap.instance;
+        player.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
+        Engine.RunUntil(() => Scene != "world1", 10f);
+        Console.WriteLine("the player walks past the boss box into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
     }
     #endregion
 }

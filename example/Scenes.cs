@@ -284,7 +284,7 @@ public static class Scenes {
         GameObject jump = Make("JumpTrigger", new Vector3(10f, -4.25f), canon.transform);
         Box(jump, new Vector2(1f, 0.5f), true);
         canon.jumpTrigger = jump.AddComponent<JumpTrigger>();
-        canon.jumpTrigger.jumpToPos = Make("jumpToPos", new Vector3(12f, -3f), jump.transform).transform;
+        canon.jumpTrigger.jumpToPos = Make("jumpToPos", new Vector3(12f, -0.5f), jump.transform).transform;
         canon.fakeStage = FakeBox(world, new Vector3(16f, 6f));
         boxes[1].openPortalAfterClear = true;
         boxes[1].portal = canon.transform;

@@ -74,6 +74,8 @@ public class WorldManager : MonoBehaviourExtend {
         // the portals on the way, which make it the current stage.
         if (GetMapFloor(box.transform.position.y) == MapPlayer.PlayerFloor)
             SetCurStage(box);
+        // The camera follows the player again after a swipe.
+        cameraFollow.TraceOn = true;
         MapPlayer.GoMoveTo(box.transform.position);
     }
 
