@@ -307,14 +307,19 @@ public static class Program {
         Console.WriteLine("tap on it: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
     }
 
-    static readonly System.Collections.Generic.HashSet<Animator> started = new System.Collections.Generic.HashSet<Animator>(), played = new System.Collections.Generic.HashSet<Animator>();
+    static readonly System.Collections.Generic.Dictionary<Animator, int> started = new System.Collections.Generic.Dictionary<Animator, int>();
 
     // What a clip does: an animator set off by that trigger sends its clip's event once, a frame
     // after it started.
     static bool Clip(Transform t, string trigger, string clipEvent) {
         Animator anim = t ? t.GetComponent<Animator>() : null;
-        if (!anim || !anim.GetBool(trigger) || started.Add(anim) || !played.Add(anim))
+        if (!anim || !anim.GetBool(trigger))
             return false;
+        if (!started.ContainsKey(anim))
+            started[anim] = Time.frameCount;
+        if (Time.frameCount <= started[anim])
+            return false;
+        started[anim] = int.MaxValue;
         t.SendMessage(clipEvent);
         return true;
     }
