@@ -265,7 +265,7 @@ public static class Program {
     }
 
     #region World
-    static StageBox Box(int stage) {
+    public static StageBox Box(int stage) {
         return WorldManager.instance.GetStageBox(stage);
     }
 

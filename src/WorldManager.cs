@@ -65,6 +65,8 @@ public class WorldManager : MonoBehaviourExtend {
         if (box == null)
             return;
         if (box == curStage) {
+            // Back from the stage the player is put on its box.
+            IsDirty = true;
             IsStageDirty = false;
             LiftScore = false;
             box.GoEnterStage();

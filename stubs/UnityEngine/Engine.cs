@@ -62,7 +62,7 @@ namespace UnityEngine
             CoroutineRunner.Reset();
             Camera.s_All.Clear();
             s_MousePressed = s_MouseOver = null;
-            Time.Reset(); Input.Reset(); Screen.Reset(); SceneManager.Reset();
+            Time.Reset(); Input.Reset(); Screen.Reset(); SceneManager.Reset(); PlayerPrefs.Reset();
             Physics2D.ResetState();
             s_Exceptions.Clear();
         }

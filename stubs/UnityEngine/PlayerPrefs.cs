@@ -30,6 +30,8 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A new run reads the file again.</summary>
+        internal static void Reset() { s_Data = null; }
         static void Set(string key, object value) { Data[key] = value; Save(); }
         static T Get<T>(string key, T defaultValue) => Data.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 
