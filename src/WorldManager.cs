@@ -45,6 +45,7 @@ public class WorldManager : MonoBehaviourExtend {
             instance.screenMinMax = screenMinMax;
             instance.cameraFollow = cameraFollow;
             instance.worldTriggers = worldTriggers;
+            instance.stageBoxs.Clear();
             instance.clearPending = instance.IsStageDirty;
             enabled = false;
             Destroy(gameObject);

@@ -17,6 +17,15 @@ public class WorldTests {
         Engine.Step(2);
     }
 
+    // The game started again, from what it saved.
+    static void Restart() {
+        GameMngr.Save();
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("world1");
+        Engine.Step(2);
+    }
+
     static void EnterAndClear(StageBox box, int score) {
         Assert.True(Program.RunMap(() => box.playerEntered && !PlayerInMap.instance.isInPortal, 15f));
         Program.TapBox(box);
@@ -56,6 +65,124 @@ public class WorldTests {
         Assert.True(third.gameObject.activeSelf && third.GetStageInfo.unlocked && third.way.GetComponent<StageWay>().wayBuilt);
         Assert.True(canon.IsPortalActive && canon.fakeStage.gameObject.activeSelf);
         Assert.False(PlayerInMap.instance.LockUserInputMove);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnOpenPortalCarriesThePlayerToTheNextBoxAndAClosedOneDoesNothing() {
+        World(2, Saved(1, true), Saved(2, false));
+        PlayerInMap player = PlayerInMap.instance;
+        StagePortal canon = GameObject.Find("canonPortal").GetComponent<StagePortal>();
+        Assert.True(Program.RunMap(() => Program.Box(2).playerEntered, 10f));
+        player.GoMoveTo(new Vector3(16f, 0f));
+        Program.RunMap(() => !player.IsMoving, 5f);
+        Assert.False(canon.IsPortalActive || player.isInPortal);
+        Assert.Equal(0, player.PlayerFloor);
+
+        WorldManager.instance.GetStageInfo("w1s3").unlocked = true;
+        Restart();
+        player = PlayerInMap.instance;
+        Assert.True(Program.RunMap(() => Program.Box(2).playerEntered, 10f));
+        Program.TapBox(Program.Box(3));
+        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 10f));
+        Assert.Equal(1, player.PlayerFloor);
+        Assert.Equal("w1s3", GameMngr.CurStageName);
+
+        // The vine ladder left of stage 1 climbs to the sky floor and on to stage 3.
+        GameMngr.UpdateCurrentStage(1, 1);
+        Restart();
+        player = PlayerInMap.instance;
+        Assert.True(Program.RunMap(() => Program.Box(1).playerEntered, 10f));
+        player.GoMoveTo(new Vector3(-10f, 0f));
+        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 15f));
+        Assert.Equal("w1s3", GameMngr.CurStageName);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AClearedBossBoxOpensTheWorldChangeToTheNextWorld() {
+        World(3, Saved(1, true), Saved(2, true), Saved(3, true, 30));
+        PlayerInMap player = PlayerInMap.instance;
+        WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
+        Assert.True(next.IsActive);
+        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 15f));
+        player.GoMoveTo(next.transform.position + Vector3.right);
+        Assert.True(Engine.RunUntil(() => Play.Scene == "world2", 5f));
+        Assert.Equal("w2s1", GameMngr.CurStageName);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheMapCameraStartsOnTheBoxFollowsAcrossFloorsAndASwipeScrollsItWithinItsLimits() {
+        World(2, Saved(1, true), Saved(2, true), Saved(3, false));
+        CameraFollowInMap cam = WorldManager.instance.cameraFollow;
+        Assert.InRange(cam.transform.position.x, 5f, 6f);
+        Program.Swipe(new Vector2(Screen.width * 0.9f, Screen.height * 0.3f), new Vector2(0f, Screen.height * 0.3f), 5);
+        Engine.RunFor(2f);
+        Assert.InRange(cam.transform.position.x, 20f, 22f);
+        Program.Swipe(new Vector2(Screen.width * 0.9f, Screen.height * 0.3f), new Vector2(0f, Screen.height * 0.3f), 5);
+        Engine.RunFor(2f);
+        Assert.InRange(cam.transform.position.x, cam.MaxX - 0.2f, cam.MaxX);
+        Program.Swipe(new Vector2(0f, Screen.height * 0.3f), new Vector2(Screen.width, Screen.height * 0.3f), 5);
+        Engine.RunFor(2f);
+        Program.Swipe(new Vector2(0f, Screen.height * 0.3f), new Vector2(Screen.width, Screen.height * 0.3f), 5);
+        Engine.RunFor(2f);
+        Assert.InRange(cam.transform.position.x, cam.MinX, cam.MinX + 0.2f);
+        Program.TapBox(Program.Box(3));
+        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
+        Engine.RunFor(2f);
+        Assert.Equal(cam.GetMinXandY(1).y, cam.transform.position.y);
+        Assert.InRange(cam.transform.position.x, 20f, 23f);
+        Assert.Equal("map_sky_1_0", GameObject.Find("map_sky").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Null(Program.Box(1).GetComponent<StageBoxInEditor>());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ANewRunLoadsTheSavedBoxesScoresLivesAndCurrentStage() {
+        World(1);
+        Assert.True(Program.RunMap(() => Program.Box(1).playerEntered, 5f));
+        EnterAndClear(Program.Box(1), 64);
+        GameMngr.AddLife(-2);
+        Restart();
+        Assert.True(Program.Box(1).GetStageInfo.cleared && Program.Box(2).GetStageInfo.unlocked && Program.Box(2).gameObject.activeSelf);
+        Assert.Equal(64, Program.Box(1).GetStageInfo.scoreMax);
+        Assert.True(Program.Box(1).score.gameObject.activeSelf);
+        Assert.Equal(3, GameMngr.PlayerLife);
+        Assert.Equal("w1s1", GameMngr.CurStageName);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TapsOnALockedBoxWhileLockedOrJustAfterAStageDoNothing() {
+        World(1);
+        StageBox first = Program.Box(1), second = Program.Box(2);
+        Assert.True(Program.RunMap(() => first.playerEntered, 5f));
+        Program.TapBox(second);
+        Engine.RunFor(0.5f);
+        Assert.False(PlayerInMap.instance.IsMoving);
+        PlayerInMap.instance.LockUserInputMove = true;
+        Program.TapBox(first);
+        Engine.RunFor(1f);
+        Assert.Equal("world1", Play.Scene);
+        PlayerInMap.instance.LockUserInputMove = false;
+        WorldManager.instance.SetTouchLockTimer();
+        Program.TapBox(first);
+        Engine.RunFor(1f);
+        Assert.Equal("world1", Play.Scene);
+        Engine.RunFor(WorldManager.instance.touchLockTime);
+        Program.TapBox(first);
+        Assert.True(Engine.RunUntil(() => Play.Scene == "w1s1", 5f));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void FloorsComeFromTheBandsOfScreenMinMax() {
+        World(1);
+        WorldManager world = WorldManager.instance;
+        Assert.Equal(new[] { 0, 0, 1, 1 }, new[] { world.GetMapFloor(-20f), world.GetMapFloor(5f), world.GetMapFloor(5.01f), world.GetMapFloor(40f) });
+        world.screenMinMax.underground = true;
+        Assert.Equal(new[] { -1, 0 }, new[] { world.GetMapFloor(-5.01f), world.GetMapFloor(-5f) });
         Assert.Empty(Engine.Exceptions);
     }
 }
