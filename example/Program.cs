@@ -61,6 +61,27 @@ public static class Program {
         BouncersAndPlatforms();
         Console.WriteLine("== The squirrel's acorns");
         Acorns();
+
+        Console.WriteLine("== The world map and entering a stage");
+        MapAndEnter();
+        Console.WriteLine("== Unlocking after a clear");
+        ClearAndUnlock();
+        Console.WriteLine("== Walking to another box");
+        WalkAndEnter();
+        Console.WriteLine("== A portal opens after a clear");
+        ClearStage2();
+        Console.WriteLine("== Map camera");
+        MapCamera();
+        Console.WriteLine("== Through the canon to the boss box; its clear opens the next world");
+        CanonAndBoss();
+        Console.WriteLine("== Saved progress, after the game is started again");
+        int lives = GameMngr.PlayerLife;
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        SavedProgress(lives);
+        Console.WriteLine("== World change");
+        WorldChange();
     }
 
     static void StartTitle() {
@@ -470,9 +491,10 @@ public static class Program {
         Console.WriteLine("1-up box clicked: rewarded ad watched, lives {0} -> {1}", lives, GameMngr.PlayerLife);
         Input.SetMouse(Vector3.zero, false);
         Engine.RunFor(1f);
-        // What the map does when a stage box is entered with no lives left.
-        UserMenu.instance.SetActiveLifeAlert(true);
-        Console.WriteLine("out-of-lives panel open {0}, map player locked {1}", Shown("lifeAlert"), PlayerInMap.instance.LockUserInputMove);
+        Engine.RunUntil(() => Box(1).playerEntered, 5f);
+        GameMngr.AddLife(-GameMngr.PlayerLife);
+        TapBox(Box(1));
+        Console.WriteLine("tap on the current box with no lives: scene {0}, out-of-lives panel open {1}, map player locked {2}", Scene, Shown("lifeAlert"), PlayerInMap.instance.LockUserInputMove);
         lives = GameMngr.PlayerLife;
         ClickUi("btn3up");
         Engine.RunUntil(() => GameMngr.PlayerLife >= lives + 3, 6f);
@@ -707,4 +729,221 @@ public static class Program {
         Engine.Step();
         Console.WriteLine("walnut {0}, acorn gone {1}", walnut.State, !acorn);
     }
+
+    #region World
+    public static StageBox Box(int stage) {
+        return WorldManager.instance.GetStageBox(stage);
+    }
+
+    static string BoxState(StageBox box) {
+        Transform score = box.score;
+        if (box.boss)
+            return string.Format("{0}: boss box, theme {1}, {2}{3}", box.stageName, (StageTheme)box.GetStageInfo.stageTheme, box.GetStageInfo.unlocked ? "unlocked" : "locked",
+                box.score.gameObject.activeSelf ? ", best score " + box.GetStageInfo.scoreMax : "");
+        return string.Format("{0}: number {1}-{2}, theme {3}, {4}{5}", box.stageName,
+            box.worldNumObj.GetComponent<SpriteRenderer>().sprite ? box.worldNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
+            box.stageNumObj.GetComponent<SpriteRenderer>().sprite ? box.stageNumObj.GetComponent<SpriteRenderer>().sprite.name : "-",
+            (StageTheme)box.GetStageInfo.stageTheme, box.GetStageInfo.unlocked ? "unlocked" : "locked",
+            score.gameObject.activeSelf ? string.Format(", best score {0} shown at height {1:F2}", box.GetStageInfo.scoreMax, score.localPosition.y) : "");
+    }
+
+    static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+    // Taps the stage box where it shows, with the mouse.
+    public static void TapBox(StageBox box) {
+        Vector3 screen = Camera.main.WorldToScreenPoint(box.stageBox.position);
+        Input.SetMouse(screen, true);
+        Engine.Step();
+        Input.SetMouse(screen, false);
+        Engine.Step();
+    }
+
+    static void MapAndEnter() {
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        PlayerInMap player = PlayerInMap.instance;
+        Engine.Step();
+        Engine.RunUntil(() => Box(1).playerEntered, 5f);
+        for (int i = 1; i <= 3; i++)
+            Console.WriteLine(BoxState(Box(i)));
+        Console.WriteLine("the player walked onto the current stage {0}: at {1}, on it {2}", GameMngr.CurStageName, Pos(player.transform), Box(1).playerEntered);
+        TapBox(Box(1));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        Console.WriteLine("tap on it: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+    }
+
+    static readonly System.Collections.Generic.Dictionary<Animator, int> started = new System.Collections.Generic.Dictionary<Animator, int>();
+
+    // What a clip does: an animator set off by that trigger sends its clip's event once, a frame
+    // after it started.
+    static bool Clip(Transform t, string trigger, string clipEvent) {
+        Animator anim = t ? t.GetComponent<Animator>() : null;
+        if (!anim || !anim.GetBool(trigger))
+            return false;
+        if (!started.ContainsKey(anim))
+            started[anim] = Time.frameCount;
+        if (Time.frameCount <= started[anim])
+            return false;
+        started[anim] = int.MaxValue;
+        t.SendMessage(clipEvent);
+        return true;
+    }
+
+    /// <summary>
+    /// Runs the map until done, playing the map's clips: the candy shade's pop, the ways' build,
+    /// the canon's shot and the vine bricks' growth.
+    /// </summary>
+    public static bool RunMap(Func<bool> done, float maxSeconds) {
+        return Engine.RunUntil(() => {
+            for (int i = 1; i <= 3 && WorldManager.instance; i++) {
+                StageBox box = Box(i);
+                if (!box)
+                    continue;
+                if (Clip(box.candyShade, "PopShade", "ShadeOn"))
+                    Console.WriteLine("{0}: the candy shade pops", box.stageName);
+                if (Clip(box.way, "OpenWay", "WayBuilt"))
+                    Console.WriteLine("{0}: its way is built", box.stageName);
+                if (box.StageBoss && Clip(box.StageBoss.wayEndWorld, "OpenWay", "WayBuilt"))
+                    Console.WriteLine("{0}: the way to the next world is built", box.stageName);
+            }
+            GameObject fake = GameObject.Find("fakeStage");
+            if (fake && Clip(fake.GetComponent<FakeStageBox>().way, "OpenWay", "WayBuilt"))
+                Console.WriteLine("the decoy box's way is built");
+            GameObject canon = GameObject.Find("canonPortalTrigger");
+            if (canon && Clip(canon.transform, "Shoot", "ShootPlayer"))
+                Console.WriteLine("the canon shoots");
+            GameObject vine = GameObject.Find("vineLadderPortalTrigger");
+            if (vine)
+                foreach (Transform brick in vine.transform)
+                    if (brick.GetComponent<LadderBrick>())
+                        brick.SendMessage("GrowEnd");
+            return done();
+        }, maxSeconds);
+    }
+
+    /// <summary>
+    /// In the stage: marks it cleared with that score and candies as a clear does, and goes back
+    /// to the world until its fade has ended.
+    /// </summary>
+    public static void ClearStageAndReturn(int score, bool candies) {
+        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        info.cleared = true;
+        info.clearTimes++;
+        info.score = info.scoreMax = score;
+        info.cottoncandy_red = info.cottoncandy_blue = info.cottoncandy_purple = candies;
+        WorldManager.instance.IsStageDirty = true;
+        WorldManager.instance.LiftScore = true;
+        GameMngr.GoWorld();
+        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
+        Engine.Step();
+    }
+
+    // The clear on the map: it locks the input once the fade has ended and unlocks it at its end.
+    public static void PlayClear() {
+        RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
+        RunMap(() => !PlayerInMap.instance.LockUserInputMove, 10f);
+    }
+
+    static void ClearAndUnlock() {
+        PlayerInMap player = PlayerInMap.instance;
+        ClearStageAndReturn(85, true);
+        StageBox box = Box(1);
+        Console.WriteLine("back on the map: player at {0} on {1}, score shown {2}, input locked {3}", Pos(PlayerInMap.instance.transform), box.stageName, box.score.gameObject.activeSelf, PlayerInMap.instance.LockUserInputMove);
+        RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
+        Console.WriteLine("the fade ends: the player jumps from {0}", Pos(PlayerInMap.instance.transform));
+        RunMap(() => box.score.gameObject.activeSelf, 5f);
+        Console.WriteLine("it hits the box (bounced {0}): the score shows at height {1:F2}", box.IsBoxBounced, box.score.localPosition.y);
+        RunMap(() => !PlayerInMap.instance.LockUserInputMove, 10f);
+        Console.WriteLine("the score lifted to {0:F2}; candies red {1} blue {2} purple {3}", box.score.localPosition.y, box.candyRed.gameObject.activeSelf, box.candyBlue.gameObject.activeSelf, box.candyPurple.gameObject.activeSelf);
+        Console.WriteLine(BoxState(Box(2)));
+    }
+
+    static void WalkAndEnter() {
+        PlayerInMap player = PlayerInMap.instance;
+        TapBox(Box(2));
+        RunMap(() => Box(2).playerEntered, 5f);
+        Console.WriteLine("tap on w1s2: the player walks to {0}, current stage {1}", Pos(player.transform), GameMngr.CurStageName);
+        TapBox(Box(2));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        Console.WriteLine("tap on it with {0} lives: scene {1}, current stage {2}", GameMngr.PlayerLife, Scene, GameMngr.CurStageName);
+    }
+
+    static void ClearStage2() {
+        ClearStageAndReturn(100, false);
+        StagePortal canon = GameObject.Find("canonPortal").GetComponent<StagePortal>();
+        Console.WriteLine("back on the map: canon portal open {0}, decoy box shown {1}", canon.IsPortalActive, canon.fakeStage.gameObject.activeSelf);
+        PlayClear();
+        Console.WriteLine("after the clear: canon portal open {0}, decoy box shown {1}; {2}", canon.IsPortalActive, canon.fakeStage.gameObject.activeSelf, BoxState(Box(2)));
+        Console.WriteLine(BoxState(Box(3)));
+    }
+
+    static void CanonAndBoss() {
+        PlayerInMap player = PlayerInMap.instance;
+        TapBox(Box(3));
+        RunMap(() => player.isInPortal, 5f);
+        Console.WriteLine("tap on w1s3: the player walks and jumps into the canon at {0}", Pos(player.transform));
+        RunMap(() => Box(3).playerEntered, 10f);
+        Console.WriteLine("the canon carries it to {0} on floor {1}; current stage {2}, {3}", Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName, Cam());
+        TapBox(Box(3));
+        Engine.RunUntil(() => Scene != "world1", 5f);
+        ClearStageAndReturn(42, false);
+        WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
+        PlayClear();
+        RunMap(() => Box(3).StageBoss.wayEndWorld_extend.gameObject.activeSelf, 3f);
+        Console.WriteLine("after the boss clear: world 2 unlocked {0}, next world trigger active {1}; {2}", GameMngr.GetWorldUnlocked(2), next.IsActive, BoxState(Box(3)));
+    }
+
+    static string Cam() {
+        CameraFollowInMap follow = WorldManager.instance.cameraFollow;
+        return string.Format("camera {0} (x limits {1:F2} to {2:F2})", Pos(follow.transform), follow.MinX, follow.MaxX);
+    }
+
+    // A finger from one screen point to another over some frames; the mouse follows it.
+    public static void Swipe(Vector2 from, Vector2 to, int frames) {
+        Input.SetTouches(new Touch() { position = from, phase = TouchPhase.Began });
+        Input.SetMouse(from, true);
+        Engine.Step();
+        for (int i = 1; i <= frames; i++) {
+            Vector2 at = Vector2.Lerp(from, to, (float)i / frames);
+            Input.SetTouches(new Touch() { position = at, phase = TouchPhase.Moved });
+            Input.SetMouse(at, true);
+            Engine.Step();
+        }
+        Input.SetTouches(new Touch() { position = to, phase = TouchPhase.Ended });
+        Input.SetMouse(to, false);
+        Engine.Step();
+    }
+
+    static void MapCamera() {
+        PlayerInMap player = PlayerInMap.instance;
+        Console.WriteLine("player on floor {0} at {1}: {2}", player.PlayerFloor, Pos(player.transform), Cam());
+        Swipe(new Vector2(Screen.width * 0.8f, Screen.height * 0.3f), new Vector2(Screen.width * 0.2f, Screen.height * 0.3f), 10);
+        Engine.RunFor(2f);
+        Console.WriteLine("finger swiped leftwards: {0}", Cam());
+        Swipe(new Vector2(Screen.width * 0.2f, Screen.height * 0.3f), new Vector2(Screen.width * 0.9f, Screen.height * 0.3f), 10);
+        Engine.RunFor(2f);
+        Console.WriteLine("finger swiped rightwards: {0}", Cam());
+        foreach (string floor in new[] { "map_ground", "map_sky" })
+            Console.WriteLine("{0} shows {1}", floor, GameObject.Find(floor).GetComponent<SpriteRenderer>().sprite.name);
+        Console.WriteLine("editor helpers left in play: {0}", GameObject.Find("w1s1").GetComponent<StageBoxInEditor>() || GameObject.Find("map_ground").GetComponent<MapBackgroundInEditor>()
+            || GameObject.Find("w1s1").GetComponent<SnapGridInEditor>());
+    }
+
+    static void SavedProgress(int lives) {
+        Engine.Step();
+        RunMap(() => Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f);
+        Console.WriteLine("the player walks from the world's start to the current box: at {0}, current stage {1}", Pos(PlayerInMap.instance.transform), GameMngr.CurStageName);
+        for (int i = 1; i <= 3; i++)
+            Console.WriteLine(BoxState(Box(i)) + (Box(i).GetStageInfo.cleared ? ", cleared" : ""));
+        Console.WriteLine("lives {0} (before {1}), current stage {2}, world 2 unlocked {3}", GameMngr.PlayerLife, lives, GameMngr.CurStageName, GameMngr.GetWorldUnlocked(2));
+    }
+
+    static void WorldChange() {
+        PlayerInMap player = PlayerInMap.instance;
+        player.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
+        Engine.RunUntil(() => Scene != "world1", 10f);
+        Console.WriteLine("the player walks past the boss box into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+    }
+    #endregion
 }

@@ -62,7 +62,7 @@ namespace UnityEngine
             CoroutineRunner.Reset();
             Camera.s_All.Clear();
             s_MousePressed = s_MouseOver = null;
-            Time.Reset(); Input.Reset(); Screen.Reset(); SceneManager.Reset();
+            Time.Reset(); Input.Reset(); Screen.Reset(); SceneManager.Reset(); PlayerPrefs.Reset();
             Physics2D.ResetState();
             s_Exceptions.Clear();
         }
@@ -135,8 +135,9 @@ namespace UnityEngine
             if (cam != null)
             {
                 Vector3 w = cam.ScreenToWorldPoint(Input.mousePosition);
-                var col = Physics2D.OverlapPoint(new Vector2(w.x, w.y), Physics2D.DefaultRaycastLayers);
-                if (col != null) hit = col.gameObject;
+                // The collider nearest the camera takes the mouse, as the engine's ray does.
+                foreach (var col in Physics2D.Overlaps(PhysShape.Circle(new Vector2(w.x, w.y), 0f), Physics2D.DefaultRaycastLayers))
+                    if (hit == null || col.transform.position.z < hit.transform.position.z) hit = col.gameObject;
             }
             if (Input.GetMouseButtonDown(0))
             {

@@ -104,7 +104,7 @@ namespace UnityEngine
             return l.ToArray();
         }
 
-        static IEnumerable<Collider2D> Overlaps(PhysShape q, int layerMask)
+        internal static IEnumerable<Collider2D> Overlaps(PhysShape q, int layerMask)
         {
             foreach (var c in QueryColliders(layerMask))
                 if (PhysGeo.Collide(q, c.GetShape(), Vector2.zero).sep <= PhysGeo.QueryTol && InSim(c)) yield return c;

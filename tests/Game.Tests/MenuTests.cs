@@ -139,10 +139,16 @@ public class MenuTests {
         Program.ClickAt(Camera.main.WorldToScreenPoint(GameObject.Find("Life1UpBox").transform.position));
         Assert.True(Engine.RunUntil(() => GameMngr.PlayerLife == lives + 1, 3f));
 
-        UserMenu.instance.SetActiveLifeAlert(true);
-        Assert.True(PlayerInMap.instance.LockUserInputMove);
+        // The pointer leaves the box, which holds the map player's input while it is over it.
+        Input.SetMouse(Vector3.zero, false);
+        Engine.RunFor(1f);
+        Assert.True(Engine.RunUntil(() => Program.Box(1).playerEntered, 5f));
+        GameMngr.AddLife(-GameMngr.PlayerLife);
+        Program.TapBox(Program.Box(1));
+        Assert.True(Program.Shown("lifeAlert") && PlayerInMap.instance.LockUserInputMove);
         Program.ClickUi("btn3up");
-        Assert.True(Engine.RunUntil(() => GameMngr.PlayerLife == lives + 4, 6f));
+        Assert.True(Engine.RunUntil(() => GameMngr.PlayerLife == 3, 6f));
+        Assert.Equal("world1", Play.Scene);
         Assert.False(Program.Shown("lifeAlert"));
         Assert.Empty(Engine.Exceptions);
     }
