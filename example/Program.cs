@@ -50,6 +50,10 @@ public static class Program {
         Donate();
         Console.WriteLine("== Review prompt");
         ReviewPrompt();
+
+        Console.WriteLine("== Boss fight in stage w1s3, as the girl");
+        StartStage(PlayerCharacterState.girl, "w1s3");
+        BossFight();
     }
 
     static void StartTitle() {
@@ -120,11 +124,11 @@ public static class Program {
         Console.WriteLine("opening watched after: {0}; scene: {1}", GameMngr.OpeningWatched, SceneManager.GetActiveScene().name);
     }
 
-    public static void StartStage(PlayerCharacterState form) {
+    public static void StartStage(PlayerCharacterState form, string scene = "w1s1") {
         GameMngr.CurPlayerCharacter = (int)form;
         Engine.Reset();
         Scenes.Register();
-        SceneManager.LoadScene("w1s1");
+        SceneManager.LoadScene(scene);
         Engine.Step();
         Engine.RunFor(0.5f);
     }
@@ -486,6 +490,76 @@ public static class Program {
         Console.WriteLine("review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
         ClickUi("btnReviewLater");
         Console.WriteLine("later: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
+    }
+    #endregion
+    #region Boss stage
+    static string BossCamera() {
+        CameraFollow cam = StageManager.instance.StageCamera;
+        return string.Format("camera follows {0} at ({1:F2}, {2:F2}), size {3:F2}", cam.followAnchor.name, cam.transform.position.x, cam.transform.position.y, Camera.main.orthographicSize);
+    }
+
+    // Fires each brick's animation event (CloseShutter or OpenShutter) half a second after it starts
+    // to move, as its clip would, and prints how many bricks were moving before the event.
+    public static void Shutter(Transform parent, bool open) {
+        Func<ShutterBrick[]> moving = () => Array.FindAll(parent.GetComponentsInChildren<ShutterBrick>(),
+            b => open ? b.GetComponent<Animator>().GetBool("OpenShutter") && !b.ShutterOpened : !b.ShutterClosed);
+        for (int i = 0; i < 3; i++) {
+            Engine.RunUntil(() => moving().Length > 0, 5f);
+            Engine.RunFor(0.5f);
+            ShutterBrick[] bricks = moving();
+            bricks[0].SendMessage(open ? "OpenShutter" : "CloseShutter");
+            Console.WriteLine("brick at {0} {1}: {2} brick moving before its event, wall {3}", Pos(bricks[0].transform), open ? "opened" : "closed", bricks.Length, bricks[0].GetComponent<EdgeCollider2D>().enabled ? "on" : "off");
+        }
+    }
+
+    // Drops the player onto the boss's head once the player may touch enemies again.
+    public static void Stomp(EnemyBossController boss) {
+        Engine.RunUntil(() => PlayerController.instance.State == PlayerState.active && !boss.GetComponent<Animator>().GetBool("Jumping"), 10f);
+        Teleport(boss.transform.position.x, boss.bodyCollider.bounds.max.y + 1f, 0f);
+        int power = boss.enemyPower;
+        Engine.RunUntil(() => boss.enemyPower != power || PlayerController.instance.State != PlayerState.active, 2f);
+    }
+
+    static void BossFight() {
+        PlayerController player = PlayerController.instance;
+        BossStageTrigger trigger = GameObject.Find("BossStageTrigger").GetComponent<BossStageTrigger>();
+        EnemyBossController boss = trigger.myBoss;
+        Animator bossAnim = boss.GetComponent<Animator>();
+        CameraFollow cam = StageManager.instance.StageCamera;
+        AudioSource bgm = SoundManager.instance.bgmSource;
+        Vector3 start = boss.transform.position;
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => player.LockControllPad, 5f);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Console.WriteLine("foot in the trigger at x {0:F2}: pad locked {1}, pushed at {2:F2} toward the start point x {3:F2}", player.transform.position.x, player.LockControllPad, player.Velocity.x, trigger.playerStartPos.position.x);
+        Engine.RunUntil(() => trigger.PlayerEntered, 5f);
+        Console.WriteLine("at the start point x {0:F2}: pad locked {1}, boss attacking {2}", player.transform.position.x, player.LockControllPad, bossAnim.GetBool("StartAttack"));
+        Engine.RunFor(1.5f);
+        Console.WriteLine("music {0}; {1}", bgm.clip.name, BossCamera());
+        Shutter(trigger.transform, false);
+
+        float top = float.MinValue;
+        Engine.RunUntil(() => (top = Mathf.Max(top, boss.transform.position.y)) > 0f && boss.JumpCount > 0, 15f);
+        Console.WriteLine("the boss walked from ({0:F2}, {1:F2}) to {2} and jumped {3:F2} high; landed: camera shaking {4}, jumps {5}", start.x, start.y, Pos(boss.transform), top - start.y, !cam.traceOn, boss.JumpCount);
+        int power = boss.enemyPower;
+        Stomp(boss);
+        Console.WriteLine("stomped: boss power {0} -> {1}, hurt {2}, player bounced up at {3:F2}", power, boss.enemyPower, bossAnim.GetBool("Hurt"), player.Velocity.y);
+        Engine.RunUntil(() => bossAnim.GetBool("Spin"), 5f);
+        float facing = boss.FacingDir;
+        Engine.RunUntil(() => boss.FacingDir != facing, 5f);
+        Console.WriteLine("spinning at {0:F2}, hit the wall at {1}: turned {2}, camera shaking {3}", boss.GetComponent<Rigidbody2D>().velocity.x, Pos(boss.transform), boss.FacingDir > 0 ? "right" : "left", !cam.traceOn);
+        PlayerCharacterState form = player.CharacterState;
+        Engine.RunUntil(() => player.State == PlayerState.recovering, 5f);
+        Console.WriteLine("the boss ran into the player's side at x {0:F2}: player {1}, {2} -> {3}", player.transform.position.x, player.State, form, player.CharacterState);
+        Engine.RunUntil(() => !bossAnim.GetBool("Spin"), 5f);
+
+        Stomp(boss);
+        Console.WriteLine("stomped again: boss power {0}, colliders on {1}", boss.enemyPower, boss.bodyCollider.enabled);
+        Engine.RunFor(3f);
+        Console.WriteLine("boss gone {0}; music {1}; {2}", !boss, bgm.clip.name, BossCamera());
+        Shutter(GameObject.Find("BossStageExit").transform, true);
+        Hold(3f, KeyCode.RightArrow);
+        Console.WriteLine("walked through the open exit to x {0:F2}", player.transform.position.x);
     }
     #endregion
 }

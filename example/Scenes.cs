@@ -21,6 +21,8 @@ public static class Scenes {
             MainCamera(Vector3.zero).gameObject.SetActive(true);
         else if (sceneName == "w1s1")
             BuildStage();
+        else if (sceneName == "w1s3")
+            BuildBossStage();
         if (sceneName != "title")
             BuildMenus(sceneName.StartsWith("world"));
     }
@@ -112,6 +114,7 @@ public static class Scenes {
         Art(prefabs.pongpong_smoke, 0.4f, 0.4f);
         prefabs.pongpong_smoke.AddComponent<Animator>();
         prefabs.pongpong_smoke.AddComponent<PongpongSmoke>();
+        ShutterPrefabs(prefabs, holder);
         go.AddComponent<ScreenFader>().fadeTexture = new Texture2D(1, 1);
         go.AddComponent<AdManager>();
         go.AddComponent<VibeManager>();
@@ -380,6 +383,102 @@ public static class Scenes {
         player.lifeupPopSpeed = 5f;
         player.lifeupStayTime = 0.5f;
         return player;
+    }
+    #endregion
+
+    #region Boss stage
+    /// <summary>
+    /// Stage "w1s3": flat ground from x -10 to 40 and the boss's arena between x 10 and 30. The
+    /// trigger at x 10 closes its shutter behind the player (walls stand above both shutters); the
+    /// exit's shutter at x 30 opens once the boss is gone.
+    /// </summary>
+    static void BuildBossStage() {
+        StageBase(new Vector3(0f, 3f), -10f, 40f);
+        Tagged(Solid("WallEntrance", new Vector3(10f, 10f), new Vector2(1f, 12.3f), "Ground"), "Ground");
+        Tagged(Solid("WallExit", new Vector3(30f, 10f), new Vector2(1f, 12.3f), "Ground"), "Ground");
+
+        // The shutter stacks down from the trigger's position, three bricks of 1.28 down to the ground.
+        GameObject trigger = Make("BossStageTrigger", new Vector3(10f, 3.2f));
+        Box(trigger, new Vector2(1f, 3.84f), true).offset = new Vector2(0f, -1.28f);
+        BossStageTrigger stageTrigger = trigger.AddComponent<BossStageTrigger>();
+        stageTrigger.shutterTheme = StageTheme.mountain;
+        stageTrigger.playerStartPos = Make("playerStartPos", new Vector3(13f, 0.65f), trigger.transform).transform;
+        stageTrigger.cameraAnchorPos = Make("cameraAnchorPos", new Vector3(20f, 4.5f), trigger.transform).transform;
+        stageTrigger.cameraAnchorPosEnd = Make("cameraAnchorPosEnd", new Vector3(20f, 3f), trigger.transform).transform;
+        stageTrigger.camZoomSize = 6f;
+
+        GameObject exit = Make("BossStageExit", new Vector3(30f, 3.2f));
+        BossStageExit stageExit = exit.AddComponent<BossStageExit>();
+        stageExit.shutterTheme = StageTheme.mountain;
+        stageExit.bossStageTrigger = stageTrigger;
+
+        // The art faces left; the stomp counts on the top quarter of the body.
+        GameObject go = Tagged(Make("Boss", new Vector3(25f, 1f), null, "Enemy"), "Enemy");
+        Art(go, 2f, 2f);
+        go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody2D>().gravityScale = 2f;
+        BoxCollider2D body = Box(go, new Vector2(2f, 2f));
+        EnemyBossController boss = go.AddComponent<EnemyBossController>();
+        go.AddComponent<EnemyBossInEditor>();
+        boss.bossStageTrigger = stageTrigger;
+        boss.bodyCollider = boss.canKillEnemyCollider = boss.footCollider = body;
+        boss.canKillEnemyOffsetY = 0.5f;
+        boss.groundCheck = Make("groundCheck", new Vector3(25f, 0f), go.transform).transform;
+        boss.groundRadius = 0.1f;
+        boss.movePointL = Make("movePointL", new Vector3(11f, 1f), go.transform).transform;
+        boss.movePointR = Make("movePointR", new Vector3(29f, 1f), go.transform).transform;
+        boss.enemyPower = 4;
+        boss.followPlayer = true;
+        boss.followPlayerMargin = 0.5f;
+        boss.moveForce = 10f;
+        boss.moveMaxForce = 3f;
+        boss.bounceForce = new Vector2(4f, 10f);
+        boss.jumpForce = 12f;
+        boss.jumpInterval = 3f;
+        boss.jumpDelaySmoothTime = 0.5f;
+        boss.jumpDelayTime = 0.3f;
+        boss.jumpHangTime = 1f;
+        boss.hangJumpForce = 10f;
+        boss.jumpLandingDelay = 0.5f;
+        boss.jumpCameraShakeDuration = boss.hitWallCameraShakeDuration = 0.3f;
+        boss.jumpCameraShakeMagnitude = boss.hitWallCameraShakeMagnitude = 0.2f;
+        boss.hasHurtAnimation = true;
+        boss.hurtBounceBack = new Vector2(3f, 4f);
+        boss.hasHurtSpin = true;
+        boss.hurtSpinSpeed = 8f;
+        boss.hurtSpinTime = 2f;
+        boss.hurtSpinDelay = 0.3f;
+        boss.deadbodyStayTime = 2f;
+        boss.collisionActionTop = EnemyBossController.CollisionActionType.killEnemy;
+        boss.collisionActionRight = boss.collisionActionLeft = boss.collisionActionBottom = EnemyBossController.CollisionActionType.killPlayer;
+        stageTrigger.myBoss = boss;
+
+        // The round slope feet let go of an enemy's body, so a stomp lands on the box foot.
+        PlayerController player = StagePlayer(new Vector3(0f, 0.65f)).GetComponent<PlayerController>();
+        player.footSlope_mini.gameObject.AddComponent<IgnoreEnemyBody>();
+        player.footSlope_girl.gameObject.AddComponent<IgnoreEnemyBody>();
+        // After a hit the stage holds still a moment and the player passes through enemies a while.
+        player.hurtFreezeTime = 0.5f;
+        player.lifeRecoverTime = 2f;
+        player.gameObject.SetActive(true);
+        trigger.SetActive(true);
+        exit.SetActive(true);
+        go.SetActive(true);
+    }
+
+    // A shutter brick per stage theme: 1.28 high, its edge is a wall on the ground layer.
+    static void ShutterPrefabs(PrefabInventory prefabs, Transform holder) {
+        GameObject[] bricks = Array.ConvertAll(new[] { "shutter_stone", "shutter_stone_hw", "shutter_stone_under" }, name => {
+            GameObject brick = Tagged(Make(name, Vector3.zero, holder, "Ground"), "Ground");
+            Art(brick, 1f, 1.28f);
+            brick.AddComponent<Animator>();
+            brick.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0f, 0.64f), new Vector2(0f, -0.64f) };
+            brick.AddComponent<ShutterBrick>();
+            return brick;
+        });
+        prefabs.shutter_stone = bricks[0];
+        prefabs.shutter_stone_hw = bricks[1];
+        prefabs.shutter_stone_under = bricks[2];
     }
     #endregion
 

@@ -52,7 +52,7 @@ public class BossStageTrigger : MonoBehaviourExtend {
                 playerEntering = false;
                 playerEntered = true;
             }else {
-                Player.SetVelocityX = (playerStartPos.position - (Vector3)Player.Position).normalized.x * Player.movementForce;
+                Player.SetVelocityX = (playerStartPos.position - (Vector3)Player.Position).normalized.x * Player.walkMaxSpeed;
             }
         }
     }
@@ -74,7 +74,7 @@ public class BossStageTrigger : MonoBehaviourExtend {
             StageMngr.StageCamera.ChangeFollowAnchor(cameraAnchorPos, true, 1f, 1f);
             StageMngr.StageCamera.ZoomInOut(camZoomSize, false, 2f);
             /// 같은 방향으로 이동 중일 때 방향을 반대로 바꾸는 경우 이동방향이 더이상 트리거에서 멀어지게 되므로 최소 이동값 부여
-            Player.SetVelocityX = (playerStartPos.position - (Vector3)Player.Position).normalized.x * Player.movementForce;
+            Player.SetVelocityX = (playerStartPos.position - (Vector3)Player.Position).normalized.x * Player.walkMaxSpeed;
         }
 
         ///트리거를 통과한 적 객체는 파괴됨
