@@ -558,8 +558,9 @@ public static class Program {
         Engine.RunFor(3f);
         Console.WriteLine("boss gone {0}; music {1}; {2}", !boss, bgm.clip.name, BossCamera());
         Shutter(GameObject.Find("BossStageExit").transform, true);
+        float x = player.transform.position.x;
         Hold(3f, KeyCode.RightArrow);
-        Console.WriteLine("walked through the open exit to x {0:F2}", player.transform.position.x);
+        Console.WriteLine("walked right from x {0:F2} through the open exit to x {1:F2}", x, player.transform.position.x);
     }
     #endregion
 }
