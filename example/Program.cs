@@ -50,6 +50,13 @@ public static class Program {
         Donate();
         Console.WriteLine("== Review prompt");
         ReviewPrompt();
+
+        Console.WriteLine("== Stomp, grab and throw (stage w1s2)");
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        StompGrabThrow();
+        Console.WriteLine("== Hurt, death and the checkpoint (stage w1s2)");
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        HurtAndDeath();
     }
 
     static void StartTitle() {
@@ -120,11 +127,11 @@ public static class Program {
         Console.WriteLine("opening watched after: {0}; scene: {1}", GameMngr.OpeningWatched, SceneManager.GetActiveScene().name);
     }
 
-    public static void StartStage(PlayerCharacterState form) {
+    public static void StartStage(PlayerCharacterState form, string scene = "w1s1") {
         GameMngr.CurPlayerCharacter = (int)form;
         Engine.Reset();
         Scenes.Register();
-        SceneManager.LoadScene("w1s1");
+        SceneManager.LoadScene(scene);
         Engine.Step();
         Engine.RunFor(0.5f);
     }
@@ -486,6 +493,97 @@ public static class Program {
         Console.WriteLine("review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
         ClickUi("btnReviewLater");
         Console.WriteLine("later: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
+    }
+    #endregion
+
+    #region Enemies
+    public static EnemyContoller Enemy(string name) {
+        GameObject go = GameObject.Find(name);
+        return go ? go.GetComponent<EnemyContoller>() : null;
+    }
+
+    static string Seen(string name) {
+        EnemyContoller enemy = Enemy(name);
+        return enemy ? string.Format("{0} {1} at ({2:F2}, {3:F2}){4}", name, enemy.State, enemy.transform.position.x, enemy.transform.position.y, enemy.IsFacingLeft ? "" : " facing right") : name + " gone";
+    }
+
+    static string PlayerSeen() {
+        PlayerController p = PlayerController.instance;
+        return string.Format("player {0} {1} at ({2:F2}, {3:F2}) vel ({4:F2}, {5:F2})", p.CharacterState, p.State, p.transform.position.x, p.transform.position.y, p.Velocity.x, p.Velocity.y);
+    }
+
+    static void StompGrabThrow() {
+        PlayerController player = PlayerController.instance;
+        Teleport(7.4f, 3f, 0f);
+        Engine.RunUntil(() => Enemy("walnut").State == EnemyState.canThrow, 2f);
+        Console.WriteLine("dropped onto the walnut: {0}; the player bounces up at {1:F2}", Seen("walnut"), player.Velocity.y);
+        Teleport(3f, 0.7f);
+        Input.SetKey(KeyCode.F, true);
+        Hold(1f, KeyCode.RightArrow);
+        Console.WriteLine("run held against the shell: grabbing {0}, {1}", player.Grabbing, Seen("walnut"));
+        Input.SetKey(KeyCode.F, false);
+        Engine.Step();
+        Console.WriteLine("run released: grabbing {0}, {1}", player.Grabbing, Seen("walnut"));
+        Engine.RunUntil(() => Enemy("walnut").IsFacingLeft, 3f);
+        Console.WriteLine("the shell hit the wall: {0}; {1}; {2}", Seen("walnut"), Seen("chestnut"), Seen("chestnutStanding"));
+        Engine.RunUntil(() => player.State != PlayerState.active, 3f);
+        Console.WriteLine("it comes back into the player: {0}", PlayerSeen());
+        Teleport(25f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => Enemy("shell").State == EnemyState.thrown, 2f);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Console.WriteLine("walked into the second shell: {0}", Seen("shell"));
+        Engine.RunUntil(() => Enemy("shell").State == EnemyState.dead, 2f);
+        Console.WriteLine("it slides into the mud: {0}, absorbed {1}", Seen("shell"), Enemy("shell").GetComponent<Animator>().GetBool("Absorbed"));
+        Engine.RunFor(1f);
+        Console.WriteLine("then: {0}", Seen("shell"));
+    }
+
+    // Waits for the stage to fail and load again (or the map), and tells what the player starts with.
+    static string AfterFail(int lives) {
+        PlayerController before = PlayerController.instance;
+        Engine.RunUntil(() => PlayerController.instance != before || SceneManager.GetActiveScene().name != "w1s2", 8f);
+        Engine.RunFor(0.5f);
+        PlayerController p = PlayerController.instance;
+        return string.Format("lives {0} -> {1}, scene {2}{3}", lives, GameMngr.PlayerLife, SceneManager.GetActiveScene().name,
+            p ? string.Format(", the {0} starts at ({1:F2}, {2:F2}) holding candies {3}", p.CharacterState, p.transform.position.x, p.transform.position.y, string.Join(" ", p.Cottoncandy)) : "");
+    }
+
+    static void HurtAndDeath() {
+        PlayerController player = PlayerController.instance;
+        Teleport(36f, 0.7f);
+        Engine.RunUntil(() => player.State != PlayerState.active, 3f);
+        Console.WriteLine("a walker touches the girl from the side: {0}", PlayerSeen());
+        Engine.RunUntil(() => player.State == PlayerState.recovering, 3f);
+        Engine.RunFor(0.5f);
+        Console.WriteLine("{0}; {1}", PlayerSeen(), Seen("chestnutWalker"));
+        Engine.RunUntil(() => player.State == PlayerState.active, 5f);
+        int lives = GameMngr.PlayerLife;
+        Teleport(44f, 0.7f);
+        Hold(1f, KeyCode.RightArrow);
+        Console.WriteLine("the mini walks into the enemy platform: {0}", PlayerSeen());
+        Console.WriteLine("the stage fails: {0}", AfterFail(lives));
+
+        player = PlayerController.instance;
+        Teleport(52f, 0.7f);
+        // As a candy pickup does.
+        player.SetCottoncandy(1, true);
+        JumpHeight(0.6f);
+        Vector3 revival = StageManager.instance.RevivalPos;
+        Console.WriteLine("jumped into the crystal ball from below: checkpoint ({0:F2}, {1:F2})", revival.x, revival.y);
+        lives = GameMngr.PlayerLife;
+        Hold(1.5f, KeyCode.RightArrow);
+        Console.WriteLine("walked into the death tile: {0}; {1}", PlayerSeen(), AfterFail(lives));
+
+        lives = GameMngr.PlayerLife;
+        Teleport(62.5f, 0.7f);
+        Hold(0.5f, KeyCode.RightArrow);
+        Console.WriteLine("walked under the press: crushed {0}; {1}", PlayerController.instance.IsStuckInGround, AfterFail(lives));
+
+        // The last life: the timer runs out.
+        GameMngr.AddLife(1 - GameMngr.PlayerLife);
+        StageManager.instance.timeLimit = 1f;
+        Console.WriteLine("time limit set to 1 s with one life left: {0}", AfterFail(1));
     }
     #endregion
 }

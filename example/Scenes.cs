@@ -21,6 +21,8 @@ public static class Scenes {
             MainCamera(Vector3.zero).gameObject.SetActive(true);
         else if (sceneName == "w1s1")
             BuildStage();
+        else if (sceneName == "w1s2")
+            BuildEnemyStage();
         if (sceneName != "title")
             BuildMenus(sceneName.StartsWith("world"));
     }
@@ -112,6 +114,7 @@ public static class Scenes {
         Art(prefabs.pongpong_smoke, 0.4f, 0.4f);
         prefabs.pongpong_smoke.AddComponent<Animator>();
         prefabs.pongpong_smoke.AddComponent<PongpongSmoke>();
+        EnemyPrefabs(prefabs, holder);
         go.AddComponent<ScreenFader>().fadeTexture = new Texture2D(1, 1);
         go.AddComponent<AdManager>();
         go.AddComponent<VibeManager>();
@@ -532,6 +535,265 @@ public static class Scenes {
         if (colliderSize != Vector2.zero)
             Box(part, colliderSize);
         return part.transform;
+    }
+    #endregion
+
+    #region Enemies
+    static GameObject enemyBullet;
+
+    /// <summary>
+    /// The enemy templates: a walnut for each MagicPotCanSpawnEnemy value and the enemy bullet.
+    /// </summary>
+    static void EnemyPrefabs(PrefabInventory prefabs, Transform holder) {
+        prefabs.enemy_walnut = Walnut("enemy_walnut", Vector3.zero, holder).gameObject;
+        prefabs.enemy_walnut.GetComponent<EnemyContoller>().playerApproachDistance = Vector2.zero;
+        enemyBullet = Make("enemy_bullet", Vector3.zero, holder, "EnemyBullet");
+        Art(enemyBullet, 0.3f, 0.3f);
+        CircleCollider2D bullet = enemyBullet.AddComponent<CircleCollider2D>();
+        bullet.radius = 0.15f;
+        bullet.isTrigger = true;
+        enemyBullet.AddComponent<Rigidbody2D>();
+        enemyBullet.AddComponent<EnemyBulletController>();
+    }
+
+    /// <summary>
+    /// An enemy standing on its box (0.8 wide and high) with its ground check under it and its hit
+    /// check ahead (it faces left): it starts moving when the player comes within 5, hurts from the
+    /// sides and below, dies when stomped and sleeps when 15 away.
+    /// </summary>
+    public static EnemyContoller Enemy(string name, Vector3 position, EnemyMovingType moving, EnemyDeadType dead, Transform parent = null) {
+        GameObject go = Tagged(Make(name, position, parent, "Enemy"), "Enemy");
+        Art(go, 0.8f, 0.8f);
+        Box(go, new Vector2(0.8f, 0.8f));
+        go.AddComponent<Animator>();
+        Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+        body.gravityScale = 2.5f;
+        body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        EnemyContoller enemy = go.AddComponent<EnemyContoller>();
+        enemy.groundCheck = Make("groundCheck", position + new Vector3(0f, -0.4f), go.transform).transform;
+        enemy.hitCheck = Make("hitCheck", position + new Vector3(-0.5f, 0f), go.transform).transform;
+        enemy.hitCheckHeightMtplr = 0.5f;
+        enemy.enemyMovingType = moving;
+        enemy.enemyDeadType = dead;
+        enemy.playerApproachState = EnemyState.move;
+        enemy.playerApproachDistance = new Vector2(5f, 4f);
+        enemy.absApproachDistance = true;
+        enemy.enemyVelocity = new Vector2(-1.5f, 0f);
+        enemy.bounceTop = true;
+        enemy.collisionActionTop = EnemyActionType.killEnemy;
+        enemy.collisionActionLeft = enemy.collisionActionRight = enemy.collisionActionBottom = EnemyActionType.killPlayer;
+        enemy.destroyDistance = new Vector2(15f, 10f);
+        enemy.destroyState = EnemyState.anystate;
+        enemy.deadbodyStayTime = 0.5f;
+        return enemy;
+    }
+
+    // A walker that turns into a shell when stomped: the shell can be grabbed, kicked and thrown.
+    static EnemyContoller Walnut(string name, Vector3 position, Transform parent = null) {
+        EnemyContoller walnut = Enemy(name, position, EnemyMovingType.walk, EnemyDeadType.canThrow, parent);
+        walnut.canGrabbed = true;
+        walnut.thrownSpeed = new Vector2(8f, 0f);
+        return walnut;
+    }
+
+    static GameObject Activate(Component component) {
+        component.gameObject.SetActive(true);
+        return component.gameObject;
+    }
+
+    /// <summary>
+    /// Stage "w1s2", flat ground from x -20 to 220 with, from left to right: a walnut, a chestnut
+    /// and a standing chestnut before a wall, a shell before a mud pool, a walker that hurts, an enemy
+    /// platform, a death tile, a low press, a crystal ball, a shooting plant, a cannon, a magic pot,
+    /// a spawner group, then one enemy of each moving type and an object that goes once passed.
+    /// </summary>
+    static void BuildEnemyStage() {
+        StageBase(new Vector3(0f, 3f), -20f, 220f);
+        GameObject player = StagePlayer(new Vector3(0f, 0.65f));
+        PlayerController controller = player.GetComponent<PlayerController>();
+        controller.enemyBounceForce = controller.enemyBounceForcePlus = new Vector2(0f, 10f);
+        controller.throwForce = new Vector2(8f, 2f);
+        controller.throwForceUp = new Vector2(3f, 10f);
+        controller.hurtFreezeTime = 0.5f;
+        controller.lifeRecoverTime = 2f;
+        player.SetActive(true);
+
+        // Stomp, grab and throw.
+        Activate(Walnut("walnut", new Vector3(8f, 0.4f)));
+        Activate(Enemy("chestnut", new Vector3(14f, 0.4f), EnemyMovingType.walk, EnemyDeadType.destroyAtPos));
+        EnemyContoller standing = Enemy("chestnutStanding", new Vector3(18f, 0.4f), EnemyMovingType.stop, EnemyDeadType.knockBack);
+        standing.playerApproachState = EnemyState.idle;
+        Activate(standing);
+        Tagged(Solid("Wall", new Vector3(22.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
+        EnemyContoller shell = Walnut("shell", new Vector3(28f, 0.4f));
+        shell.initState = EnemyState.canThrow;
+        shell.collisionActionTop = shell.collisionActionLeft = shell.collisionActionRight = shell.collisionActionBottom = EnemyActionType.throwEnemy;
+        Activate(shell);
+        Activate(Mud(new Vector3(33f, 0.15f)));
+        // Hurt, death and the checkpoint.
+        Activate(Enemy("chestnutWalker", new Vector3(40f, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack));
+        GameObject platform = Tagged(Make("EnemyPlatform", new Vector3(46f, 0.25f), null, "Enemy"), "Enemy");
+        Art(platform, 1f, 0.5f);
+        Box(platform, new Vector2(1f, 0.5f));
+        Activate(platform.AddComponent<EnemyPlatform>());
+        Activate(CrystalBall(new Vector3(52f, 2.9f)));
+        Activate(Tile("DeathTile", new Vector3(58f, 0.25f), false));
+        Activate(Tile("Press", new Vector3(64f, 1.1f), true));
+        // Shooters and spawners.
+        Activate(ShootingPlant(new Vector3(80f, 0.4f)));
+        Activate(Cannon(new Vector3(88f, 0.5f)));
+        Activate(MagicPot(new Vector3(96f, 0.5f)));
+        Activate(SpawnerGroup(new Vector3(104f, 0.4f)));
+        // Moving types.
+        MovingEnemies();
+    }
+
+    // A mud pool: a static-bodied enemy whose trigger takes in thrown shells.
+    static EnemyContoller Mud(Vector3 position) {
+        EnemyContoller mud = Enemy("mud", position, EnemyMovingType.stop, EnemyDeadType.notDead);
+        mud.GetComponent<BoxCollider2D>().size = new Vector2(1.6f, 0.3f);
+        mud.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        mud.onGroundStatic = true;
+        mud.playerApproachState = EnemyState.idle;
+        mud.bounceTop = false;
+        mud.collisionActionTop = mud.collisionActionLeft = mud.collisionActionRight = mud.collisionActionBottom = EnemyActionType.none;
+        Box(Make("mudTrigger", position + new Vector3(0f, 0.3f), mud.transform), new Vector2(2.4f, 0.9f), true);
+        mud.gameObject.AddComponent<StaticBodyTrigger>().absorbEnemy = true;
+        return mud;
+    }
+
+    // A death tile the feet fall into, or a press that crushes the head.
+    static DeathTile Tile(string name, Vector3 position, bool press) {
+        GameObject go = Make(name, position);
+        Box(go, new Vector2(1f, press ? 0.3f : 0.5f), true);
+        DeathTile tile = go.AddComponent<DeathTile>();
+        tile.pressPlayer = press;
+        return tile;
+    }
+
+    // The checkpoint: a ball to hit from below; the next try starts on the ground under it.
+    static RevivalBallSwitch CrystalBall(Vector3 position) {
+        GameObject go = Tagged(Make("CrystalBall", position, null, "Ground"), "Ground");
+        Art(go, 0.8f, 0.8f);
+        go.AddComponent<Animator>();
+        RevivalBallSwitch ball = go.AddComponent<RevivalBallSwitch>();
+        ball.playerSwitch = Box(go, new Vector2(0.8f, 0.8f));
+        ball.playerRevivalPos = Make("playerRevivalPos", new Vector3(position.x, 0.65f), go.transform).transform;
+        return ball;
+    }
+
+    // A plant that shoots from two weapon positions, ahead and down into the ground, when near.
+    static EnemyContoller ShootingPlant(Vector3 position) {
+        EnemyContoller plant = Enemy("shootplant", position, EnemyMovingType.stop, EnemyDeadType.destroyAtPos);
+        plant.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        plant.enemyType = EnemyContoller.EnemyType.attack;
+        plant.playerApproachState = EnemyState.attack;
+        plant.playerApproachDistance = new Vector2(8f, 4f);
+        plant.actionInterval = 1.5f;
+        Weapon(plant, new Vector3(-0.6f, 0.3f), new Vector2(-1f, 0f));
+        Weapon(plant, new Vector3(-0.6f, -0.1f), new Vector2(-1f, -1f));
+        return plant;
+    }
+
+    static void Weapon(EnemyContoller enemy, Vector3 offset, Vector2 velocity) {
+        GameObject go = Make("weaponPos", enemy.transform.position + offset, enemy.transform);
+        go.tag = "WeaponPos";
+        EnemyWeaponPos weapon = go.AddComponent<EnemyWeaponPos>();
+        weapon.bulletPrefab = enemyBullet;
+        weapon.accelType = EnemyWeaponPos.AccelerationType.constantSpeed;
+        weapon.constantSpeed = 6f;
+        weapon.velocity = velocity;
+        weapon.freezeRotation = true;
+        weapon.nextBulletInterval = 0.2f;
+    }
+
+    // A cannon the player drops into; its animation's event shoots the player out.
+    static CanonController Cannon(Vector3 position) {
+        GameObject go = Make("Canon", position);
+        Art(go, 1f, 1f);
+        go.AddComponent<Animator>();
+        Box(go, Vector2.one, true);
+        CanonController canon = go.AddComponent<CanonController>();
+        canon.playerPos = Make("playerPos", position, go.transform).transform;
+        canon.playerMask = Make("playerMask", position, go.transform).transform;
+        canon.playerMask.gameObject.AddComponent<SpriteMask>();
+        canon.headMaskOn = true;
+        canon.shootVelocity = new Vector2(4f, 16f);
+        return canon;
+    }
+
+    // A pot that throws out up to two walnuts, one a second, while the player is within 6.
+    static MagicPotController MagicPot(Vector3 position) {
+        GameObject go = Make("MagicPot", position, null, "EnemySpawner");
+        Art(go, 1f, 1f);
+        go.AddComponent<Animator>();
+        Box(go, Vector2.one, true);
+        MagicPotController pot = go.AddComponent<MagicPotController>();
+        pot.spawnPos = Make("spawnPos", position + new Vector3(0f, 1.2f), go.transform).transform;
+        pot.spawnForce = new Vector2(3f, 6f);
+        pot.spawnDirection = MagicPotController.SpawnDirection.left;
+        pot.spawnDistance = 6f;
+        pot.spawnMaxCount = 2;
+        pot.spawnInterval = 1f;
+        pot.enemyDestroyDistance = new Vector2(20f, 10f);
+        pot.canSpawnList = new[] { MagicPotCanSpawnEnemy.enemy_walnut };
+        return pot;
+    }
+
+    // Two walnut spawners that fire together once the player is within 6.
+    static PrefabCombiSpawner SpawnerGroup(Vector3 position) {
+        GameObject go = Make("SpawnerGroup", position);
+        PrefabCombiSpawner group = go.AddComponent<PrefabCombiSpawner>();
+        group.spawnDistance = new Vector2(6f, 0f);
+        for (int i = 0; i < 2; i++) {
+            GameObject spawner = Make("spawner" + i, position + new Vector3(i * 2f, 0f), go.transform);
+            Art(spawner, 0.8f, 0.8f);
+            spawner.AddComponent<Spawner>().spawnPrefab = PrefabInventory.instance.enemy_walnut;
+            spawner.AddComponent<SpawnerInEditor>();
+        }
+        return group;
+    }
+
+    /// <summary>
+    /// One enemy of each moving type from x 120 on, and at x 190 an object that fades once passed.
+    /// </summary>
+    static void MovingEnemies() {
+        Tagged(Solid("PenLeft", new Vector3(119.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
+        Tagged(Solid("PenRight", new Vector3(126.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground").AddComponent<IgnoreEnemyBody>();
+        Activate(Enemy("walker", new Vector3(123f, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack));
+        Activate(Enemy("follower", new Vector3(132f, 0.4f), EnemyMovingType.followPlayer, EnemyDeadType.knockBack));
+        EnemyContoller pingpongH = Enemy("pingpongH", new Vector3(140f, 0.4f), EnemyMovingType.pingpongH, EnemyDeadType.knockBack);
+        pingpongH.movePointL = Make("movePointL", new Vector3(138f, 0.4f), pingpongH.transform).transform;
+        pingpongH.movePointR = Make("movePointR", new Vector3(142f, 0.4f), pingpongH.transform).transform;
+        pingpongH.pingpongHoldTime = 0.3f;
+        Activate(pingpongH);
+        EnemyContoller pingpongV = Enemy("pingpongV", new Vector3(146f, 2f), EnemyMovingType.pingpongV, EnemyDeadType.knockBack);
+        pingpongV.enemyType = EnemyContoller.EnemyType.fly;
+        pingpongV.enemyVelocity = new Vector2(0f, 1.5f);
+        pingpongV.pingpongDistance = new Vector2(0f, 1f);
+        Activate(pingpongV);
+        Tagged(Solid("Ledge", new Vector3(152f, 0.5f), new Vector2(3f, 1f), "Ground"), "Ground");
+        Activate(Enemy("pingpongGround", new Vector3(152f, 1.4f), EnemyMovingType.pingpongGround, EnemyDeadType.knockBack));
+        EnemyContoller root = Enemy("root", new Vector3(160f, 0.4f), EnemyMovingType.throughGroundAndWalk, EnemyDeadType.knockBack);
+        root.footCollider = Box(Make("foot", new Vector3(160f, 0.05f), root.transform, "Enemy"), new Vector2(0.6f, 0.1f));
+        Activate(root);
+        EnemyContoller faller = Enemy("faller", new Vector3(166f, 4f), EnemyMovingType.fallDown, EnemyDeadType.knockBack);
+        faller.fallDownGravityMultiplier = 1f;
+        Activate(faller);
+        EnemyContoller ghost = Enemy("ghost", new Vector3(172f, 4f), EnemyMovingType.flyParabolic, EnemyDeadType.knockBack);
+        ghost.enemyType = EnemyContoller.EnemyType.fly;
+        ghost.enemyVelocity = new Vector2(-2f, 6f);
+        Activate(ghost);
+        EnemyContoller jumper = Enemy("scarecrow", new Vector3(180f, 0.4f), EnemyMovingType.jumpToPlayer, EnemyDeadType.knockBack);
+        jumper.enemyVelocity = new Vector2(4f, 8f);
+        jumper.actionInterval = 1f;
+        Activate(jumper);
+        GameObject passing = Make("FadeWhenPassed", new Vector3(190f, 1f));
+        Art(passing, 1f, 1f);
+        DestroyWhenPlayerPassing fade = passing.AddComponent<DestroyWhenPlayerPassing>();
+        fade.destroyTransparently = true;
+        fade.transperentSpeed = 2f;
+        Activate(fade);
     }
     #endregion
 }
