@@ -51,9 +51,15 @@ public static class Program {
         Console.WriteLine("== Review prompt");
         ReviewPrompt();
 
+        Console.WriteLine("== Enemy movement (stage w1s2)");
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        EnemyMovement();
         Console.WriteLine("== Stomp, grab and throw (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         StompGrabThrow();
+        Console.WriteLine("== Shooters and spawners (stage w1s2)");
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        ShootersAndSpawners();
         Console.WriteLine("== Hurt, death and the checkpoint (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         HurtAndDeath();
@@ -584,6 +590,109 @@ public static class Program {
         GameMngr.AddLife(1 - GameMngr.PlayerLife);
         StageManager.instance.timeLimit = 1f;
         Console.WriteLine("time limit set to 1 s with one life left: {0}", AfterFail(1));
+    }
+
+    // Steps while watching an enemy: its x and y ranges and where it turned.
+    static string Track(string name, float seconds) {
+        EnemyContoller e = Enemy(name);
+        Vector2 min = e.transform.position, max = min;
+        bool left = e.IsFacingLeft;
+        string turns = "";
+        for (float t = 0f; t < seconds && e; t += Time.captureDeltaTime) {
+            Engine.Step();
+            min = Vector2.Min(min, e.transform.position);
+            max = Vector2.Max(max, e.transform.position);
+            if (e.IsFacingLeft != left) {
+                left = e.IsFacingLeft;
+                turns += string.Format(" {0:F2}", e.transform.position.x);
+            }
+        }
+        return string.Format("{0} {1}: x {2:F2}..{3:F2}, y {4:F2}..{5:F2}, turned at x [{6} ]", name, e ? e.State.ToString() : "gone", min.x, max.x, min.y, max.y, turns);
+    }
+
+    static void EnemyMovement() {
+        EnemyContoller walker = Enemy("walker");
+        Console.WriteLine("the walker 123 away sleeps: simulated {0}, animation speed {1}", walker.Rb2d.simulated, walker.GetComponent<Animator>().speed);
+        Teleport(117f, 0.7f, 0f);
+        Console.WriteLine("{0}; simulated {1}", Track("walker", 6f), walker.Rb2d.simulated);
+        Teleport(141f, 0.7f, 0f);
+        Console.WriteLine("{0}", Track("pingpongH", 6f));
+        Teleport(131f, 0.7f, 0f);
+        Console.WriteLine("player at 131: {0}", Track("follower", 1f));
+        Teleport(139f, 0.7f, 0f);
+        Console.WriteLine("player at 139: {0}", Track("follower", 1.5f));
+        Teleport(151f, 0.7f, 0f);
+        Console.WriteLine("{0}", Track("pingpongV", 4f));
+        Teleport(161f, 0.7f, 0f);
+        Console.WriteLine("{0}", Track("pingpongGround", 6f));
+
+        EnemyContoller root = Enemy("root");
+        Teleport(171f, 0.7f);
+        Console.WriteLine("root approached: {0}, body collider on {1}, GroundThrough {2}", root.State, root.BodyCollider.enabled, root.GetComponent<Animator>().GetBool("GroundThrough"));
+        // The events of its coming-out animation.
+        root.SendMessage("OutOfGround");
+        root.SendMessage("Land");
+        Console.WriteLine("out of the ground and landed: body collider on {0}, moving type {1}; {2}", root.BodyCollider.enabled, root.enemyMovingType, Track("root", 1f));
+        Teleport(181f, 0.7f);
+        Console.WriteLine("{0}", Track("faller", 1f));
+        Enemy("faller").SendMessage("StartFallDown");
+        Console.WriteLine("StartFallDown: {0}", Track("faller", 1f));
+        Teleport(191f, 0.7f, 0f);
+        Console.WriteLine("{0}", Track("ghost", 1f));
+        Teleport(201f, 0.7f);
+        EnemyContoller jumper = Enemy("scarecrow");
+        Console.WriteLine("scarecrow approached: {0}, Jump {1}", jumper.State, jumper.GetComponent<Animator>().GetBool("Jump"));
+        jumper.SendMessage("ReadyToJump");
+        Console.WriteLine("ReadyToJump: {0}", Track("scarecrow", 1.5f));
+
+        SpriteRenderer passing = GameObject.Find("FadeWhenPassed").GetComponent<SpriteRenderer>();
+        Teleport(213f, 0.7f, 0.2f);
+        Console.WriteLine("passed the fading object: alpha {0:F2}", passing.color.a);
+        Engine.RunFor(1f);
+        Console.WriteLine("a second later: shown {0}", Shown("FadeWhenPassed"));
+    }
+
+    static int Bullets() {
+        GameObject bullets = GameObject.Find("EnemyBullet");
+        return bullets ? bullets.transform.childCount : 0;
+    }
+
+    static void ShootersAndSpawners() {
+        PlayerController player = PlayerController.instance;
+        Teleport(74f, 0.7f);
+        EnemyContoller plant = Enemy("shootplant");
+        Console.WriteLine("near the plant: {0}", Seen("shootplant"));
+        // The attack animation's event.
+        plant.SendMessage("FireBullet");
+        Engine.RunFor(0.5f);
+        Console.WriteLine("it fires: bullets {0} (one went into the ground)", Bullets());
+        Engine.RunUntil(() => player.State != PlayerState.active, 3f);
+        Engine.Step();
+        Console.WriteLine("the other reaches the player: {0}; bullets {1}", PlayerSeen(), Bullets());
+
+        Teleport(88f, 3f, 0f);
+        Engine.RunUntil(() => player.InCanon, 2f);
+        Console.WriteLine("dropped into the cannon: in cannon {0}, {1}", player.InCanon, PlayerSeen());
+        // The shoot animation's event.
+        GameObject.Find("Canon").SendMessage("ShootPlayer");
+        Engine.Step(10);
+        Console.WriteLine("the cannon shoots: in cannon {0}, {1}", player.InCanon, PlayerSeen());
+        Engine.RunUntil(() => player.Grounded, 4f);
+
+        Teleport(91f, 0.7f);
+        Engine.RunFor(3f);
+        Transform enemies = GameObject.Find("Enemies").transform;
+        Console.WriteLine("near the magic pot 3 s: walnuts {0} (limit 2)", enemies.childCount);
+        EnemyContoller first = null;
+        foreach (Transform walnut in enemies)
+            first = first ?? walnut.GetComponent<EnemyContoller>();
+        // A stomp makes it a shell, an acorn then knocks the shell away.
+        first.TakeDamage("player", player.DamagePoint);
+        first.TakeDamage("playerweapon", player.DamagePoint);
+        Engine.RunFor(1f);
+        Console.WriteLine("one is beaten: it is gone {0}, the pot throws another: walnuts {1}", first == null, enemies.childCount);
+        Teleport(99f, 0.7f);
+        Console.WriteLine("near the spawner group: spawners left {0}, walnuts {1}", GameObject.Find("SpawnerGroup").transform.childCount, enemies.childCount);
     }
     #endregion
 }

@@ -542,10 +542,11 @@ public static class Scenes {
     static GameObject enemyBullet;
 
     /// <summary>
-    /// The enemy templates: a walnut for each MagicPotCanSpawnEnemy value and the enemy bullet.
+    /// The enemy templates: a walnut for each MagicPotCanSpawnEnemy value (its clones go under
+    /// "Enemies", as its name's prefix says) and the enemy bullet.
     /// </summary>
     static void EnemyPrefabs(PrefabInventory prefabs, Transform holder) {
-        prefabs.enemy_walnut = Walnut("enemy_walnut", Vector3.zero, holder).gameObject;
+        prefabs.enemy_walnut = Walnut("Enemies-walnut", Vector3.zero, holder).gameObject;
         prefabs.enemy_walnut.GetComponent<EnemyContoller>().playerApproachDistance = Vector2.zero;
         enemyBullet = Make("enemy_bullet", Vector3.zero, holder, "EnemyBullet");
         Art(enemyBullet, 0.3f, 0.3f);
@@ -602,13 +603,13 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// Stage "w1s2", flat ground from x -20 to 220 with, from left to right: a walnut, a chestnut
+    /// Stage "w1s2", flat ground from x -20 to 230 with, from left to right: a walnut, a chestnut
     /// and a standing chestnut before a wall, a shell before a mud pool, a walker that hurts, an enemy
     /// platform, a death tile, a low press, a crystal ball, a shooting plant, a cannon, a magic pot,
     /// a spawner group, then one enemy of each moving type and an object that goes once passed.
     /// </summary>
     static void BuildEnemyStage() {
-        StageBase(new Vector3(0f, 3f), -20f, 220f);
+        StageBase(new Vector3(0f, 3f), -20f, 230f);
         GameObject player = StagePlayer(new Vector3(0f, 0.65f));
         PlayerController controller = player.GetComponent<PlayerController>();
         controller.enemyBounceForce = controller.enemyBounceForcePlus = new Vector2(0f, 10f);
@@ -722,7 +723,7 @@ public static class Scenes {
         return canon;
     }
 
-    // A pot that throws out up to two walnuts, one a second, while the player is within 6.
+    // A pot that throws out up to two walnuts to its right, one a second, while the player is within 6.
     static MagicPotController MagicPot(Vector3 position) {
         GameObject go = Make("MagicPot", position, null, "EnemySpawner");
         Art(go, 1f, 1f);
@@ -731,7 +732,7 @@ public static class Scenes {
         MagicPotController pot = go.AddComponent<MagicPotController>();
         pot.spawnPos = Make("spawnPos", position + new Vector3(0f, 1.2f), go.transform).transform;
         pot.spawnForce = new Vector2(3f, 6f);
-        pot.spawnDirection = MagicPotController.SpawnDirection.left;
+        pot.spawnDirection = MagicPotController.SpawnDirection.right;
         pot.spawnDistance = 6f;
         pot.spawnMaxCount = 2;
         pot.spawnInterval = 1f;
@@ -755,40 +756,42 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// One enemy of each moving type from x 120 on, and at x 190 an object that fades once passed.
+    /// One enemy of each moving type from x 120 on, 10 apart, and at x 212 an object that fades once passed.
     /// </summary>
     static void MovingEnemies() {
         Tagged(Solid("PenLeft", new Vector3(119.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
         Tagged(Solid("PenRight", new Vector3(126.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground").AddComponent<IgnoreEnemyBody>();
-        Activate(Enemy("walker", new Vector3(123f, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack));
-        Activate(Enemy("follower", new Vector3(132f, 0.4f), EnemyMovingType.followPlayer, EnemyDeadType.knockBack));
-        EnemyContoller pingpongH = Enemy("pingpongH", new Vector3(140f, 0.4f), EnemyMovingType.pingpongH, EnemyDeadType.knockBack);
-        pingpongH.movePointL = Make("movePointL", new Vector3(138f, 0.4f), pingpongH.transform).transform;
-        pingpongH.movePointR = Make("movePointR", new Vector3(142f, 0.4f), pingpongH.transform).transform;
+        EnemyContoller walker = Enemy("walker", new Vector3(123f, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack);
+        walker.playerApproachDistance = new Vector2(10f, 4f);
+        Activate(walker);
+        Activate(Enemy("follower", new Vector3(135f, 0.4f), EnemyMovingType.followPlayer, EnemyDeadType.knockBack));
+        EnemyContoller pingpongH = Enemy("pingpongH", new Vector3(145f, 0.4f), EnemyMovingType.pingpongH, EnemyDeadType.knockBack);
+        pingpongH.movePointL = Make("movePointL", new Vector3(143f, 0.4f), pingpongH.transform).transform;
+        pingpongH.movePointR = Make("movePointR", new Vector3(147f, 0.4f), pingpongH.transform).transform;
         pingpongH.pingpongHoldTime = 0.3f;
         Activate(pingpongH);
-        EnemyContoller pingpongV = Enemy("pingpongV", new Vector3(146f, 2f), EnemyMovingType.pingpongV, EnemyDeadType.knockBack);
+        EnemyContoller pingpongV = Enemy("pingpongV", new Vector3(155f, 2f), EnemyMovingType.pingpongV, EnemyDeadType.knockBack);
         pingpongV.enemyType = EnemyContoller.EnemyType.fly;
         pingpongV.enemyVelocity = new Vector2(0f, 1.5f);
         pingpongV.pingpongDistance = new Vector2(0f, 1f);
         Activate(pingpongV);
-        Tagged(Solid("Ledge", new Vector3(152f, 0.5f), new Vector2(3f, 1f), "Ground"), "Ground");
-        Activate(Enemy("pingpongGround", new Vector3(152f, 1.4f), EnemyMovingType.pingpongGround, EnemyDeadType.knockBack));
-        EnemyContoller root = Enemy("root", new Vector3(160f, 0.4f), EnemyMovingType.throughGroundAndWalk, EnemyDeadType.knockBack);
-        root.footCollider = Box(Make("foot", new Vector3(160f, 0.05f), root.transform, "Enemy"), new Vector2(0.6f, 0.1f));
+        Tagged(Solid("Ledge", new Vector3(165f, 0.5f), new Vector2(3f, 1f), "Ground"), "Ground");
+        Activate(Enemy("pingpongGround", new Vector3(165f, 1.4f), EnemyMovingType.pingpongGround, EnemyDeadType.knockBack));
+        EnemyContoller root = Enemy("root", new Vector3(175f, 0.4f), EnemyMovingType.throughGroundAndWalk, EnemyDeadType.knockBack);
+        root.footCollider = Box(Make("foot", new Vector3(175f, 0.05f), root.transform, "Enemy"), new Vector2(0.6f, 0.1f));
         Activate(root);
-        EnemyContoller faller = Enemy("faller", new Vector3(166f, 4f), EnemyMovingType.fallDown, EnemyDeadType.knockBack);
+        EnemyContoller faller = Enemy("faller", new Vector3(185f, 4f), EnemyMovingType.fallDown, EnemyDeadType.knockBack);
         faller.fallDownGravityMultiplier = 1f;
         Activate(faller);
-        EnemyContoller ghost = Enemy("ghost", new Vector3(172f, 4f), EnemyMovingType.flyParabolic, EnemyDeadType.knockBack);
+        EnemyContoller ghost = Enemy("ghost", new Vector3(195f, 4f), EnemyMovingType.flyParabolic, EnemyDeadType.knockBack);
         ghost.enemyType = EnemyContoller.EnemyType.fly;
         ghost.enemyVelocity = new Vector2(-2f, 6f);
         Activate(ghost);
-        EnemyContoller jumper = Enemy("scarecrow", new Vector3(180f, 0.4f), EnemyMovingType.jumpToPlayer, EnemyDeadType.knockBack);
+        EnemyContoller jumper = Enemy("scarecrow", new Vector3(205f, 0.4f), EnemyMovingType.jumpToPlayer, EnemyDeadType.knockBack);
         jumper.enemyVelocity = new Vector2(4f, 8f);
         jumper.actionInterval = 1f;
         Activate(jumper);
-        GameObject passing = Make("FadeWhenPassed", new Vector3(190f, 1f));
+        GameObject passing = Make("FadeWhenPassed", new Vector3(212f, 1f));
         Art(passing, 1f, 1f);
         DestroyWhenPlayerPassing fade = passing.AddComponent<DestroyWhenPlayerPassing>();
         fade.destroyTransparently = true;
