@@ -20,11 +20,11 @@ public static class Play {
     }
 
     /// <summary>
-    /// Starts stage w1s1 with the player in the given form, standing on the ground.
+    /// Starts stage w1s1 (or the one named) with the player in the given form, standing on the ground.
     /// </summary>
-    public static PlayerController Stage(PlayerCharacterState form) {
+    public static PlayerController Stage(PlayerCharacterState form, string scene = "w1s1") {
         FreshSave();
-        Program.StartStage(form);
+        Program.StartStage(form, scene);
         return PlayerController.instance;
     }
 
