@@ -659,10 +659,7 @@ public static class Scenes {
         boss.collisionActionRight = boss.collisionActionLeft = boss.collisionActionBottom = EnemyBossController.CollisionActionType.killPlayer;
         stageTrigger.myBoss = boss;
 
-        // The round slope feet let go of an enemy's body, so a stomp lands on the box foot.
         PlayerController player = StagePlayer(new Vector3(0f, 0.65f)).GetComponent<PlayerController>();
-        player.footSlope_mini.gameObject.AddComponent<IgnoreEnemyBody>();
-        player.footSlope_girl.gameObject.AddComponent<IgnoreEnemyBody>();
         // After a hit the stage holds still a moment and the player passes through enemies a while.
         player.hurtFreezeTime = 0.5f;
         player.lifeRecoverTime = 2f;
@@ -794,8 +791,8 @@ public static class Scenes {
             Transform arm = Part(go, "arm_" + form, Vector2.zero, Vector2.zero);
             Transform foot = Part(go, "foot_" + form, new Vector2(0f, -0.45f), new Vector2(0.4f, 0.3f));
             foot.gameObject.AddComponent<PlayerFoot>();
-            // The round slope foot reaches 0.05 below the box foot, so it meets a slope first.
-            Transform footSlope = Make("footSlope_" + form, position + new Vector3(0f, -0.45f), go.transform, "Player").transform;
+            // The round slope foot's bottom is the box foot's: both stand on flat ground.
+            Transform footSlope = Make("footSlope_" + form, position + new Vector3(0f, -0.4f), go.transform, "Player").transform;
             footSlope.gameObject.AddComponent<CircleCollider2D>().radius = 0.2f;
             Transform groundCheck = Make("groundCheck_" + form, position + new Vector3(0f, -0.5f), go.transform).transform;
             Transform grab = Make("grabPos_" + form, position + new Vector3(0.5f, 0.2f), go.transform).transform;
@@ -918,7 +915,7 @@ public static class Scenes {
 
         GameObject bouncer = Make("bouncer_sunflower", new Vector3(BouncerX, 0.25f), null, "Bouncer");
         Art(bouncer, 1f, 0.5f);
-        FlatForFeet(player, Box(bouncer, new Vector2(1f, 0.5f)));
+        Box(bouncer, new Vector2(1f, 0.5f));
         BouncerController bounce = bouncer.AddComponent<BouncerController>();
         bounce.bounceForce = new Vector2(0f, 14f);
         bounce.bounceAnimInterval = 0.05f;
@@ -936,7 +933,7 @@ public static class Scenes {
         }
         GameObject stool = Tagged(Make("stool", new Vector3(StoolX, 1.5f), null, "Platform"), "Platform");
         Art(stool, 2f, 0.4f);
-        FlatForFeet(player, Box(stool, new Vector2(2f, 0.4f)));
+        Box(stool, new Vector2(2f, 0.4f));
         stool.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         StoolController stoolController = stool.AddComponent<StoolController>();
         stoolController.speed = 2f;
@@ -953,16 +950,10 @@ public static class Scenes {
         cloud.SetActive(true);
 
         GameObject box = HoldingBox();
-        FlatForFeet(player, box.GetComponent<PlayerInBox>().jointCollider);
         box.SetActive(true);
         Hud().SetActive(true);
     }
 
-    // The player's round slope feet meet slopes only: on these flat things its box feet stand.
-    static void FlatForFeet(PlayerController player, Collider2D flat) {
-        Physics2D.IgnoreCollision(flat, player.footSlope_mini.GetComponent<Collider2D>());
-        Physics2D.IgnoreCollision(flat, player.footSlope_girl.GetComponent<Collider2D>());
-    }
 
     /// <summary>
     /// A brick under its own group object (a breakable brick destroys its group): an edge outline
