@@ -49,8 +49,6 @@ public static class Program {
         LifeUp();
         Console.WriteLine("== Donations");
         Donate();
-        Console.WriteLine("== Review prompt");
-        ReviewPrompt();
         Console.WriteLine("== Bricks");
         Bricks();
         Console.WriteLine("== Coins, cotton candy and the HUD");
@@ -72,7 +70,7 @@ public static class Program {
         ClearStage2();
         Console.WriteLine("== Map camera");
         MapCamera();
-        Console.WriteLine("== Through the canon to the boss box; its clear opens the next world");
+        Console.WriteLine("== Through the canon to the boss box; its clear opens the next world and asks for a review");
         CanonAndBoss();
         Console.WriteLine("== Saved progress, after the game is started again");
         int lives = GameMngr.PlayerLife;
@@ -530,13 +528,6 @@ public static class Program {
         Console.WriteLine("close: donate panel open {0}, map player locked {1}", Shown("donatePanel"), PlayerInMap.instance.LockUserInputMove);
     }
 
-    static void ReviewPrompt() {
-        // What a stage box does after the clear of a stage marked suggestReview, unless rated.
-        UserMenu.instance.SetActiveReviewAlert(true);
-        Console.WriteLine("review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
-        ClickUi("btnReviewLater");
-        Console.WriteLine("later: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
-    }
     #endregion
     // Jumps from under the brick with a tap and returns how high the brick bounced.
     public static float Bump(string brick) {
@@ -906,7 +897,10 @@ public static class Program {
         Engine.RunUntil(() => Scene != "world1", 5f);
         ClearStageAndReturn(42, false);
         WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
-        PlayClear();
+        RunMap(() => Shown("reviewAlert"), 15f);
+        Console.WriteLine("after the clear the review alert opens: {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
+        ClickUi("btnReviewLater");
+        Console.WriteLine("later: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
         RunMap(() => Box(3).StageBoss.wayEndWorld_extend.gameObject.activeSelf, 3f);
         Console.WriteLine("after the boss clear: world 2 unlocked {0}, next world trigger active {1}; {2}", GameMngr.GetWorldUnlocked(2), next.IsActive, BoxState(Box(3)));
     }

@@ -518,6 +518,8 @@ public static class Scenes {
         box.stageName = go.name;
         box.stageTheme = StageTheme.mountain;
         box.boss = stage == BoxPositions.Length;
+        // The boss's stage asks for a review after its clear.
+        box.suggestReview = box.boss;
         box.way = Piece("way", position + new Vector3(-1.5f, 0.1f), go.transform, true).transform;
         box.stageCircle = Piece("stageCircle", position + new Vector3(0f, 0.2f), go.transform).transform;
         Box(box.stageCircle.gameObject, new Vector2(1.2f, 0.4f), true);

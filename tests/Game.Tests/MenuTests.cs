@@ -198,9 +198,13 @@ public class MenuTests {
     }
 
     [Fact]
-    public void TheReviewAlertHoldsTheMapUntilItIsClosed() {
-        Play.Start("world1");
-        UserMenu.instance.SetActiveReviewAlert(true);
+    public void AClearOfTheBossStageOpensTheReviewAlertThatHoldsTheMapUntilClosed() {
+        WorldTests.World(3, WorldTests.Saved(1, true), WorldTests.Saved(2, true), WorldTests.Saved(3, false));
+        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
+        Program.TapBox(Program.Box(3));
+        Assert.True(Engine.RunUntil(() => Play.Scene == "w1s3", 5f));
+        Program.ClearStageAndReturn(80, false);
+        Assert.True(Program.RunMap(() => Program.Shown("reviewAlert"), 15f));
         Assert.True(Program.Shown("reviewAlert") && PlayerInMap.instance.LockUserInputMove);
         Program.ClickUi("btnReviewLater");
         Assert.False(Program.Shown("reviewAlert") || PlayerInMap.instance.LockUserInputMove);

@@ -3,13 +3,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class WorldTests {
-    static StageInfo Saved(int stage, bool cleared, int score = 0) {
+    internal static StageInfo Saved(int stage, bool cleared, int score = 0) {
         return new StageInfo() { stageName = "w1s" + stage, worldNum = 1, stageNum = stage, unlocked = true, cleared = cleared, score = score };
     }
 
     // A fresh game with these stages saved and that current stage, loading world 1 as the title's
     // touch would.
-    static void World(int curStage, params StageInfo[] saved) {
+    internal static void World(int curStage, params StageInfo[] saved) {
         Play.Start("title");
         GameMngr.StageInfos.AddRange(saved);
         GameMngr.UpdateCurrentStage(1, curStage);
