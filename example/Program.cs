@@ -86,6 +86,14 @@ public static class Program {
         Console.WriteLine("== Boss fight in stage w1s3, as the girl");
         StartStage(PlayerCharacterState.girl, "w1s3");
         BossFight();
+
+        Console.WriteLine("== World change back, after the game is started again in world 2");
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+        WorldChangeBack();
+        Console.WriteLine("== Map portals in world 2: the hole, the log path and the propeller cliff");
+        FallPortals();
     }
 
     static void StartTitle() {
@@ -948,6 +956,46 @@ public static class Program {
         player.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
         Engine.RunUntil(() => Scene != "world1", 10f);
         Console.WriteLine("the player walks past the boss box into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+    }
+
+    static void WorldChangeBack() {
+        Engine.Step();
+        PlayerInMap player = PlayerInMap.instance;
+        WorldChangeTrigger prv = GameObject.Find("prvWorld").GetComponent<WorldChangeTrigger>();
+        RunMap(() => prv.IsActive, 10f);
+        Console.WriteLine("the player walks onto {0} at {1}: previous world trigger active {2}", GameMngr.CurStageName, Pos(player.transform), prv.IsActive);
+        player.GoMoveTo(prv.transform.position);
+        Engine.RunUntil(() => Scene != "world2", 10f);
+        Console.WriteLine("it walks left into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+        RunMap(() => Box(3) && Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f);
+        Console.WriteLine("it walks from the world's start through the canon to the last box: at {0}, current stage {1}", Pos(PlayerInMap.instance.transform), GameMngr.CurStageName);
+    }
+
+    // Walks as given, then waits until the portal has carried the player onto the box.
+    static void ThroughPortal(string portal, Action walk, StageBox to) {
+        PlayerInMap player = PlayerInMap.instance;
+        walk();
+        RunMap(() => player.isInPortal, 10f);
+        string entry = Pos(player.transform);
+        RunMap(() => to.playerEntered && !player.isInPortal, 15f);
+        Console.WriteLine("into the {0} at {1}: carried to {2} on floor {3}, current stage {4}", portal, entry, Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName);
+    }
+
+    static void FallPortals() {
+        // As after clears of w2s1 and w2s2: the boxes after them are unlocked.
+        WorldManager.instance.GetStageInfo("w2s2").unlocked = WorldManager.instance.GetStageInfo("w2s3").unlocked = true;
+        PlayerInMap.instance.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
+        Engine.RunUntil(() => Scene == "world2", 10f);
+        RunMap(() => Box(1) && Box(1).playerEntered, 10f);
+        ThroughPortal("hole", () => TapBox(Box(2)), Box(2));
+        ThroughPortal("log path", () => TapBox(Box(3)), Box(3));
+        // The world loads again with w2s2 current, as after a return from that stage.
+        PlayerInMap player = PlayerInMap.instance;
+        GameMngr.UpdateCurrentStage(2, 2);
+        GameMngr.GoWorld();
+        Engine.RunUntil(() => PlayerInMap.instance != player && Box(2), 5f);
+        ThroughPortal("hole", () => { }, Box(2));
+        ThroughPortal("propeller cliff", () => TapBox(Box(1)), Box(3));
     }
     #endregion
 

@@ -387,19 +387,23 @@ public static class Scenes {
 
     #region World
     public static readonly Vector3[] BoxPositions = { new Vector3(-4f, -4f), new Vector3(6f, -4f), new Vector3(22f, 6f) };
+    public static readonly Vector3[] World2Boxes = { new Vector3(-4f, 6f), new Vector3(6f, -4f), new Vector3(22f, -14f) };
 
     /// <summary>
-    /// World n: the ground floor (y -5 to 5) and the sky floor (5 to 15) with their backgrounds,
+    /// World 1: the ground floor (y -5 to 5) and the sky floor (5 to 15) with their backgrounds,
     /// stage boxes 1 and 2 on the ground and the boss box 3 on the sky, a canon portal with its
     /// jump trigger right of stage 2 and a vine ladder portal left of stage 1, both from stage 2
     /// up to stage 3, the world change triggers at both ends, the map player left of stage 1, the
-    /// map camera and the swipe area.
+    /// map camera and the swipe area. World 2 has stage 1 on the sky, stage 2 on the ground and the
+    /// boss box on the underground floor (-15 to -5), with the falling portals between them instead of the canon and the ladder.
     /// </summary>
     static void BuildWorld(int world) {
+        Vector3[] positions = world == 2 ? World2Boxes : BoxPositions;
         GameObject manager = Make("WorldManager", Vector3.zero);
         WorldManager worldManager = manager.AddComponent<WorldManager>();
         ScreenMinMax bounds = Make("ScreenMinMax", Vector3.zero).AddComponent<ScreenMinMax>();
         bounds.ground = bounds.sky = true;
+        bounds.underground = world == 2;
         bounds.groundMin = Make("groundMin", new Vector3(-14f, -5f), bounds.transform).transform;
         bounds.groundMax = Make("groundMax", new Vector3(34f, 5f), bounds.transform).transform;
         bounds.skyMin = Make("skyMin", new Vector3(-14f, 5f), bounds.transform).transform;
@@ -412,22 +416,43 @@ public static class Scenes {
         follow.ySmoothBtwFloorSlow = 2f;
         worldManager.cameraFollow = follow;
         worldManager.worldTriggers.Add(WorldTrigger("nextWorld", new Vector3(32f, 5.75f), 1));
-        worldManager.worldTriggers.Add(WorldTrigger("prvWorld", new Vector3(-12f, -4.25f), -1));
+        worldManager.worldTriggers.Add(WorldTrigger("prvWorld", new Vector3(-12f, positions[0].y - 0.25f), -1));
         manager.SetActive(true);
         bounds.gameObject.SetActive(true);
         cam.SetActive(true);
 
         Floor("map_ground", world, new Vector3(10f, -4.5f), 48f, StageTheme.mountain).AddComponent<ColliderInSyncSpriteHeight>();
         Floor("map_sky", world, new Vector3(11f, 5.5f), 46f, StageTheme.sky);
-        StageBox[] boxes = new StageBox[BoxPositions.Length];
+        if (bounds.underground)
+            Floor("map_underground", world, new Vector3(10f, -14.5f), 48f, StageTheme.underground);
+        StageBox[] boxes = new StageBox[positions.Length];
         for (int i = 0; i < boxes.Length; i++)
-            boxes[i] = StageBoxAt(world, i + 1, BoxPositions[i]);
+            boxes[i] = StageBoxAt(world, i + 1, positions[i]);
         BossStage boss = boxes[2].gameObject.AddComponent<BossStage>();
-        boss.wayEndWorld = Piece("wayEndWorld", BoxPositions[2] + new Vector3(1.5f, 0.1f), boxes[2].transform, true).transform;
-        boss.wayEndWorld_extend = Piece("wayEndWorld_extend", BoxPositions[2] + new Vector3(3f, 0.1f), boxes[2].transform).transform;
+        boss.wayEndWorld = Piece("wayEndWorld", positions[2] + new Vector3(1.5f, 0.1f), boxes[2].transform, true).transform;
+        boss.wayEndWorld_extend = Piece("wayEndWorld_extend", positions[2] + new Vector3(3f, 0.1f), boxes[2].transform).transform;
         foreach (StageBox box in boxes)
             box.gameObject.SetActive(true);
 
+        if (world == 2)
+            FallPortals(boxes);
+        else
+            CanonAndLadder(world, boxes);
+        foreach (WorldChangeTrigger trigger in worldManager.worldTriggers)
+            trigger.gameObject.SetActive(true);
+
+        GameObject scroll = Make("MapScroll", new Vector3(10f, 5f, 1f));
+        Box(scroll, new Vector2(50f, 22f), true);
+        scroll.AddComponent<ScrollController>();
+        scroll.SetActive(true);
+        GameObject sign = Make("WorldSign", new Vector3(-7f, 3f));
+        Art(sign, 2f, 1f);
+        sign.AddComponent<FixedSizeObject>();
+        sign.SetActive(true);
+        MapPlayer(new Vector3(-8f, positions[0].y + GameMngr.redyHeight / 2f + 0.015f)).gameObject.SetActive(true);
+    }
+
+    static void CanonAndLadder(int world, StageBox[] boxes) {
         // The canon stands on the ground; the jump trigger before it throws the player in, and it
         // shoots the player up onto the sky floor.
         StagePortal canon = Portal("canonPortal", StagePortalType.canon, new Vector3(12f, -3.5f), new Vector2(1f, 1f), boxes[1], boxes[2]);
@@ -457,18 +482,18 @@ public static class Scenes {
         vine.ladderEndPos = Make("ladderEndPos", new Vector3(-10f, 6f), ladder.actionTrigger).transform;
         canon.gameObject.SetActive(true);
         ladder.gameObject.SetActive(true);
-        foreach (WorldChangeTrigger trigger in worldManager.worldTriggers)
-            trigger.gameObject.SetActive(true);
+    }
 
-        GameObject scroll = Make("MapScroll", new Vector3(10f, 5f, 1f));
-        Box(scroll, new Vector2(50f, 22f), true);
-        scroll.AddComponent<ScrollController>();
-        scroll.SetActive(true);
-        GameObject sign = Make("WorldSign", new Vector3(-7f, 3f));
-        Art(sign, 2f, 1f);
-        sign.AddComponent<FixedSizeObject>();
-        sign.SetActive(true);
-        MapPlayer(new Vector3(-8f, -4f + GameMngr.redyHeight / 2f + 0.015f)).gameObject.SetActive(true);
+    // World 2: a hole in the sky floor right of stage 1 down to stage 2; from stage 2 down to the
+    // boss box underground, a log path on its right and a propeller cliff on its left.
+    static void FallPortals(StageBox[] boxes) {
+        Portal("holePortal", StagePortalType.hole, new Vector3(1f, 5.75f), new Vector2(1f, 0.5f), boxes[0], boxes[1]).gameObject.SetActive(true);
+        Portal("propellerCliffPortal", StagePortalType.propellerCliff, new Vector3(-2f, -4.25f), new Vector2(1f, 0.5f), boxes[1], boxes[2]).gameObject.SetActive(true);
+        StagePortal log = Portal("logpathPortal", StagePortalType.logpath, new Vector3(12f, -4.25f), new Vector2(1f, 0.5f), boxes[1], boxes[2]);
+        PortalActionTrigger logTrigger = log.actionTrigger.GetComponent<PortalActionTrigger>();
+        logTrigger.validPlayerDirY = -1;
+        logTrigger.playerPos = Make("playerPos", new Vector3(12f, -4f), log.actionTrigger).transform;
+        log.gameObject.SetActive(true);
     }
 
     // The vine brick template, under the managers' inactive prefab holder.

@@ -206,8 +206,14 @@ public class GameMngr : MonoBehaviourExtend {
         instance.Fader.FadeTo("world" + CurWorld);
     }
 
+    /// <summary>
+    /// Going back starts at the last stage of a ten-stage world: a world with fewer stages starts at
+    /// its last one (its boxes saved their stage infos when it was shown).
+    /// </summary>
     public static void ChangeWorld(int world, int startStage) {
-        UpdateCurrentStage(world, startStage);
+        int lastStage = 0;
+        Info.stageInfos.FindAll(s => s.worldNum == world).ForEach(s => lastStage = Mathf.Max(lastStage, s.stageNum));
+        UpdateCurrentStage(world, lastStage > 0 && lastStage < startStage ? lastStage : startStage);
         GoWorld();
     }
 
