@@ -3,8 +3,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class WorldTests {
-    static StageInfo Saved(int stage, bool cleared, int score = 0) {
-        return new StageInfo() { stageName = "w1s" + stage, worldNum = 1, stageNum = stage, unlocked = true, cleared = cleared, score = score };
+    static StageInfo Saved(int stage, bool cleared, int score = 0, int world = 1) {
+        return new StageInfo() { stageName = "w" + world + "s" + stage, worldNum = world, stageNum = stage, unlocked = true, cleared = cleared, score = score };
     }
 
     // A fresh game with these stages saved and that current stage, loading world 1 as the title's
@@ -18,11 +18,11 @@ public class WorldTests {
     }
 
     // The game started again, from what it saved.
-    static void Restart() {
+    static void Restart(string world = "world1") {
         GameMngr.Save();
         Engine.Reset();
         Scenes.Register();
-        SceneManager.LoadScene("world1");
+        SceneManager.LoadScene(world);
         Engine.Step(2);
     }
 
@@ -96,6 +96,23 @@ public class WorldTests {
         player.GoMoveTo(new Vector3(-10f, 0f));
         Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 15f));
         Assert.Equal("w1s3", GameMngr.CurStageName);
+
+        // World 2: the hole in the sky down to stage 2, then from there the log path on the right
+        // or the propeller cliff on the left down to stage 3 underground; a used portal closes.
+        GameMngr.StageInfos.AddRange(new[] { Saved(2, false, 0, 2), Saved(3, false, 0, 2) });
+        GameMngr.UpdateCurrentStage(2, 1);
+        foreach (string walk in new[] { "logpath", "propellerCliff" }) {
+            Restart("world2");
+            player = PlayerInMap.instance;
+            Assert.True(Program.RunMap(() => Program.Box(1).playerEntered, 10f));
+            Program.TapBox(Program.Box(2));
+            Assert.True(Program.RunMap(() => Program.Box(2).playerEntered && !player.isInPortal, 15f));
+            Assert.Equal(new object[] { 0, "w2s2", false }, new object[] { player.PlayerFloor, GameMngr.CurStageName, GameObject.Find("holePortal").GetComponent<StagePortal>().IsPortalActive });
+            player.GoMoveTo(new Vector3(walk == "logpath" ? 20f : -4f, 0f));
+            Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 15f));
+            Assert.Equal(new object[] { -1, "w2s3", false }, new object[] { player.PlayerFloor, GameMngr.CurStageName, GameObject.Find(walk + "Portal").GetComponent<StagePortal>().IsPortalActive });
+            GameMngr.UpdateCurrentStage(2, 1);
+        }
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -109,6 +126,16 @@ public class WorldTests {
         player.GoMoveTo(next.transform.position + Vector3.right);
         Assert.True(Engine.RunUntil(() => Play.Scene == "world2", 5f));
         Assert.Equal("w2s1", GameMngr.CurStageName);
+
+        // Back: standing on stage 1 opens the trigger to world 1, which starts at its last box.
+        Engine.Step();
+        WorldChangeTrigger prv = GameObject.Find("prvWorld").GetComponent<WorldChangeTrigger>();
+        Assert.False(prv.IsActive);
+        Assert.True(Program.RunMap(() => prv.IsActive, 10f));
+        PlayerInMap.instance.GoMoveTo(prv.transform.position);
+        Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
+        Assert.Equal("w1s3", GameMngr.CurStageName);
+        Assert.True(Program.RunMap(() => Program.Box(3) && Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
         Assert.Empty(Engine.Exceptions);
     }
 
