@@ -902,6 +902,8 @@ public static class Program {
         Console.WriteLine("the canon carries it to {0} on floor {1}; current stage {2}, {3}", Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName, Cam());
         TapBox(Box(3));
         Engine.RunUntil(() => Scene != "world1", 5f);
+        Engine.RunFor(2f);
+        Console.WriteLine("stage w1s3 ({0}): {1}", StageManager.instance.GetCurTheme(), Music(SoundManager.instance.bgmSource));
         ClearStageAndReturn(42, false);
         WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
         RunMap(() => Shown("reviewAlert"), 15f);

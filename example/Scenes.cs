@@ -541,7 +541,8 @@ public static class Scenes {
         GameObject go = Make("w" + world + "s" + stage, position);
         StageBox box = go.AddComponent<StageBox>();
         box.stageName = go.name;
-        box.stageTheme = StageTheme.mountain;
+        // A box takes the theme of its floor.
+        box.stageTheme = position.y > 5f ? StageTheme.sky : position.y < -5f ? StageTheme.underground : StageTheme.mountain;
         box.boss = stage == BoxPositions.Length;
         // The boss's stage asks for a review after its clear.
         box.suggestReview = box.boss;
