@@ -658,6 +658,8 @@ public static class Scenes {
         boss.bodyCollider = boss.canKillEnemyCollider = boss.footCollider = body;
         boss.canKillEnemyOffsetY = 0.5f;
         boss.groundCheck = Make("groundCheck", new Vector3(25f, 0f), go.transform).transform;
+        // A head caught under the boss dies there.
+        Box(Make("playerKillZone", new Vector3(25f, 0f), go.transform), new Vector2(1.6f, 0.4f), true).gameObject.AddComponent<PlayerKillTrigger>();
         boss.groundRadius = 0.1f;
         boss.movePointL = Make("movePointL", new Vector3(11f, 1f), go.transform).transform;
         boss.movePointR = Make("movePointR", new Vector3(29f, 1f), go.transform).transform;
