@@ -86,6 +86,23 @@ public static class Program {
         Console.WriteLine("== Boss fight in stage w1s3, as the girl");
         StartStage(PlayerCharacterState.girl, "w1s3");
         BossFight();
+
+        Console.WriteLine("== A new game: from the map into stage w1s1; help on its first play");
+        NewGame();
+        EnterStage(1);
+        Help();
+        Console.WriteLine("== The warp pipe");
+        Warp();
+        Console.WriteLine("== The log path");
+        LogPath();
+        Console.WriteLine("== The ending flag and stone, back to the map");
+        Ending(false);
+        Console.WriteLine("== Second play: no help, all candies, running, a score of 100");
+        EnterStage(1);
+        SecondPlay();
+        Console.WriteLine("== Third play: the stage clear trigger");
+        EnterStage(1);
+        ClearTrigger();
     }
 
     static void StartTitle() {
@@ -1020,6 +1037,165 @@ public static class Program {
         float x = player.transform.position.x;
         Hold(3f, KeyCode.RightArrow);
         Console.WriteLine("walked right from x {0:F2} through the open exit to x {1:F2}", x, player.transform.position.x);
+    }
+    #endregion
+
+    #region Stage end
+    // A new game as after installing: no save, the map of world 1, the player on the first box.
+    public static void NewGame() {
+        Directory.Delete(Application.persistentDataPath, true);
+        StartWorld();
+        Engine.RunUntil(() => Box(1).playerEntered, 5f);
+    }
+
+    // Taps the box the player stands on and plays until the stage's fade-in has ended.
+    public static void EnterStage(int stage) {
+        TapBox(Box(stage));
+        Engine.RunUntil(() => Scene.StartsWith("w" + GameMngr.CurWorld + "s"), 5f);
+        Engine.RunUntil(() => !GameMngr.instance.GetComponent<ScreenFader>().IsFading, 5f);
+    }
+
+    public static string HelpPage() {
+        return GameObject.Find("helpPanel").GetComponent<Image>().sprite.name;
+    }
+
+    static void Help() {
+        PlayerController player = PlayerController.instance;
+        Console.WriteLine("stage {0}, played {1} times before", Scene, StageManager.instance.Playtimes);
+        Teleport(Scenes.HelpX - 3f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => !GameMngr.IsPlaying, 3f);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Engine.Step();
+        Console.WriteLine("walked to x {0:F2}: help panel open {1} at page {2}, game paused {3}, {4}", player.transform.position.x, Shown("helpPanel"), HelpPage(), !GameMngr.IsPlaying, player.MoveState);
+        float x = player.transform.position.x;
+        Engine.RunFor(1f);
+        Console.WriteLine("1 s later: player moved {0:F2}, time shown {1}", player.transform.position.x - x, Hud(GameInfoNumber.InfoType.time));
+        ClickUi("btnHelpPage2");
+        Console.WriteLine("page 2 button: page {0}", HelpPage());
+        ClickUi("btnHelpPage1");
+        Console.WriteLine("page 1 button: page {0}", HelpPage());
+        Swipe(new Vector2(1500f, 540f), new Vector2(500f, 540f), 10);
+        Console.WriteLine("swiped leftwards: page {0}", HelpPage());
+        Swipe(new Vector2(500f, 540f), new Vector2(1500f, 540f), 10);
+        Console.WriteLine("swiped rightwards: page {0}", HelpPage());
+        ClickUi("btnHelpClose");
+        Console.WriteLine("close button: help panel open {0}, game paused {1}", Shown("helpPanel"), !GameMngr.IsPlaying);
+        Engine.RunFor(1f);
+        Print("1 s later");
+    }
+
+    // The screen's darkness: the fader's alpha, the last colour drawn.
+    static float Dark() {
+        return GUI.color.a;
+    }
+
+    static void Warp() {
+        PlayerController player = PlayerController.instance;
+        Teleport(Scenes.WarpInX, 4f, 0f);
+        Engine.RunUntil(() => player.IsWarping, 3f);
+        Console.WriteLine("dropped onto the pipe: warping at {0}, screen darkness {1:F2}", Pos(player.transform), Dark());
+        Engine.RunUntil(() => !player.Rb2dSimulated, 3f);
+        Console.WriteLine("faded out to {0:F2}: the player is moved to {1}, camera to {2}", Dark(), Pos(player.transform), Pos(Camera.main.transform));
+        Engine.RunUntil(() => player.Velocity.y > 0f, 3f);
+        Console.WriteLine("the exit pushes the player out: velocity ({0:F2}, {1:F2}), screen darkness {2:F2}", player.Velocity.x, player.Velocity.y, Dark());
+        Engine.RunUntil(() => !player.IsWarping, 3f);
+        Engine.RunUntil(() => player.Grounded, 3f);
+        Engine.RunFor(0.5f);
+        Console.WriteLine("warp over: player at {0}, screen darkness {1:F2}", Pos(player.transform), Dark());
+    }
+
+    static void LogPath() {
+        PlayerController player = PlayerController.instance;
+        Teleport(Scenes.LogPathX - 2f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.RunUntil(() => player.IsOnLogPath, 3f);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Console.WriteLine("walked into the log's mouth: on the log path at {0}, masked {1}, pad locked {2}", Pos(player.transform), GameObject.Find("logPath").GetComponent<LogPathEntree>().IsPlayerMaskOn, player.LockControllPad);
+        float top = float.MinValue;
+        bool moved = Engine.RunUntil(() => (top = Mathf.Max(top, player.transform.position.y)) > 0f && !player.IsOnLogPath, 10f);
+        Console.WriteLine("carried over the wall (top y {0:F2}), let out {1} at {2} with velocity ({3:F2}, {4:F2})", top, moved, Pos(player.transform), player.Velocity.x, player.Velocity.y);
+        Engine.RunUntil(() => player.Grounded, 3f);
+        Engine.RunFor(0.3f);
+        Print("landed after the log path");
+    }
+
+    // Runs (or walks) right from x and jumps at jumpX under the stone.
+    static float RunAndJump(float x, bool run, float jumpX) {
+        PlayerController player = PlayerController.instance;
+        Teleport(x, 0.7f, 0.2f);
+        float top = 0f, flagTop = 0f;
+        Input.SetKey(KeyCode.RightArrow, true);
+        Input.SetKey(KeyCode.F, run);
+        Engine.RunUntil(() => {
+            float speed = Mathf.Abs(player.Velocity.x);
+            if (player.EnterStageEnding)
+                flagTop = Mathf.Max(flagTop, speed);
+            else
+                top = Mathf.Max(top, speed);
+            return player.transform.position.x >= jumpX;
+        }, 5f);
+        Input.SetKey(KeyCode.Space, true);
+        Engine.RunUntil(() => player.TouchEndingStone, 1f);
+        Input.SetKey(KeyCode.Space, false);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Input.SetKey(KeyCode.F, false);
+        Console.WriteLine("{0} right: top speed {1:F2} before the flag, {2:F2} after it; stone hit {3} at head x {4:F2}", run ? "ran" : "walked", top, flagTop, player.TouchEndingStone, player.HeadCollider.bounds.center.x);
+        return top;
+    }
+
+    static string Digits() {
+        return string.Join(" ", Array.ConvertAll(new[] { "scoreLeft", "scoreCenter", "scoreRight" }, d => {
+            Sprite sprite = GameObject.Find(d).GetComponent<SpriteRenderer>().sprite;
+            return sprite ? sprite.name : "-";
+        }));
+    }
+
+    // After the stone: the score, the clear, the way back to the map and the box's clear there.
+    static void Ending(bool run) {
+        PlayerController player = PlayerController.instance;
+        int lives = GameMngr.PlayerLife;
+        RunAndJump(Scenes.LogExitX + 1f, run, run ? Scenes.StoneX - 1.4f : Scenes.StoneX - 1.1f);
+        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        Engine.RunFor(0.5f);
+        Console.WriteLine("digits spinning: {0}; music fading {1}", Digits(), SoundManager.instance.bgmSource.volume < 1f);
+        Engine.RunUntil(() => player.Score > 0, 3f);
+        Console.WriteLine("score {0} shown as {1}; lives {2} -> {3}; {4} cleared {5} times, score {6}, best {7}, candies {8}{9}{10}", player.Score, Digits(), lives, GameMngr.PlayerLife,
+            info.stageName, info.clearTimes, info.score, info.scoreMax, info.cottoncandy_red ? "R" : "-", info.cottoncandy_blue ? "B" : "-", info.cottoncandy_purple ? "P" : "-");
+        float x = player.transform.position.x;
+        Services.AdService.NextResult = Services.AdResult.Failed;
+        Engine.RunUntil(() => GameMngr.instance.GetComponent<ScreenFader>().IsFading, 10f);
+        Console.WriteLine("after the clear sound the player walked {0:F2} right; the stage ends (played {1} times)", player.transform.position.x - x, info.playtimes);
+        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
+        Console.WriteLine("scene {0}: the interstitial was shown {1}; stage just cleared {2}, lift score {3}", Scene, Services.AdService.NextResult == Services.AdResult.Finished, WorldManager.instance.IsStageDirty, WorldManager.instance.LiftScore);
+        Engine.Step();
+        PlayClear();
+        Engine.RunFor(1f);
+        Console.WriteLine(BoxState(Box(1)));
+        Console.WriteLine(BoxState(Box(2)));
+    }
+
+    static void SecondPlay() {
+        Console.WriteLine("stage {0}, played {1} times before", Scene, StageManager.instance.Playtimes);
+        Teleport(Scenes.HelpX - 1f, 0.7f);
+        Hold(1f, KeyCode.RightArrow);
+        Console.WriteLine("walked past the help trigger: help panel open {0}, game paused {1}", Shown("helpPanel"), !GameMngr.IsPlaying);
+        Teleport(Scenes.CandyX - 1.5f, 0.7f);
+        Hold(1f, KeyCode.RightArrow);
+        Console.WriteLine("walked through the red candy: candies {0}", string.Join(" ", PlayerController.instance.Cottoncandy));
+        Ending(true);
+    }
+
+    static void ClearTrigger() {
+        PlayerController player = PlayerController.instance;
+        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        Teleport(Scenes.ClearTriggerX, Scenes.ClearTriggerY + 2f, 0f);
+        Engine.RunUntil(() => info.clearTimes == 3, 3f);
+        Console.WriteLine("fell into the clear trigger: {0} cleared {1} times, score {2}, best {3}; fading {4}", info.stageName, info.clearTimes, info.score, info.scoreMax, GameMngr.instance.GetComponent<ScreenFader>().IsFading);
+        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
+        Engine.Step();
+        PlayClear();
+        Console.WriteLine("scene {0}: {1}", Scene, BoxState(Box(1)));
     }
     #endregion
 }

@@ -147,6 +147,7 @@ public static class Scenes {
         UiButton("btnOptionClose", option.transform, new Vector2(1400f, 830f), () => menu.SetActiveUserOption(false));
         menu.userOption = option;
         menu.userOptionManager = options;
+        options.helpManager = HelpPanel(ui);
 
         menu.reviewAlert = Ui("reviewAlert", ui, new Vector2(960f, 540f), new Vector2(800f, 400f));
         UiButton("btnReviewLater", menu.reviewAlert.transform, new Vector2(960f, 420f), () => menu.SetActiveReviewAlert(false));
@@ -422,6 +423,8 @@ public static class Scenes {
         StageBox[] boxes = new StageBox[BoxPositions.Length];
         for (int i = 0; i < boxes.Length; i++)
             boxes[i] = StageBoxAt(world, i + 1, BoxPositions[i]);
+        // An interstitial shows on the way back from stage 1.
+        boxes[0].showAd = true;
         BossStage boss = boxes[2].gameObject.AddComponent<BossStage>();
         boss.wayEndWorld = Piece("wayEndWorld", BoxPositions[2] + new Vector3(1.5f, 0.1f), boxes[2].transform, true).transform;
         boss.wayEndWorld_extend = Piece("wayEndWorld_extend", BoxPositions[2] + new Vector3(3f, 0.1f), boxes[2].transform).transform;
@@ -691,7 +694,7 @@ public static class Scenes {
     /// one-way platform, a wall, the stage camera inside its outline, a parallax layer and the player.
     /// </summary>
     static void BuildStage() {
-        StageBase(new Vector3(0f, 3f), -20f, 150f);
+        StageBase(new Vector3(0f, 3f), -20f, 210f);
         GameObject slope = Make("Slope", Vector3.zero, null, "Slope");
         slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(20f, 0f), new Vector2(32f, 3f) };
         Tagged(slope, "Ground").SetActive(true);
@@ -711,6 +714,7 @@ public static class Scenes {
         StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
         parallax.SetActive(true);
         StageObjects(PlayerController.instance);
+        StageEndParts();
     }
 
     /// <summary>
@@ -894,12 +898,7 @@ public static class Scenes {
             coin.SetActive(true);
         }
 
-        GameObject candy = Make("cottoncandy_red", new Vector3(CandyX, 0.6f));
-        Art(candy, 0.6f, 0.6f);
-        candy.AddComponent<Animator>();
-        Box(candy, new Vector2(0.6f, 0.6f), true);
-        candy.AddComponent<CottonCandy>().candyColor = CottonCandy.CottoncandyColor.red;
-        candy.SetActive(true);
+        Candy("cottoncandy_red", CandyX, CottonCandy.CottoncandyColor.red);
 
         GameObject water = Make("catWaterActionTrigger", new Vector3(WaterX, 0.5f));
         Art(water, 1f, 1f);
@@ -1138,6 +1137,127 @@ public static class Scenes {
         item.colTrigger.isTrigger = true;
         item.groundCheck = Make("groundCheck", new Vector3(0f, -0.25f), go.transform).transform;
         return go;
+    }
+    #endregion
+
+    #region Stage end
+    // Where the stage end parts stand in w1s1, right of the stage objects, on the ground (top y 0).
+    public const float HelpX = 153f, WarpInX = 158f, WarpOutX = 166f, LogPathX = 172f, LogWallX = 177f, LogExitX = 181f;
+    public const float BlueCandyX = 183.5f, FlagX = 186f, StoneX = 192f, StoneBottom = 2.5f, ClearTriggerX = 200f, ClearTriggerY = 8f;
+
+    /// <summary>
+    /// The help trigger, a warp pipe down with its exit pipe, a log path through a high wall, the
+    /// ending flag and stone, and a stage clear trigger up in the sky.
+    /// </summary>
+    static void StageEndParts() {
+        GameObject help = Make("HelpTrigger", new Vector3(HelpX, 1f));
+        help.AddComponent<HelpTrigger>().popupPage = 1;
+        help.SetActive(true);
+
+        // The player falls into the pipe's mouth and comes out on top of the exit pipe.
+        Tagged(Solid("warpPipe", new Vector3(WarpInX, 1f), new Vector2(1.6f, 2f), "Ground"), "Ground");
+        Tagged(Solid("exitPipe", new Vector3(WarpOutX, 1f), new Vector2(1.6f, 2f), "Ground"), "Ground");
+        GameObject exit = Make("warpExit", new Vector3(WarpOutX, 2f));
+        Box(exit, new Vector2(1f, 0.5f), true).offset = new Vector2(0f, 0.25f);
+        WarpTriggerEnd warpEnd = exit.AddComponent<WarpTriggerEnd>();
+        warpEnd.playerForce = new Vector2(3f, 8f);
+        warpEnd.camPos = Make("camPos", new Vector3(WarpOutX, 3f), exit.transform).transform;
+        GameObject warp = Make("warpEntrance", new Vector3(WarpInX, 2.3f));
+        Box(warp, new Vector2(1f, 0.6f), true);
+        warp.AddComponent<WarpTriggerStart>().warpTo = exit.transform;
+        exit.SetActive(true);
+        warp.SetActive(true);
+
+        // The log lies in the wall: entered from its left mouth, it carries the player over to its
+        // right end.
+        Tagged(Solid("logWall", new Vector3(LogWallX, 3f), new Vector2(1f, 6f), "Ground"), "Ground");
+        GameObject log = Make("logPath", new Vector3(LogPathX + 1f, 0.6f));
+        Art(log, 1.5f, 1.5f);
+        LogPathEntree entree = log.AddComponent<LogPathEntree>();
+        entree.activeLogpath = true;
+        entree.entreeDirection = Directions.left;
+        entree.speed = 6f;
+        GameObject mouth = Make("entreeCollider", new Vector3(LogPathX, 0f), log.transform, "Ground");
+        mouth.AddComponent<EdgeCollider2D>().points = new[] { Vector2.zero, new Vector2(0f, 1.4f) };
+        mouth.AddComponent<LogPathEntreeCollider>();
+        entree.entreeCollider = mouth.transform;
+        entree.playerMask = Make("playerMask", log.transform.position, log.transform).transform;
+        entree.playerMask.gameObject.AddComponent<SpriteMask>();
+        entree.entreeTrigger = LogTrigger("entreeTrigger", new Vector3(LogPathX + 0.5f, 0.75f), new Vector2(1f, 1.3f), log.transform);
+        entree.startTrigger = LogTrigger("startTrigger", log.transform.position, new Vector2(0.6f, 0.6f), log.transform);
+        GameObject logEnd = Make("logExit", new Vector3(LogExitX, 0.75f));
+        Art(logEnd, 1.5f, 1.5f);
+        entree.exitTrigger = LogTrigger("exitTrigger", new Vector3(LogExitX - 0.5f, 1f), new Vector2(0.6f, 2f), logEnd.transform);
+        entree.exitTrigger.triggerType = LogPathTriggerType.exit;
+        entree.exitTrigger.playerAddForce = new Vector2(4f, 4f);
+        entree.exitTrigger.playerMask = Make("playerMask", logEnd.transform.position, logEnd.transform).transform;
+        entree.exitTrigger.playerMask.gameObject.AddComponent<SpriteMask>();
+        logEnd.AddComponent<LogPathExit>().exitTrigger = entree.exitTrigger;
+        Art(Make("logConnector", new Vector3(LogWallX, 3f), log.transform), 2f, 1f).gameObject.AddComponent<LogPathConnector>();
+        Vector3[] points = { log.transform.position, new Vector3(LogWallX - 1f, 3f), new Vector3(LogWallX + 1f, 3f), new Vector3(LogExitX + 0.5f, 0.65f) };
+        entree.pathLineGroup = Make("logPathLine", Vector3.zero, log.transform).transform;
+        for (int i = 0; i < points.Length; i++) {
+            WayPoint point = Make("wayPoint" + i, points[i], entree.pathLineGroup).AddComponent<WayPoint>();
+            point.startPoint = i == 0;
+            point.endPoint = i == points.Length - 1;
+        }
+        log.SetActive(true);
+        logEnd.SetActive(true);
+
+        Candy("cottoncandy_blue", BlueCandyX, CottonCandy.CottoncandyColor.blue);
+        Candy("cottoncandy_purple", BlueCandyX + 1f, CottonCandy.CottoncandyColor.purple);
+        GameObject flag = Make("endingFlag", new Vector3(FlagX, 2f));
+        Art(flag, 0.5f, 4f);
+        Box(flag, new Vector2(0.5f, 4f), true);
+        flag.AddComponent<StageEndingEntree>();
+        flag.SetActive(true);
+        GameObject stone = Tagged(Make("endingStone", new Vector3(StoneX, StoneBottom + 0.75f), null, "Ground"), "Ground");
+        Art(stone, 2f, 1.5f);
+        Box(stone, new Vector2(2f, 1.5f));
+        StageEndingStone ending = stone.AddComponent<StageEndingStone>();
+        ending.stoneTheme = StageTheme.mountain;
+        ending.scoreLeft = Piece("scoreLeft", stone.transform.position + new Vector3(-0.3f, 1.5f), stone.transform).transform;
+        ending.scoreCenter = Piece("scoreCenter", stone.transform.position + new Vector3(0f, 1.5f), stone.transform).transform;
+        ending.scoreRight = Piece("scoreRight", stone.transform.position + new Vector3(0.3f, 1.5f), stone.transform).transform;
+        ending.scoreCalcTime = 1f;
+        ending.scoreEfxEndDelay = ending.clearEfxPlayDelay = ending.stageEndDelay = 0.3f;
+        stone.SetActive(true);
+
+        GameObject clear = Make("StageClearTrigger", new Vector3(ClearTriggerX, ClearTriggerY));
+        Box(clear, new Vector2(2f, 1f), true);
+        clear.AddComponent<StageClearTrigger>();
+        clear.SetActive(true);
+    }
+
+    public static void Candy(string name, float x, CottonCandy.CottoncandyColor color) {
+        GameObject candy = Make(name, new Vector3(x, 0.6f));
+        Art(candy, 0.6f, 0.6f);
+        candy.AddComponent<Animator>();
+        Box(candy, new Vector2(0.6f, 0.6f), true);
+        candy.AddComponent<CottonCandy>().candyColor = color;
+        candy.SetActive(true);
+    }
+
+    static LogPathTrigger LogTrigger(string name, Vector3 position, Vector2 size, Transform parent) {
+        GameObject go = Make(name, position, parent);
+        Box(go, size, true);
+        return go.AddComponent<LogPathTrigger>();
+    }
+
+    /// <summary>
+    /// The help panel of two pages, its page buttons and its close button; it opens paused from a
+    /// stage's help trigger.
+    /// </summary>
+    static HelpManager HelpPanel(Transform ui) {
+        SpriteInventory.instance.help = Sheet("help", 2);
+        GameObject panel = Ui("helpPanel", ui, new Vector2(960f, 540f), new Vector2(1400f, 800f));
+        HelpManager help = panel.AddComponent<HelpManager>();
+        help.helpPanel = panel;
+        help.btnClose = UiButton("btnHelpClose", panel.transform, new Vector2(1580f, 860f));
+        help.btnPage1 = UiButton("btnHelpPage1", panel.transform, new Vector2(760f, 220f));
+        help.btnPage2 = UiButton("btnHelpPage2", panel.transform, new Vector2(1160f, 220f));
+        panel.SetActive(false);
+        return help;
     }
     #endregion
 }

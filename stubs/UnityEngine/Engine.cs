@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Stand-in only: runs frames headless. One frame: pending Starts; fixed steps (FixedUpdate, Physics2D.Simulate,
-    /// WaitForFixedUpdate); UI pointer events; Update; coroutines; mouse messages; LateUpdate; OnGUI; deferred destroys; a pending scene load.
+    /// WaitForFixedUpdate); UI pointer events; Update; coroutines; mouse messages; LateUpdate; OnGUI twice (layout, repaint); deferred destroys; a pending scene load.
     /// </summary>
     public static class Engine
     {
@@ -94,6 +94,8 @@ namespace UnityEngine
                 CoroutineRunner.RunPass();
                 MouseMessages();
                 Pass(Msg.LateUpdate);
+                // OnGUI runs for a layout and a repaint event each frame, as the engine sends them.
+                Pass(Msg.OnGUI);
                 Pass(Msg.OnGUI);
                 ProcessDestroys();
                 SceneManager.ProcessPendingLoad();
