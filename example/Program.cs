@@ -1055,6 +1055,10 @@ public static class Program {
         Engine.RunUntil(() => !GameMngr.instance.GetComponent<ScreenFader>().IsFading, 5f);
     }
 
+    public static StageInfo StageInfoOf(string stage) {
+        return GameMngr.StageInfos.Find(s => s.stageName == stage);
+    }
+
     public static string HelpPage() {
         return GameObject.Find("helpPanel").GetComponent<Image>().sprite.name;
     }
@@ -1120,8 +1124,11 @@ public static class Program {
         Print("landed after the log path");
     }
 
+    public const float WalkJumpX = Scenes.StoneX - 1.1f, RunJumpX = Scenes.StoneX - 1.4f;
+
     // Runs (or walks) right from x and jumps at jumpX under the stone.
-    static float RunAndJump(float x, bool run, float jumpX) {
+    // Returns the top speeds before and after the ending flag.
+    public static Vector2 RunAndJump(float x, bool run, float jumpX) {
         PlayerController player = PlayerController.instance;
         Teleport(x, 0.7f, 0.2f);
         float top = 0f, flagTop = 0f;
@@ -1141,7 +1148,7 @@ public static class Program {
         Input.SetKey(KeyCode.RightArrow, false);
         Input.SetKey(KeyCode.F, false);
         Console.WriteLine("{0} right: top speed {1:F2} before the flag, {2:F2} after it; stone hit {3} at head x {4:F2}", run ? "ran" : "walked", top, flagTop, player.TouchEndingStone, player.HeadCollider.bounds.center.x);
-        return top;
+        return new Vector2(top, flagTop);
     }
 
     static string Digits() {
@@ -1155,8 +1162,8 @@ public static class Program {
     static void Ending(bool run) {
         PlayerController player = PlayerController.instance;
         int lives = GameMngr.PlayerLife;
-        RunAndJump(Scenes.LogExitX + 1f, run, run ? Scenes.StoneX - 1.4f : Scenes.StoneX - 1.1f);
-        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        RunAndJump(Scenes.LogExitX + 1f, run, run ? RunJumpX : WalkJumpX);
+        StageInfo info = StageInfoOf(Scene);
         Engine.RunFor(0.5f);
         Console.WriteLine("digits spinning: {0}; music fading {1}", Digits(), SoundManager.instance.bgmSource.volume < 1f);
         Engine.RunUntil(() => player.Score > 0, 3f);
@@ -1188,7 +1195,7 @@ public static class Program {
 
     static void ClearTrigger() {
         PlayerController player = PlayerController.instance;
-        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
+        StageInfo info = StageInfoOf(Scene);
         Teleport(Scenes.ClearTriggerX, Scenes.ClearTriggerY + 2f, 0f);
         Engine.RunUntil(() => info.clearTimes == 3, 3f);
         Console.WriteLine("fell into the clear trigger: {0} cleared {1} times, score {2}, best {3}; fading {4}", info.stageName, info.clearTimes, info.score, info.scoreMax, GameMngr.instance.GetComponent<ScreenFader>().IsFading);

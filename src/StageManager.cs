@@ -60,7 +60,8 @@ public class StageManager : MonoBehaviourExtend {
     void Awake() {
         instance = this;
         stageName = SceneManager.GetActiveScene().name;
-        stageInfo = WorldMngr ? WorldMngr.GetStageInfo(stageName) : null;
+        // A stage started without its world still finds its saved record.
+        stageInfo = GameMngr.StageInfos.Find(s => s.stageName == stageName);
         if (stageInfo == null) {
             stageInfo = new StageInfo() { stageName = stageName, worldNum = stageName.GetWorldNum(), stageNum = stageName.GetStageNum(), stageTheme = (int)StageTheme.mountain };
             GameMngr.StageInfos.Add(stageInfo);
