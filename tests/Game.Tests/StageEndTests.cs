@@ -39,7 +39,10 @@ public class StageEndTests {
         Assert.True(info.cleared && info.cottoncandyCompleted);
         Assert.Equal(100, info.scoreMax);
 
+        // Stage 1 shows an interstitial on the way back; a failed one lets the world load too.
+        Services.AdService.NextResult = Services.AdResult.Failed;
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 10f));
+        Assert.Equal(Services.AdResult.Finished, Services.AdService.NextResult);
         Assert.True(WorldManager.instance.IsStageDirty && WorldManager.instance.LiftScore);
         Engine.Step();
         Program.PlayClear();
