@@ -428,18 +428,12 @@ public static class Program {
         TouchPads(false, "down");
         Engine.Step();
         Console.WriteLine("down pad lifted: head collider on {0}", player.HeadCollider.enabled);
-        // As a ladder's trigger does while the player stands in it.
-        player.CanClimb = true;
+        GrowVine();
+        Teleport(Scenes.LadderBrickX, 3.7f);
         TouchPads(true, "up");
         Hold(0.3f);
-        Console.WriteLine("up pad at a ladder: {0}, vertical speed {1:F2}", player.MoveState, player.Velocity.y);
+        Console.WriteLine("up pad at the vine: {0}, vertical speed {1:F2}", player.MoveState, player.Velocity.y);
         TouchPads(false, "up");
-        player.CanClimb = false;
-        Engine.RunUntil(() => player.Grounded, 3f);
-        TouchPads(true, "shoot");
-        Console.WriteLine("shoot pad touched: the player reads shoot held {0}", GameMngr.IsTouchingShoot);
-        TouchPads(false, "shoot");
-        Engine.RunFor(0.5f);
 
         Vector3 home = PadPoint("run");
         y = player.transform.position.y;
@@ -448,6 +442,11 @@ public static class Program {
         TouchPads(false, "jump");
         Engine.RunFor(0.5f);
         Console.WriteLine("finger lifted: jump held {0}, run pad back home {1}", GameMngr.IsTouchingJump, Vector3.Distance(PadPoint("run"), home) < 1f);
+        StartStage(PlayerCharacterState.squirrel);
+        Teleport(Scenes.AcornWallX - 3f, 0.7f);
+        TouchPads(true, "shoot");
+        TouchPads(false, "shoot");
+        Console.WriteLine("the squirrel touches the shoot pad: an acorn flies {0}", GameObject.Find("shootingItem_acorn") != null);
 
         ClickUi("btnOption");
         TouchPads(true, "right");

@@ -5,7 +5,7 @@ using Xunit;
 
 public class MenuTests {
     [Fact]
-    public void PadsMoveRunClimbAndJumpAndTheRunPadDragsOntoJump() {
+    public void PadsMoveRunClimbJumpAndShootAndTheRunPadDragsOntoJump() {
         PlayerController player = Play.Stage(PlayerCharacterState.girl);
         Input.SetMouse(Program.PadPoint("left"), true);
         Program.Hold(0.3f);
@@ -20,14 +20,12 @@ public class MenuTests {
         Program.TouchPads(false, "right", "run");
         Assert.Equal(PlayerMoveState.idle, player.MoveState);
 
-        // As a ladder's trigger does while the player stands in it.
-        player.CanClimb = true;
+        Program.GrowVine();
+        Program.Teleport(Scenes.LadderBrickX, 3.7f);
         Program.TouchPads(true, "up");
         Program.Hold(0.3f);
         Assert.Equal(PlayerMoveState.climb, player.MoveState);
         Program.TouchPads(false, "up");
-        player.CanClimb = false;
-        Engine.RunUntil(() => player.Grounded, 3f);
 
         float y = player.transform.position.y;
         Vector3 home = Program.PadPoint("run");
@@ -38,6 +36,12 @@ public class MenuTests {
         Engine.RunFor(0.5f);
         Assert.False(GameMngr.IsTouchingJump);
         Assert.True(Vector3.Distance(Program.PadPoint("run"), home) < 1f);
+
+        Program.StartStage(PlayerCharacterState.squirrel);
+        Program.Teleport(Scenes.AcornWallX - 3f, 0.7f);
+        Program.TouchPads(true, "shoot");
+        Program.TouchPads(false, "shoot");
+        Assert.NotNull(GameObject.Find("shootingItem_acorn"));
         Assert.Empty(Engine.Exceptions);
     }
 
