@@ -23,9 +23,7 @@ public static class Program {
         TouchToStart();
 
         Console.WriteLine("== Touch to start again (opening watched)");
-        StartTitle();
-        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
-        TouchToStart();
+        StartFromTitle();
 
         Console.WriteLine("== Keyboard play in stage w1s1, as the girl");
         StartStage(PlayerCharacterState.girl);
@@ -74,16 +72,12 @@ public static class Program {
         CanonAndBoss();
         Console.WriteLine("== Saved progress, after the game is started again");
         int lives = GameMngr.PlayerLife;
-        StartTitle();
-        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
-        TouchToStart();
+        StartFromTitle();
         SavedProgress(lives);
         Console.WriteLine("== World change");
         WorldChange();
         Console.WriteLine("== World change back, after the game is started again in world 2");
-        StartTitle();
-        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
-        TouchToStart();
+        StartFromTitle();
         WorldChangeBack();
         Console.WriteLine("== Map portals in world 2: the hole, the log path and the propeller cliff");
         FallPortals();
@@ -123,11 +117,18 @@ public static class Program {
         ClearTrigger();
     }
 
-    static void StartTitle() {
+    /// <summary>
+    /// Starts the game from nothing on this scene, as the engine loads it, for one frame.
+    /// </summary>
+    public static void Load(string scene) {
         Engine.Reset();
         Scenes.Register();
-        SceneManager.LoadScene("title");
+        SceneManager.LoadScene(scene);
         Engine.Step();
+    }
+
+    static void StartTitle() {
+        Load("title");
     }
 
     static string Pos(Transform t) {
@@ -180,23 +181,23 @@ public static class Program {
         }
     }
 
+    // The game started again: the title until its touch button shows, then the touch.
+    static void StartFromTitle() {
+        StartTitle();
+        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
+        TouchToStart();
+    }
+
     static void TouchToStart() {
-        Vector3 button = Camera.main.WorldToScreenPoint(GameObject.Find("btnTouch").transform.position);
         Console.WriteLine("opening watched before: {0}", GameMngr.OpeningWatched);
-        Input.SetMouse(button, true);
-        Engine.Step();
-        Input.SetMouse(button, false);
-        Engine.Step();
+        Click(GameObject.Find("btnTouch").transform.position);
         Engine.RunUntil(() => SceneManager.GetActiveScene().name != "title", 5f);
         Console.WriteLine("opening watched after: {0}; scene: {1}", GameMngr.OpeningWatched, SceneManager.GetActiveScene().name);
     }
 
     public static void StartStage(PlayerCharacterState form, string scene = "w1s1") {
         GameMngr.CurPlayerCharacter = (int)form;
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene(scene);
-        Engine.Step();
+        Load(scene);
         Engine.RunFor(0.5f);
     }
 
@@ -331,10 +332,7 @@ public static class Program {
 
     #region Menus
     public static void StartWorld() {
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene("world1");
-        Engine.Step();
+        Load("world1");
         Engine.RunFor(0.5f);
     }
 
@@ -348,6 +346,11 @@ public static class Program {
         Engine.Step();
         Input.SetMouse(screen, false);
         Engine.Step();
+    }
+
+    // A click on a point of the world, where the main camera shows it.
+    public static void Click(Vector3 worldPosition) {
+        ClickAt(Camera.main.WorldToScreenPoint(worldPosition));
     }
 
     public static void ClickUi(string name) {
@@ -524,7 +527,7 @@ public static class Program {
 
     static void LifeUp() {
         int lives = GameMngr.PlayerLife;
-        ClickAt(Camera.main.WorldToScreenPoint(GameObject.Find("Life1UpBox").transform.position));
+        Click(GameObject.Find("Life1UpBox").transform.position);
         Engine.RunUntil(() => GameMngr.PlayerLife > lives, 3f);
         Console.WriteLine("1-up box clicked: rewarded ad watched, lives {0} -> {1}", lives, GameMngr.PlayerLife);
         Input.SetMouse(Vector3.zero, false);
@@ -782,17 +785,11 @@ public static class Program {
 
     // Taps the stage box where it shows, with the mouse.
     public static void TapBox(StageBox box) {
-        Vector3 screen = Camera.main.WorldToScreenPoint(box.stageBox.position);
-        Input.SetMouse(screen, true);
-        Engine.Step();
-        Input.SetMouse(screen, false);
-        Engine.Step();
+        Click(box.stageBox.position);
     }
 
     static void MapAndEnter() {
-        StartTitle();
-        Engine.RunUntil(() => GameObject.Find("btnTouch") != null, 30f);
-        TouchToStart();
+        StartFromTitle();
         PlayerInMap player = PlayerInMap.instance;
         Engine.Step();
         Engine.RunUntil(() => Box(1).playerEntered, 5f);

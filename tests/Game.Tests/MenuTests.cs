@@ -140,7 +140,7 @@ public class MenuTests {
         Play.Start("world1");
         Engine.RunFor(0.5f);
         int lives = GameMngr.PlayerLife;
-        Program.ClickAt(Camera.main.WorldToScreenPoint(GameObject.Find("Life1UpBox").transform.position));
+        Program.Click(GameObject.Find("Life1UpBox").transform.position);
         Assert.True(Engine.RunUntil(() => GameMngr.PlayerLife == lives + 1, 3f));
 
         // The pointer leaves the box, which holds the map player's input while it is over it.
@@ -163,7 +163,7 @@ public class MenuTests {
         Engine.RunFor(0.5f);
         int lives = GameMngr.PlayerLife;
         AdService.NextResult = AdResult.Skipped;
-        Program.ClickAt(Camera.main.WorldToScreenPoint(GameObject.Find("Life1UpBox").transform.position));
+        Program.Click(GameObject.Find("Life1UpBox").transform.position);
         UserMenu.instance.SetActiveLifeAlert(true);
         AdService.NextResult = AdResult.Failed;
         Program.ClickUi("btn3up");

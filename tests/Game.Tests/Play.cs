@@ -14,9 +14,7 @@ public static class Play {
         Engine.Reset();
         if (freshSave)
             FreshSave();
-        Scenes.Register();
-        SceneManager.LoadScene(scene);
-        Engine.Step();
+        Program.Load(scene);
     }
 
     /// <summary>
@@ -35,12 +33,4 @@ public static class Play {
     }
 
     public static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
-    public static void Click(Vector3 worldPosition) {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
-        Input.SetMouse(screen, true);
-        Engine.Step();
-        Input.SetMouse(screen, false);
-        Engine.Step();
-    }
 }

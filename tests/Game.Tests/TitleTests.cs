@@ -62,7 +62,7 @@ public class TitleTests {
         Assert.True(Engine.RunUntil(() => Find("btnTouch") != null, 30f));
         Assert.False(GameMngr.OpeningWatched);
 
-        Play.Click(Find("btnTouch").position);
+        Program.Click(Find("btnTouch").position);
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
         Assert.True(GameMngr.OpeningWatched);
 
@@ -80,8 +80,8 @@ public class TitleTests {
         SceneManager.sceneLoaded += (scene, mode) => worldLoads += scene.name == "world1" ? 1 : 0;
 
         Vector3 button = Find("btnTouch").position;
-        Play.Click(button);
-        Play.Click(button);
+        Program.Click(button);
+        Program.Click(button);
         Engine.RunFor(5f);
         Assert.Equal(1, worldLoads);
     }

@@ -20,10 +20,8 @@ public class WorldTests {
     // The game started again, from what it saved.
     static void Restart(string world = "world1") {
         GameMngr.Save();
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene(world);
-        Engine.Step(2);
+        Program.Load(world);
+        Engine.Step();
     }
 
     static void EnterAndClear(StageBox box, int score) {
