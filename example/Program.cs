@@ -95,6 +95,9 @@ public static class Program {
         Console.WriteLine("== Shooters and spawners (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         ShootersAndSpawners();
+        Console.WriteLine("== The enemy spawner (stage w1s2, as the squirrel)");
+        StartStage(PlayerCharacterState.squirrel, "w1s2");
+        Spawner();
         Console.WriteLine("== Hurt, death and the checkpoint (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         HurtAndDeath();
@@ -311,23 +314,7 @@ public static class Program {
         Console.WriteLine("after running right: {0}", camera());
         Teleport(-19f, 0.7f);
         Engine.RunFor(2f);
-        Console.WriteLine("at the left end: {0}", camera());
-        Vector3 before = cam.transform.position;
-        cam.StartCoroutine(cam.ShakeCamera(0.5f, 0.3f));
-        Engine.Step(3);
-        Console.WriteLine("shaking: moved {0:F2} from ({1:F2}, {2:F2})", Vector3.Distance(cam.transform.position, before), before.x, before.y);
-        Engine.RunFor(1f);
-        Console.WriteLine("after the shake: {0}", camera());
-        cam.ZoomInOut(3f);
-        Engine.RunFor(3f);
-        Console.WriteLine("zoomed in: {0}", camera());
-        cam.RevertCameraSize();
-        Engine.RunFor(3f);
-        Console.WriteLine("size reverted: {0}", camera());
-        cam.MoveTo(new Vector3(30f, 4f));
-        Console.WriteLine("MoveTo (30, 4): {0}", camera());
-        Engine.RunFor(2f);
-        Console.WriteLine("music {0} playing {1}", bgm.clip.name, bgm.isPlaying);
+        Console.WriteLine("at the left end: {0}; music {1} playing {2}", camera(), bgm.clip.name, bgm.isPlaying);
     }
 
     #region Menus
@@ -504,12 +491,6 @@ public static class Program {
         Engine.RunFor(1.5f);
         bgm = SoundManager.instance.bgmSource;
         Console.WriteLine("stage w1s1 ({0}): {1}", StageManager.instance.GetCurTheme(), Music(bgm));
-        GameMngr.PauseGame();
-        Engine.RunFor(1.5f);
-        Console.WriteLine("paused: {0}", Music(bgm));
-        GameMngr.ResumeGame();
-        Engine.RunFor(1.5f);
-        Console.WriteLine("resumed: {0}", Music(bgm));
 
         StartWorld();
         bgm = SoundManager.instance.bgmSource;
@@ -520,9 +501,19 @@ public static class Program {
         ClickUi("btnMuteBgm");
         ClickUi("btnMuteEfx");
         Console.WriteLine("mute buttons: music muted {0}, effects muted {1}; saved {2}, {3}", bgm.mute, SoundManager.instance.efxSource.mute, GameMngr.MuteBgm, GameMngr.MuteEfx);
+        ClickUi("btnOptionClose");
+        ClickUi("btnOption");
+        Console.WriteLine("options opened again: {0}", Sliders());
         StartTitle();
         Engine.RunFor(1.5f);
         Console.WriteLine("new run, title: music {0}; effects volume {1:F2}, muted {2}", Music(SoundManager.instance.bgmSource), SoundManager.instance.efxSource.volume, SoundManager.instance.efxSource.mute);
+        StartWorld();
+        ClickUi("btnOption");
+        Console.WriteLine("new run, options opened on the map: {0}", Sliders());
+    }
+
+    static string Sliders() {
+        return string.Format("sliders show {0:F2} and {1:F2}", GameObject.Find("bgmSlider").GetComponent<Slider>().value, GameObject.Find("efxSlider").GetComponent<Slider>().value);
     }
 
     static void LifeUp() {
@@ -552,6 +543,10 @@ public static class Program {
         ClickUi("btnDonateClose");
         Engine.Step();
         Console.WriteLine("close: donate panel open {0}, map player locked {1}", Shown("donatePanel"), PlayerInMap.instance.LockUserInputMove);
+        ClickUi("btnDonate");
+        Console.WriteLine("donate button again: donate panel open {0}, map player locked {1}", Shown("donatePanel"), PlayerInMap.instance.LockUserInputMove);
+        ClickAt(new Vector3(100f, 100f));
+        Console.WriteLine("a click outside it: donate panel open {0}, map player locked {1}", Shown("donatePanel"), PlayerInMap.instance.LockUserInputMove);
     }
 
     #endregion
@@ -796,8 +791,7 @@ public static class Program {
         for (int i = 1; i <= 3; i++)
             Console.WriteLine(BoxState(Box(i)));
         Console.WriteLine("the player walked onto the current stage {0}: at {1}, on it {2}", GameMngr.CurStageName, Pos(player.transform), Box(1).playerEntered);
-        TapBox(Box(1));
-        Engine.RunUntil(() => Scene != "world1", 5f);
+        EnterStage(1);
         Console.WriteLine("tap on it: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
     }
 
@@ -850,20 +844,11 @@ public static class Program {
         }, maxSeconds);
     }
 
-    /// <summary>
-    /// In the stage: marks it cleared with that score and candies as a clear does, and goes back
-    /// to the world until its fade has ended.
-    /// </summary>
-    public static void ClearStageAndReturn(int score, bool candies) {
-        StageInfo info = GameMngr.StageInfos.Find(s => s.stageName == Scene);
-        info.cleared = true;
-        info.clearTimes++;
-        info.score = info.scoreMax = score;
-        info.cottoncandy_red = info.cottoncandy_blue = info.cottoncandy_purple = candies;
-        WorldManager.instance.IsStageDirty = true;
-        WorldManager.instance.LiftScore = true;
-        GameMngr.GoWorld();
-        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
+    // Drops the player into the stage's clear trigger: the stage clears and ends, and the map loads.
+    public static void ClearThroughTrigger() {
+        Transform trigger = GameObject.Find("StageClearTrigger").transform;
+        Teleport(trigger.position.x, trigger.position.y + 2f, 0f);
+        Engine.RunUntil(() => Scene.StartsWith("world"), 8f);
         Engine.Step();
     }
 
@@ -874,8 +859,13 @@ public static class Program {
     }
 
     static void ClearAndUnlock() {
-        PlayerInMap player = PlayerInMap.instance;
-        ClearStageAndReturn(85, true);
+        // Past the help, which opens on the first play, the player walks into the stone from the
+        // log path's end: the stage clears with its score.
+        Teleport(Scenes.LogExitX + 1f, 0.7f);
+        ClickUi("btnHelpClose");
+        RunAndJump(Scenes.LogExitX + 1f, false, WalkJumpX);
+        Engine.RunUntil(() => Scene.StartsWith("world"), 15f);
+        Engine.Step();
         StageBox box = Box(1);
         Console.WriteLine("back on the map: player at {0} on {1}, score shown {2}, input locked {3}", Pos(PlayerInMap.instance.transform), box.stageName, box.score.gameObject.activeSelf, PlayerInMap.instance.LockUserInputMove);
         RunMap(() => PlayerInMap.instance.LockUserInputMove, 5f);
@@ -892,13 +882,12 @@ public static class Program {
         TapBox(Box(2));
         RunMap(() => Box(2).playerEntered, 5f);
         Console.WriteLine("tap on w1s2: the player walks to {0}, current stage {1}", Pos(player.transform), GameMngr.CurStageName);
-        TapBox(Box(2));
-        Engine.RunUntil(() => Scene != "world1", 5f);
+        EnterStage(2);
         Console.WriteLine("tap on it with {0} lives: scene {1}, current stage {2}", GameMngr.PlayerLife, Scene, GameMngr.CurStageName);
     }
 
     static void ClearStage2() {
-        ClearStageAndReturn(100, false);
+        ClearThroughTrigger();
         StagePortal canon = GameObject.Find("canonPortal").GetComponent<StagePortal>();
         Console.WriteLine("back on the map: canon portal open {0}, decoy box shown {1}", canon.IsPortalActive, canon.fakeStage.gameObject.activeSelf);
         PlayClear();
@@ -913,11 +902,10 @@ public static class Program {
         Console.WriteLine("tap on w1s3: the player walks and jumps into the canon at {0}", Pos(player.transform));
         RunMap(() => Box(3).playerEntered, 10f);
         Console.WriteLine("the canon carries it to {0} on floor {1}; current stage {2}, {3}", Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName, Cam());
-        TapBox(Box(3));
-        Engine.RunUntil(() => Scene != "world1", 5f);
+        EnterStage(3);
         Engine.RunFor(2f);
         Console.WriteLine("stage w1s3 ({0}): {1}", StageManager.instance.GetCurTheme(), Music(SoundManager.instance.bgmSource));
-        ClearStageAndReturn(42, false);
+        ClearThroughTrigger();
         WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
         RunMap(() => Shown("reviewAlert"), 15f);
         Console.WriteLine("after the clear the review alert opens: {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
@@ -970,13 +958,25 @@ public static class Program {
         for (int i = 1; i <= 3; i++)
             Console.WriteLine(BoxState(Box(i)) + (Box(i).GetStageInfo.cleared ? ", cleared" : ""));
         Console.WriteLine("lives {0} (before {1}), current stage {2}, world 2 unlocked {3}", GameMngr.PlayerLife, lives, GameMngr.CurStageName, GameMngr.GetWorldUnlocked(2));
+        PlayerInMap player = PlayerInMap.instance;
+        TapBox(Box(1));
+        RunMap(() => !player.IsMoving, 10f);
+        Console.WriteLine("tap on w1s1 from the sky floor: the player walks to {0} on floor {1}, current stage {2}", Pos(player.transform), player.PlayerFloor, GameMngr.CurStageName);
+        TapBox(Box(3));
+        RunMap(() => Box(3).playerEntered, 10f);
+        Console.WriteLine("tap on w1s3: the player walks back onto it at {0}", Pos(player.transform));
+        EnterStage(3);
+        ClearThroughTrigger();
+        RunMap(() => Shown("reviewAlert"), 15f);
+        Console.WriteLine("cleared again: review alert open {0}", Shown("reviewAlert"));
+        ClickUi("btnReviewRate");
+        Console.WriteLine("rate: review alert open {0}, map player locked {1}, saved rated {2}", Shown("reviewAlert"), player.LockUserInputMove, GameMngr.Rated);
     }
 
     static void WorldChange() {
-        PlayerInMap player = PlayerInMap.instance;
-        player.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
+        Click(GameObject.Find("nextWorld").transform.position);
         Engine.RunUntil(() => Scene != "world1", 10f);
-        Console.WriteLine("the player walks past the boss box into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+        Console.WriteLine("tap where the way to the next world ends: the player walks into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
     }
 
     static void WorldChangeBack() {
@@ -985,11 +985,15 @@ public static class Program {
         WorldChangeTrigger prv = GameObject.Find("prvWorld").GetComponent<WorldChangeTrigger>();
         RunMap(() => prv.IsActive, 10f);
         Console.WriteLine("the player walks onto {0} at {1}: previous world trigger active {2}", GameMngr.CurStageName, Pos(player.transform), prv.IsActive);
-        player.GoMoveTo(prv.transform.position);
+        Click(prv.transform.position);
         Engine.RunUntil(() => Scene != "world2", 10f);
-        Console.WriteLine("it walks left into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
+        Console.WriteLine("tap on it: the player walks left into the world change: scene {0}, current stage {1}", Scene, GameMngr.CurStageName);
         RunMap(() => Box(3) && Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f);
         Console.WriteLine("it walks from the world's start through the canon to the last box: at {0}, current stage {1}", Pos(PlayerInMap.instance.transform), GameMngr.CurStageName);
+        EnterStage(3);
+        ClearThroughTrigger();
+        PlayClear();
+        Console.WriteLine("w1s3 cleared once more, the game rated: review alert open {0}, map player locked {1}", Shown("reviewAlert"), PlayerInMap.instance.LockUserInputMove);
     }
 
     // Walks as given, then waits until the portal has carried the player onto the box.
@@ -1005,7 +1009,7 @@ public static class Program {
     static void FallPortals() {
         // As after clears of w2s1 and w2s2: the boxes after them are unlocked.
         WorldManager.instance.GetStageInfo("w2s2").unlocked = WorldManager.instance.GetStageInfo("w2s3").unlocked = true;
-        PlayerInMap.instance.GoMoveTo(GameObject.Find("nextWorld").transform.position + Vector3.right);
+        Click(GameObject.Find("nextWorld").transform.position);
         Engine.RunUntil(() => Scene == "world2", 10f);
         RunMap(() => Box(1) && Box(1).playerEntered, 10f);
         ThroughPortal("hole", () => TapBox(Box(2)), Box(2));
@@ -1240,6 +1244,32 @@ public static class Program {
         Console.WriteLine("passed the fading object: alpha {0:F2}", passing.color.a);
         Engine.RunFor(1f);
         Console.WriteLine("a second later: shown {0}", Shown("FadeWhenPassed"));
+
+        EnemyContoller toRight = Enemy("walkerToRight"), toLeft = Enemy("walkerToLeft");
+        Teleport(Scenes.MeetX - 6f, 0.7f, 0f);
+        Engine.RunUntil(() => toRight.IsFacingLeft || !toLeft.IsFacingLeft, 3f);
+        Console.WriteLine("two walkers meet head-on and turn apart: {0}; {1}", Seen("walkerToRight"), Seen("walkerToLeft"));
+    }
+
+    static void Spawner() {
+        PlayerController player = PlayerController.instance;
+        Teleport(Scenes.SpawnerX - 6f, 0.7f);
+        EnemyContoller chestnut = Enemy("Enemies-chestnut");
+        Console.WriteLine("the spawner's enemy: {0}", Seen("Enemies-chestnut"));
+        Teleport(chestnut.transform.position.x, 3f, 0f);
+        Engine.RunUntil(() => !chestnut, 3f);
+        float gone = Time.time;
+        Console.WriteLine("stomped: gone {0}", !chestnut);
+        Engine.RunUntil(() => Enemy("Enemies-chestnut"), 5f);
+        Console.WriteLine("{0:F1} s later it is back: {1}", Time.time - gone, Seen("Enemies-chestnut"));
+        Teleport(Scenes.SpawnerX - 4f, 0.7f);
+        Input.SetKey(KeyCode.G, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.G, false);
+        chestnut = Enemy("Enemies-chestnut");
+        Engine.RunUntil(() => !chestnut, 3f);
+        Engine.RunFor(5f);
+        Console.WriteLine("G: the acorn kills it; 5 s later: {0}", Seen("Enemies-chestnut"));
     }
 
     static int Bullets() {
@@ -1271,18 +1301,20 @@ public static class Program {
 
         Teleport(91f, 0.7f);
         Engine.RunFor(3f);
-        Transform enemies = GameObject.Find("Enemies").transform;
-        Console.WriteLine("near the magic pot 3 s: walnuts {0} (limit 2)", enemies.childCount);
-        EnemyContoller first = null;
-        foreach (Transform walnut in enemies)
-            first = first ?? walnut.GetComponent<EnemyContoller>();
+        Console.WriteLine("near the magic pot 3 s: walnuts {0} (limit 2)", Walnuts().Length);
+        EnemyContoller first = Walnuts()[0];
         // A stomp makes it a shell, an acorn then knocks the shell away.
         first.TakeDamage("player", player.DamagePoint);
         first.TakeDamage("playerweapon", player.DamagePoint);
         Engine.RunFor(1f);
-        Console.WriteLine("one is beaten: it is gone {0}, the pot throws another: walnuts {1}", first == null, enemies.childCount);
+        Console.WriteLine("one is beaten: it is gone {0}, the pot throws another: walnuts {1}", first == null, Walnuts().Length);
         Teleport(99f, 0.7f);
-        Console.WriteLine("near the spawner group: spawners left {0}, walnuts {1}", GameObject.Find("SpawnerGroup").transform.childCount, enemies.childCount);
+        Console.WriteLine("near the spawner group: spawners left {0}, walnuts {1}", GameObject.Find("SpawnerGroup").transform.childCount, Walnuts().Length);
+    }
+
+    // The walnuts that the pot and the spawners have thrown out.
+    public static EnemyContoller[] Walnuts() {
+        return Array.FindAll(GameObject.Find("Enemies").GetComponentsInChildren<EnemyContoller>(), e => e.name.EndsWith("walnut"));
     }
     #endregion
 
@@ -1416,11 +1448,10 @@ public static class Program {
         Console.WriteLine("score {0} shown as {1}; lives {2} -> {3}; {4} cleared {5} times, score {6}, best {7}, candies {8}{9}{10}", player.Score, Digits(), lives, GameMngr.PlayerLife,
             info.stageName, info.clearTimes, info.score, info.scoreMax, info.cottoncandy_red ? "R" : "-", info.cottoncandy_blue ? "B" : "-", info.cottoncandy_purple ? "P" : "-");
         float x = player.transform.position.x;
-        Services.AdService.NextResult = Services.AdResult.Failed;
         Engine.RunUntil(() => GameMngr.instance.GetComponent<ScreenFader>().IsFading, 10f);
         Console.WriteLine("after the clear sound the player walked {0:F2} right; the stage ends (played {1} times)", player.transform.position.x - x, info.playtimes);
         Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
-        Console.WriteLine("scene {0}: the interstitial was shown {1}; stage just cleared {2}, lift score {3}", Scene, Services.AdService.NextResult == Services.AdResult.Finished, WorldManager.instance.IsStageDirty, WorldManager.instance.LiftScore);
+        Console.WriteLine("scene {0}: stage just cleared {1}, lift score {2}", Scene, WorldManager.instance.IsStageDirty, WorldManager.instance.LiftScore);
         Engine.Step();
         PlayClear();
         Engine.RunFor(1f);
@@ -1440,13 +1471,9 @@ public static class Program {
     }
 
     static void ClearTrigger() {
-        PlayerController player = PlayerController.instance;
         StageInfo info = StageInfoOf(Scene);
-        Teleport(Scenes.ClearTriggerX, Scenes.ClearTriggerY + 2f, 0f);
-        Engine.RunUntil(() => info.clearTimes == 3, 3f);
-        Console.WriteLine("fell into the clear trigger: {0} cleared {1} times, score {2}, best {3}; fading {4}", info.stageName, info.clearTimes, info.score, info.scoreMax, GameMngr.instance.GetComponent<ScreenFader>().IsFading);
-        Engine.RunUntil(() => Scene.StartsWith("world"), 5f);
-        Engine.Step();
+        ClearThroughTrigger();
+        Console.WriteLine("fell into the clear trigger: {0} cleared {1} times, score {2}, best {3}", info.stageName, info.clearTimes, info.score, info.scoreMax);
         PlayClear();
         Console.WriteLine("scene {0}: {1}", Scene, BoxState(Box(1)));
     }

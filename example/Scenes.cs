@@ -107,10 +107,14 @@ public static class Scenes {
         SoundManager sound = go.AddComponent<SoundManager>();
         sound.bgmSource = go.AddComponent<AudioSource>();
         sound.efxSource = go.AddComponent<AudioSource>();
-        Fill(go.AddComponent<SoundInventory>());
+        SoundInventory sounds = go.AddComponent<SoundInventory>();
+        Fill(sounds);
+        // The clip the title's music leaves in the source, for a stage started without the title.
+        sound.bgmSource.clip = sounds.bgm_world[0].clip;
         Fill(go.AddComponent<AnimInventory>());
         Fill(go.AddComponent<MaterialInventory>());
-        Fill(go.AddComponent<SpriteInventory>());
+        SpriteInventory sprites = go.AddComponent<SpriteInventory>();
+        Fill(sprites);
         PrefabInventory prefabs = go.AddComponent<PrefabInventory>();
         // Prefabs are templates under an inactive holder: they never run, their clones do.
         Transform holder = Make("Prefabs", Vector3.zero, go.transform).transform;
@@ -122,6 +126,7 @@ public static class Scenes {
         prefabs.pongpong_smoke.AddComponent<PongpongSmoke>();
         ShutterPrefabs(prefabs, holder);
         EnemyPrefabs(prefabs, holder);
+        StageObjectAssets(prefabs, sprites, holder);
         go.AddComponent<ScreenFader>().fadeTexture = new Texture2D(1, 1);
         go.AddComponent<AdManager>();
         go.AddComponent<VibeManager>();
@@ -153,7 +158,8 @@ public static class Scenes {
         options.helpManager = HelpPanel(ui);
 
         menu.reviewAlert = Ui("reviewAlert", ui, new Vector2(960f, 540f), new Vector2(800f, 400f));
-        UiButton("btnReviewLater", menu.reviewAlert.transform, new Vector2(960f, 420f), () => menu.SetActiveReviewAlert(false));
+        UiButton("btnReviewRate", menu.reviewAlert.transform, new Vector2(760f, 420f), menu.RateGame);
+        UiButton("btnReviewLater", menu.reviewAlert.transform, new Vector2(1160f, 420f), () => menu.SetActiveReviewAlert(false));
 
         if (world) {
             BuildLifeUp(menu);
@@ -217,7 +223,11 @@ public static class Scenes {
         manager.btnDonate1 = UiButton("btnDonate1", manager.donatePanel.transform, new Vector2(800f, 500f));
         manager.btnDonate10 = UiButton("btnDonate10", manager.donatePanel.transform, new Vector2(1120f, 500f));
         manager.btnClose = UiButton("btnDonateClose", manager.donatePanel.transform, new Vector2(1340f, 720f));
-        UiButton("btnDonate", ui, new Vector2(1740f, 1020f), () => donate.SetActive(true));
+        // The panel holds the map player until it or the thanks panel closes.
+        UiButton("btnDonate", ui, new Vector2(1740f, 1020f), () => {
+            donate.SetActive(true);
+            PlayerInMap.instance.LockUserInputMove = true;
+        });
 
         ThanksManager thanks = ui.gameObject.AddComponent<ThanksManager>();
         thanks.panel = Ui("thanksPanel", ui, new Vector2(960f, 540f), new Vector2(800f, 400f));
@@ -274,12 +284,7 @@ public static class Scenes {
             pad.buttonType = type;
             return pad;
         });
-        UiButton("btnPadLayout", option.transform, new Vector2(960f, 350f), () => {
-            panel.SetActive(true);
-            menu.SetActiveUserOption(false);
-            menu.UserOptionMngr.IsChildPanelOpened = true;
-            StageManager.instance.StageCamera.SetControllPadButtons(false);
-        });
+        UiButton("btnPadLayout", option.transform, new Vector2(960f, 350f), manager.OpenPanel);
     }
     #endregion
 
@@ -419,7 +424,8 @@ public static class Scenes {
         CameraFollowInMap follow = cam.AddComponent<CameraFollowInMap>();
         follow.ySmoothBtwFloorSlow = 2f;
         worldManager.cameraFollow = follow;
-        worldManager.worldTriggers.Add(WorldTrigger("nextWorld", new Vector3(32f, 5.75f), 1));
+        // The way to the next world ends past the boss box, at x 26.
+        worldManager.worldTriggers.Add(WorldTrigger("nextWorld", new Vector3(26.5f, 5.75f), 1));
         worldManager.worldTriggers.Add(WorldTrigger("prvWorld", new Vector3(-12f, positions[0].y - 0.25f), -1));
         manager.SetActive(true);
         bounds.gameObject.SetActive(true);
@@ -482,7 +488,6 @@ public static class Scenes {
         PortalActionTrigger ladderTrigger = ladder.actionTrigger.GetComponent<PortalActionTrigger>();
         ladderTrigger.playerPos = Make("playerPos", new Vector3(-10f, -4f), ladder.actionTrigger).transform;
         ladderTrigger.landingPos = Make("landingPos", new Vector3(-10f, 6f), ladder.actionTrigger).transform;
-        LadderPrefab();
         VineLadderPortal vine = ladder.actionTrigger.gameObject.AddComponent<VineLadderPortal>();
         vine.ladderTheme = StageTheme.mountain;
         vine.ladderEndPos = Make("ladderEndPos", new Vector3(-10f, 6f), ladder.actionTrigger).transform;
@@ -500,18 +505,6 @@ public static class Scenes {
         logTrigger.validPlayerDirY = -1;
         logTrigger.playerPos = Make("playerPos", new Vector3(12f, -4f), log.actionTrigger).transform;
         log.gameObject.SetActive(true);
-    }
-
-    // The vine brick template, under the managers' inactive prefab holder.
-    static void LadderPrefab() {
-        if (PrefabInventory.instance.ladder_vine)
-            return;
-        GameObject brick = Make("ladder_vine", Vector3.zero, GameMngr.instance.transform.Find("Prefabs"));
-        Art(brick, 0.64f, 0.64f);
-        Box(brick, new Vector2(0.64f, 0.64f), true);
-        brick.AddComponent<Animator>();
-        brick.AddComponent<LadderBrick>();
-        PrefabInventory.instance.ladder_vine = brick;
     }
 
     static GameObject Piece(string name, Vector3 position, Transform parent, bool animated = false) {
@@ -627,12 +620,14 @@ public static class Scenes {
     /// <summary>
     /// Stage "w1s3": flat ground from x -10 to 40 and the boss's arena between x 10 and 30. The
     /// trigger at x 10 closes its shutter behind the player (walls stand above both shutters); the
-    /// exit's shutter at x 30 opens once the boss is gone.
+    /// exit's shutter at x 30 opens once the boss is gone, and the clear trigger lies past it.
     /// </summary>
+    public const float BossClearX = 36f;
+
     static void BuildBossStage() {
         StageBase(new Vector3(0f, 3f), -10f, 40f);
-        Tagged(Solid("WallEntrance", new Vector3(10f, 10f), new Vector2(1f, 12.3f), "Ground"), "Ground");
-        Tagged(Solid("WallExit", new Vector3(30f, 10f), new Vector2(1f, 12.3f), "Ground"), "Ground");
+        Ground("WallEntrance", new Vector3(10f, 10f), new Vector2(1f, 12.3f));
+        Ground("WallExit", new Vector3(30f, 10f), new Vector2(1f, 12.3f));
 
         // The shutter stacks down from the trigger's position, three bricks of 1.28 down to the ground.
         GameObject trigger = Make("BossStageTrigger", new Vector3(10f, 3.2f));
@@ -691,12 +686,9 @@ public static class Scenes {
         boss.collisionActionTop = EnemyBossController.CollisionActionType.killEnemy;
         boss.collisionActionRight = boss.collisionActionLeft = boss.collisionActionBottom = EnemyBossController.CollisionActionType.killPlayer;
         stageTrigger.myBoss = boss;
+        ClearTrigger(new Vector3(BossClearX, 0.5f));
 
-        PlayerController player = StagePlayer(new Vector3(0f, 0.65f)).GetComponent<PlayerController>();
-        // After a hit the stage holds still a moment and the player passes through enemies a while.
-        player.hurtFreezeTime = 0.5f;
-        player.lifeRecoverTime = 2f;
-        player.gameObject.SetActive(true);
+        StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
         trigger.SetActive(true);
         exit.SetActive(true);
         go.SetActive(true);
@@ -720,7 +712,7 @@ public static class Scenes {
 
     #region Stage
     /// <summary>
-    /// Stage "w1s1": flat ground from x -20 to 150, a slope from x 20 up to a ledge at x 32, a
+    /// Stage "w1s1": flat ground from x -20 to 210, a slope from x 20 up to a ledge at x 32, a
     /// one-way platform, a wall, the stage camera inside its outline, a parallax layer and the player.
     /// </summary>
     static void BuildStage() {
@@ -728,12 +720,12 @@ public static class Scenes {
         GameObject slope = Make("Slope", Vector3.zero, null, "Slope");
         slope.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(20f, 0f), new Vector2(32f, 3f) };
         Tagged(slope, "Ground").SetActive(true);
-        Tagged(Solid("Ledge", new Vector3(34.5f, 1.5f), new Vector2(5f, 3f), "Ground"), "Ground");
+        Ground("Ledge", new Vector3(34.5f, 1.5f), new Vector2(5f, 3f));
         GameObject platform = Make("Platform", new Vector3(10f, 2.85f), null, "Platform");
         Box(platform, new Vector2(4f, 0.3f)).usedByEffector = true;
         platform.AddComponent<PlatformEffector2D>().useOneWay = true;
         Tagged(platform, "Platform").SetActive(true);
-        Tagged(Solid("Wall", new Vector3(40.5f, 5f), new Vector2(1f, 10f), "Ground"), "Ground");
+        Ground("Wall", new Vector3(40.5f, 5f), new Vector2(1f, 10f));
 
         GameObject parallax = Make("ParallaxMountains", new Vector3(0f, 3f, 5f));
         Art(parallax, 20f, 6f);
@@ -773,8 +765,13 @@ public static class Scenes {
         Outline("outlineRight", new Vector3(right + 1f, 5f), new Vector2(2f, 30f));
         Outline("outlineBottom", new Vector3(middle, -6f), new Vector2(width + 4f, 2f));
         Outline("outlineTop", new Vector3(middle, 16f), new Vector2(width + 4f, 2f));
-        Tagged(Solid("Ground", new Vector3(middle, -0.5f), new Vector2(width, 1f), "Ground"), "Ground");
+        Ground("Ground", new Vector3(middle, -0.5f), new Vector2(width, 1f));
         return manager;
+    }
+
+    // A solid block of ground.
+    public static GameObject Ground(string name, Vector3 position, Vector2 size) {
+        return Tagged(Solid(name, position, size, "Ground"), "Ground");
     }
 
     static GameObject Tagged(GameObject go, string tag) {
@@ -817,6 +814,9 @@ public static class Scenes {
         player.slopeDescendDragSpeed = 0.2f;
         player.wallSlideDrag = 10f;
         player.endingSpeedMplr = 1.5f;
+        // After a hit the stage holds still a moment and the player passes through enemies a while.
+        player.hurtFreezeTime = 0.5f;
+        player.lifeRecoverTime = 2f;
 
         foreach (string form in new[] { "mini", "girl" }) {
             Transform head = Part(go, "head_" + form, new Vector2(0f, 0.4f), new Vector2(0.6f, 0.4f));
@@ -885,7 +885,6 @@ public static class Scenes {
     /// floating cloud and a box that holds the player; and the player's star shield.
     /// </summary>
     static void StageObjects(PlayerController player) {
-        StageObjectAssets();
         GameObject shield = player.starShield.gameObject;
         Art(shield, 1.4f, 1.4f);
         shield.AddComponent<Animator>();
@@ -938,7 +937,7 @@ public static class Scenes {
         waterTrigger.afterActionPos = Make("afterActionPos", new Vector3(WaterX + 2f, 0.5f), water.transform).transform;
         water.SetActive(true);
 
-        Tagged(Solid("acornWall", new Vector3(AcornWallX + 0.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
+        Ground("acornWall", new Vector3(AcornWallX + 0.5f, 1f), new Vector2(1f, 2f));
         Activate(StandingEnemy("walnut_acorn", new Vector3(AcornWalnutX, 0.4f)));
         Activate(StandingEnemy("walnut_shield", new Vector3(ShieldWalnutX, 0.4f)));
 
@@ -1065,20 +1064,15 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// The sprites the stage objects animate through and the prefabs they spawn, made once under
-    /// the kept GameManager's prefab holder.
+    /// The sprites the stage objects animate through and the prefabs they spawn, under the kept
+    /// GameManager's prefab holder: the inventories are one asset that every scene uses.
     /// </summary>
-    static void StageObjectAssets() {
-        SpriteInventory sprites = SpriteInventory.instance;
-        PrefabInventory prefabs = PrefabInventory.instance;
-        if (prefabs.item_potion != null)
-            return;
+    static void StageObjectAssets(PrefabInventory prefabs, SpriteInventory sprites, Transform holder) {
         sprites.coinIdle = Sheet("coinIdle", 4);
         sprites.bouncerSunflowerBounce = Sheet("bouncerSunflowerBounce", 3);
         sprites.bouncerBangbangBounce = Sheet("bouncerBangbangBounce", 3);
         sprites.gameInfoNumbers = Sheet("gameInfoNumber", 10);
 
-        Transform holder = prefabs.transform.Find("Prefabs");
         prefabs.item_potion = Item(holder, "item_potion", ItemType.potion);
         prefabs.item_carrot = Item(holder, "item_carrot", ItemType.carrot);
         prefabs.item_mouse = Item(holder, "item_mouse", ItemType.mouse);
@@ -1154,15 +1148,16 @@ public static class Scenes {
     #endregion
 
     #region Enemies
-    static GameObject enemyBullet;
+    static GameObject enemyBullet, enemyChestnut;
 
     /// <summary>
     /// The enemy templates: a walnut for each MagicPotCanSpawnEnemy value (its clones go under
-    /// "Enemies", as its name's prefix says) and the enemy bullet.
+    /// "Enemies", as its name's prefix says), the spawner's chestnut and the enemy bullet.
     /// </summary>
     static void EnemyPrefabs(PrefabInventory prefabs, Transform holder) {
         prefabs.enemy_walnut = Walnut("Enemies-walnut", Vector3.zero, holder).gameObject;
         prefabs.enemy_walnut.GetComponent<EnemyContoller>().playerApproachDistance = Vector2.zero;
+        enemyChestnut = Enemy("Enemies-chestnut", Vector3.zero, EnemyMovingType.walk, EnemyDeadType.destroyAtPos, holder).gameObject;
         enemyBullet = Make("enemy_bullet", Vector3.zero, holder, "EnemyBullet");
         Art(enemyBullet, 0.3f, 0.3f);
         CircleCollider2D bullet = enemyBullet.AddComponent<CircleCollider2D>();
@@ -1218,27 +1213,26 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// Stage "w1s2", flat ground from x -20 to 230 with, from left to right: a walnut, a chestnut
+    /// Stage "w1s2", flat ground from x -20 to 250 with, from left to right: a walnut, a chestnut
     /// and a standing chestnut before a wall, a shell before a mud pool, a walker that hurts, an enemy
     /// platform, a death tile, a low press, a crystal ball, a shooting plant, a cannon, a magic pot,
-    /// a spawner group, then one enemy of each moving type and an object that goes once passed.
+    /// a spawner group, one enemy of each moving type and an object that goes once passed, two
+    /// walkers that meet, an enemy spawner and the clear trigger.
     /// </summary>
     static void BuildEnemyStage() {
-        StageBase(new Vector3(0f, 3f), -20f, 230f);
+        StageBase(new Vector3(0f, 3f), -20f, 250f);
         GameObject player = StagePlayer(new Vector3(0f, 0.65f));
         PlayerController controller = player.GetComponent<PlayerController>();
         controller.enemyBounceForce = controller.enemyBounceForcePlus = new Vector2(0f, 10f);
         controller.throwForce = new Vector2(8f, 2f);
         controller.throwForceUp = new Vector2(3f, 10f);
-        controller.hurtFreezeTime = 0.5f;
-        controller.lifeRecoverTime = 2f;
         player.SetActive(true);
 
         // Stomp, grab and throw.
         Activate(Walnut("walnut", new Vector3(8f, 0.4f)));
         Activate(Enemy("chestnut", new Vector3(14f, 0.4f), EnemyMovingType.walk, EnemyDeadType.destroyAtPos));
         Activate(StandingEnemy("chestnutStanding", new Vector3(18f, 0.4f)));
-        Tagged(Solid("Wall", new Vector3(22.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
+        Ground("Wall", new Vector3(22.5f, 1f), new Vector2(1f, 2f));
         EnemyContoller shell = Walnut("shell", new Vector3(28f, 0.4f));
         shell.initState = EnemyState.canThrow;
         shell.collisionActionTop = shell.collisionActionLeft = shell.collisionActionRight = shell.collisionActionBottom = EnemyActionType.throwEnemy;
@@ -1260,7 +1254,20 @@ public static class Scenes {
         Activate(SpawnerGroup(new Vector3(104f, 0.4f)));
         // Moving types.
         MovingEnemies();
+        // Two walkers that see each other once the player is within 10; the right one faces right.
+        foreach (float x in new[] { MeetX - 2f, MeetX + 2f }) {
+            EnemyContoller walker = Enemy(x < MeetX ? "walkerToRight" : "walkerToLeft", new Vector3(x, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack);
+            walker.startFacingRight = x < MeetX;
+            walker.playerApproachDistance = new Vector2(10f, 4f);
+            Activate(walker);
+        }
+        GameObject spawner = Make("EnemySpawner", new Vector3(SpawnerX, 0.4f));
+        spawner.AddComponent<EnemySpawner>().enemyPrefab = enemyChestnut;
+        spawner.SetActive(true);
+        ClearTrigger(new Vector3(EnemyClearX, 0.5f));
     }
+
+    public const float MeetX = 222f, SpawnerX = 234f, EnemyClearX = 245f;
 
     // A mud pool: a static-bodied enemy whose trigger takes in thrown shells.
     static EnemyContoller Mud(Vector3 position) {
@@ -1372,8 +1379,8 @@ public static class Scenes {
     /// One enemy of each moving type from x 120 on, 10 apart, and at x 212 an object that fades once passed.
     /// </summary>
     static void MovingEnemies() {
-        Tagged(Solid("PenLeft", new Vector3(119.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground");
-        Tagged(Solid("PenRight", new Vector3(126.5f, 1f), new Vector2(1f, 2f), "Ground"), "Ground").AddComponent<IgnoreEnemyBody>();
+        Ground("PenLeft", new Vector3(119.5f, 1f), new Vector2(1f, 2f));
+        Ground("PenRight", new Vector3(126.5f, 1f), new Vector2(1f, 2f)).AddComponent<IgnoreEnemyBody>();
         EnemyContoller walker = Enemy("walker", new Vector3(123f, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack);
         walker.playerApproachDistance = new Vector2(10f, 4f);
         Activate(walker);
@@ -1388,7 +1395,7 @@ public static class Scenes {
         pingpongV.enemyVelocity = new Vector2(0f, 1.5f);
         pingpongV.pingpongDistance = new Vector2(0f, 1f);
         Activate(pingpongV);
-        Tagged(Solid("Ledge", new Vector3(165f, 0.5f), new Vector2(3f, 1f), "Ground"), "Ground");
+        Ground("Ledge", new Vector3(165f, 0.5f), new Vector2(3f, 1f));
         Activate(Enemy("pingpongGround", new Vector3(165f, 1.4f), EnemyMovingType.pingpongGround, EnemyDeadType.knockBack));
         EnemyContoller root = Enemy("root", new Vector3(175f, 0.4f), EnemyMovingType.throughGroundAndWalk, EnemyDeadType.knockBack);
         root.footCollider = Box(Make("foot", new Vector3(175f, 0.05f), root.transform, "Enemy"), new Vector2(0.6f, 0.1f));
@@ -1428,8 +1435,8 @@ public static class Scenes {
         help.SetActive(true);
 
         // The player falls into the pipe's mouth and comes out on top of the exit pipe.
-        Tagged(Solid("warpPipe", new Vector3(WarpInX, 1f), new Vector2(1.6f, 2f), "Ground"), "Ground");
-        Tagged(Solid("exitPipe", new Vector3(WarpOutX, 1f), new Vector2(1.6f, 2f), "Ground"), "Ground");
+        Ground("warpPipe", new Vector3(WarpInX, 1f), new Vector2(1.6f, 2f));
+        Ground("exitPipe", new Vector3(WarpOutX, 1f), new Vector2(1.6f, 2f));
         GameObject exit = Make("warpExit", new Vector3(WarpOutX, 2f));
         Box(exit, new Vector2(1f, 0.5f), true).offset = new Vector2(0f, 0.25f);
         WarpTriggerEnd warpEnd = exit.AddComponent<WarpTriggerEnd>();
@@ -1443,7 +1450,7 @@ public static class Scenes {
 
         // The log lies in the wall: entered from its left mouth, it carries the player over to its
         // right end.
-        Tagged(Solid("logWall", new Vector3(LogWallX, 3f), new Vector2(1f, 6f), "Ground"), "Ground");
+        Ground("logWall", new Vector3(LogWallX, 3f), new Vector2(1f, 6f));
         GameObject log = Make("logPath", new Vector3(LogPathX + 1f, 0.6f));
         Art(log, 1.5f, 1.5f);
         LogPathEntree entree = log.AddComponent<LogPathEntree>();
@@ -1496,7 +1503,12 @@ public static class Scenes {
         ending.scoreEfxEndDelay = ending.clearEfxPlayDelay = ending.stageEndDelay = 0.3f;
         stone.SetActive(true);
 
-        GameObject clear = Make("StageClearTrigger", new Vector3(ClearTriggerX, ClearTriggerY));
+        ClearTrigger(new Vector3(ClearTriggerX, ClearTriggerY));
+    }
+
+    // The trigger that clears and ends the stage without a score.
+    static void ClearTrigger(Vector3 position) {
+        GameObject clear = Make("StageClearTrigger", position);
         Box(clear, new Vector2(2f, 1f), true);
         clear.AddComponent<StageClearTrigger>();
         clear.SetActive(true);

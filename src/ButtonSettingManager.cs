@@ -120,6 +120,16 @@ public class ButtonSettingManager : MonoBehaviourExtend {
     }
 
     /// <summary>
+    /// Opens the panel from the user options, the reverse of ClosePanel.
+    /// </summary>
+    public void OpenPanel () {
+        gameObject.SetActive(true);
+        StageMngr.StageCamera.SetControllPadButtons(false);
+        UserMenu.SetActiveUserOption(false);
+        UserMenu.UserOptionMngr.IsChildPanelOpened = true;
+    }
+
+    /// <summary>
     /// 세팅 패널 닫기
     /// </summary>
     private void ClosePanel () {

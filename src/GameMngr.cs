@@ -67,7 +67,10 @@ public class GameMngr : MonoBehaviourExtend {
     #region Saved state
     public static bool OpeningWatched { get { return Info.openingWatched; } }
     public static bool ClosingWatched { get { return Info.closingWatched; } }
-    public static bool Rated { get { return Info.rated; } }
+    public static bool Rated {
+        get { return Info.rated; }
+        set { Info.rated = value; Save(); }
+    }
     public static bool ButtonVibes { get { return Info.buttonVibes; } }
     public static int PlayerLife { get { return Info.playerLife; } }
     public static int CurWorld { get { return Info.curWorld; } }
@@ -164,7 +167,8 @@ public class GameMngr : MonoBehaviourExtend {
     public static LayerMask PlayerStuckLayer { get { return GroundLayer; } }
     public static LayerMask ItemHitLayer { get { return WalkableLayer; } }
     public static LayerMask ItemFlipLayer { get { return FlatWalkableLayer; } }
-    public static LayerMask EnemyHitLayer { get { return LayerMask.GetMask("Ground", "Platform", "EnemyBlocker"); } }
+    // What turns a walker: walls, blockers and other enemies.
+    public static LayerMask EnemyHitLayer { get { return LayerMask.GetMask("Ground", "Platform", "EnemyBlocker", "Enemy"); } }
     public static LayerMask EnemyCanGetOnLayer { get { return LayerMask.GetMask("Ground", "Platform", "Slope", "Enemy"); } }
     #endregion
 

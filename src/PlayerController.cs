@@ -1212,7 +1212,7 @@ public class PlayerController : MonoBehaviourExtend
     {
         if (instance)
         {
-            Vector2 groundCheckPos = new Vector2(Player.FootCollider.bounds.center.x, Player.FootCollider.bounds.min.y + 0.05f);
+            Vector2 groundCheckPos = new Vector2(Player.FootCollider.bounds.center.x, Player.FootCollider.bounds.min.y - 0.05f);
             Gizmos.color = Color.blue;
             Gizmos.DrawWireCube(groundCheckPos, new Vector2(Player.FootCollider.size.x, skinWidth));
 

@@ -137,7 +137,7 @@ public class SoundManager : MonoBehaviourExtend {
         bgmVolFadeIn = false;
         FadeOutBgm();
         yield return new WaitWhile(() => bgmSource.volume > 0.02f);
-        if (bgmSource.clip == null || bgmSource.clip.name != clipInfo.clip.name)
+        if (bgmSource.clip.name != clipInfo.clip.name)
             bgmSource.clip = clipInfo.clip;
         // The target is the user's volume times the clip's scale, e.g. 0.8 * 0.5 = 0.4.
         curBgmVolumn = GameMngr.BgmVolumn * clipInfo.volumnScale;

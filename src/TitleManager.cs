@@ -94,8 +94,9 @@ public class TitleManager : MonoBehaviourExtend {
         for (int i=0; i < redyMovePos.Length; i++) {
             //캐릭터속도 변경
             TitlePlayer.SetMoveSpeed = redyMovePos[i].speed;
-            // On the last point the loop waits for goCustomJump rather than for arrival, then
-            // raises the speed to 10 so the run-off is faster than any set speed.
+            // On the last point the loop waits for the jump (goCustomJump, or isOnJumpTrigger while
+            // the jump lasts) rather than for arrival, then raises the speed to 10 so the run-off is
+            // faster than any set speed.
             TitlePlayer.GoMoveTo(redyMovePos[i].transform.position, true);
 
             if (i == redyMovePos.Length - 1) {

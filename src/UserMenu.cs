@@ -26,6 +26,12 @@ public class UserMenu : MonoBehaviourExtend {
         SetActivePanel(reviewAlert, active);
     }
 
+    // The review alert's rate button: the game is marked rated and the alert asks no more.
+    public void RateGame() {
+        GameMngr.Rated = true;
+        SetActiveReviewAlert(false);
+    }
+
     public void SetActiveLifeAlert(bool active) {
         SetActivePanel(lifeAlert, active);
     }

@@ -12,6 +12,12 @@ public class UserOptionManager : MonoBehaviourExtend {
     // A panel opened from the options, such as the help, is showing.
     public bool IsChildPanelOpened { get; set; }
 
+    // The options open with the saved volumes.
+    void OnEnable() {
+        bgmSlider.value = GameMngr.BgmVolumn;
+        efxSlider.value = GameMngr.EfxVolumn;
+    }
+
     public void ChangeBgmVolumn() {
         GameMngr.BgmVolumn = bgmSlider.value;
         SoundMngr.BgmVolumnChange();

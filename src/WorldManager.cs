@@ -7,7 +7,8 @@ using UnityEngine.EventSystems;
 /// The world map's manager: the stage infos and boxes of the world, the current stage, the map
 /// floors and the world triggers. It is kept into a stage of its world and takes the scene's
 /// references again when the world loads back. It takes the map taps: a tap on an unlocked box
-/// walks the player there, a tap on the current box enters its stage.
+/// or an active world change trigger walks the player there, a tap on the current box that the
+/// player stands on enters its stage.
 /// </summary>
 public class WorldManager : MonoBehaviourExtend {
     public static WorldManager instance = null;
@@ -62,10 +63,8 @@ public class WorldManager : MonoBehaviourExtend {
         if (!touched && !Input.GetMouseButtonDown(0) || EventSystem.current.IsPointerOverGameObject(GameMngr.pointerId))
             return;
         Vector3 point = Camera.main.ScreenToWorldPoint(touched ? (Vector3)Input.GetTouch(0).position : Input.mousePosition);
-        StageBox box = stageBoxs.Find(b => b.GetStageInfo.unlocked && b.StageBoxColBounds.Contains(new Vector3(point.x, point.y, b.StageBoxColBounds.center.z)));
-        if (box == null)
-            return;
-        if (box == curStage) {
+        StageBox box = stageBoxs.Find(b => b.GetStageInfo.unlocked && Tapped(b.StageBoxColBounds, point));
+        if (box != null && box == curStage && box.playerEntered) {
             // Back from the stage the player is put on its box.
             IsDirty = true;
             IsStageDirty = false;
@@ -73,13 +72,28 @@ public class WorldManager : MonoBehaviourExtend {
             box.GoEnterStage();
             return;
         }
-        // Walking reaches a box on the player's floor; one on another floor is reached through
-        // the portals on the way, which make it the current stage.
-        if (GetMapFloor(box.transform.position.y) == MapPlayer.PlayerFloor)
-            SetCurStage(box);
+        Vector3 target;
+        if (box != null) {
+            // Walking reaches a box on the player's floor; one on another floor is reached through
+            // the portals on the way, which make it the current stage.
+            if (GetMapFloor(box.transform.position.y) == MapPlayer.PlayerFloor)
+                SetCurStage(box);
+            target = box.transform.position;
+        }
+        else {
+            // An active world change trigger: the player walks on past its middle, onto it.
+            WorldChangeTrigger trigger = worldTriggers.Find(t => t.IsActive && Tapped(t.GetComponent<Collider2D>().bounds, point));
+            if (trigger == null)
+                return;
+            target = trigger.transform.position + Vector3.right * trigger.addWorldNum;
+        }
         // The camera follows the player again after a swipe.
         cameraFollow.TraceOn = true;
-        MapPlayer.GoMoveTo(box.transform.position);
+        MapPlayer.GoMoveTo(target);
+    }
+
+    static bool Tapped(Bounds bounds, Vector3 point) {
+        return bounds.Contains(new Vector3(point.x, point.y, bounds.center.z));
     }
 
     public StageInfo GetStageInfo(string stageName) {

@@ -11,6 +11,11 @@ namespace Services {
             succeedNext = true;
         }
 
+        /// <summary>Engine.Reset calls this so a purchase set to succeed does not leak into the next run.</summary>
+        public static void Reset() {
+            succeedNext = false;
+        }
+
         public static void Purchase(string productId, Action<bool> onDone) {
             bool bought = succeedNext;
             succeedNext = false;

@@ -7,7 +7,6 @@ namespace UnityEngine
     /// <summary>A blank controller: only a name. Stand-in: it has a public constructor so the example can make one.</summary>
     public class RuntimeAnimatorController : Object
     {
-        public RuntimeAnimatorController() { }
         public RuntimeAnimatorController(string name) { this.name = name; }
     }
 
@@ -49,7 +48,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => Bools[name] = value;
         public bool GetBool(string name) => Bools.TryGetValue(name, out var v) ? v : Triggers.Contains(name);
         public void SetFloat(string name, float value) => Floats[name] = value;
-        public float GetFloat(string name) => Floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetInteger(string name, int value) => Ints[name] = value;
         public void SetTrigger(string name) => Triggers.Add(name);
 

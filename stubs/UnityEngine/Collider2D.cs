@@ -48,13 +48,11 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
-        public float edgeRadius { get; set; }
 
         internal override PhysShape GetShape()
         {
             Vector3 s = transform.lossyScale;
-            float r = edgeRadius;
-            return PhysShape.Box(WorldPoint(offset), new Vector2(Math.Abs(size.x * s.x) * 0.5f + r, Math.Abs(size.y * s.y) * 0.5f + r));
+            return PhysShape.Box(WorldPoint(offset), new Vector2(Math.Abs(size.x * s.x) * 0.5f, Math.Abs(size.y * s.y) * 0.5f));
         }
     }
 

@@ -3,15 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>Sent with OnCollision*2D: collider/rigidbody are the other side, otherCollider/otherRigidbody the receiver's.</summary>
+    /// <summary>Sent with OnCollision*2D: collider is the other side, otherCollider the receiver's.</summary>
     public class Collision2D
     {
         internal ContactPoint2D[] m_Contacts = Array.Empty<ContactPoint2D>();
 
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Rigidbody2D otherRigidbody { get; internal set; }
         /// <summary>Velocity of the other body minus the receiver's (before the contact was solved).</summary>
         public Vector2 relativeVelocity { get; internal set; }
 
@@ -30,15 +28,10 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         /// <summary>Points from the other collider toward the receiving one ((0,1) when landing on ground).</summary>
         public Vector2 normal { get; internal set; }
-        public float separation { get; internal set; }
         /// <summary>Mass x approach speed along the normal.</summary>
         public float normalImpulse { get; internal set; }
         public float tangentImpulse { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Rigidbody2D otherRigidbody { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -46,14 +39,11 @@ namespace UnityEngine
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
-        public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
 
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform
         {
-            get { var rb = rigidbody; return rb != null ? rb.transform : collider != null ? collider.transform : null; }
+            get { var rb = collider != null ? collider.attachedRigidbody : null; return rb != null ? rb.transform : collider != null ? collider.transform : null; }
         }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;

@@ -3,11 +3,6 @@ namespace UnityEngine
 {
     public abstract class Effector2D : Behaviour
     {
-        public bool useColliderMask { get; set; } = true;
-        public int colliderMask { get; set; } = -1;
-
-        /// <summary>True when this effector acts on a collider of that layer.</summary>
-        internal bool Affects(int layer) => !useColliderMask || (colliderMask & (1 << layer)) != 0;
     }
 
     /// <summary>With useOneWay, the platform's collider (usedByEffector) blocks only what comes down onto its top;

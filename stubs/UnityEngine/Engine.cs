@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Stand-in only: runs frames headless. One frame: pending Starts; fixed steps (FixedUpdate, Physics2D.Simulate,
-    /// WaitForFixedUpdate); UI pointer events; Update; coroutines; mouse messages; LateUpdate; OnGUI twice (layout, repaint); deferred destroys; a pending scene load.
+    /// WaitForFixedUpdate); Update, with the UI pointer events sent first; coroutines; mouse messages; LateUpdate; OnGUI twice (layout, repaint); deferred destroys; a pending scene load.
     /// </summary>
     public static class Engine
     {
@@ -52,7 +52,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Destroys every object at once and clears time, input, scenes, screen and physics settings.</summary>
+        /// <summary>Destroys every object at once and clears time, input, scenes, screen and physics settings, and the ad and billing stand-ins' next results.</summary>
         public static void Reset()
         {
             if (s_InFrame) throw new InvalidOperationException("Engine.Reset called from inside a frame.");
@@ -64,6 +64,8 @@ namespace UnityEngine
             s_MousePressed = s_MouseOver = null;
             Time.Reset(); Input.Reset(); Screen.Reset(); SceneManager.Reset(); PlayerPrefs.Reset();
             Physics2D.ResetState();
+            Services.AdService.NextResult = Services.AdResult.Finished;
+            Services.BillingService.Reset();
             s_Exceptions.Clear();
         }
 
@@ -89,8 +91,8 @@ namespace UnityEngine
                     finally { Time.s_InFixed = false; }
                 }
                 RunStarts();
-                EventSystems.EventSystem.ProcessPointer();
-                Pass(Msg.Update);
+                // The event system sends its pointer events from its own Update.
+                Pass(Msg.Update, EventSystems.EventSystem.ProcessPointer);
                 CoroutineRunner.RunPass();
                 MouseMessages();
                 Pass(Msg.LateUpdate);
@@ -121,14 +123,16 @@ namespace UnityEngine
             }
         }
 
-        static void Pass(Msg m)
+        /// <summary>A behaviour enabled during a pass gets that message from the next frame on.</summary>
+        static void Pass(Msg m, Action first = null)
         {
-            foreach (var mb in s_Behaviours.ToArray())
-            {
-                if (mb.m_Destroyed || !mb.m_Started || !mb.m_IsEnabled || Messages(mb.GetType())[(int)m] == null) continue;
-                if (mb.m_GameObject.activeInHierarchy) Call(mb, m);
-            }
+            var live = s_Behaviours.Where(mb => Runs(mb, m)).ToArray();
+            first?.Invoke();
+            foreach (var mb in live) if (Runs(mb, m)) Call(mb, m);
         }
+
+        static bool Runs(MonoBehaviour mb, Msg m) => !mb.m_Destroyed && mb.m_Started && mb.m_IsEnabled
+            && Messages(mb.GetType())[(int)m] != null && mb.m_GameObject.activeInHierarchy;
 
         static void MouseMessages()
         {

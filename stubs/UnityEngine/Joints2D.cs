@@ -44,22 +44,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps the connected anchor on the line through this anchor along `angle`, within `limits` along it
+    /// <summary>Keeps the connected anchor on the line through this anchor along x, within `limits` along it
     /// when useLimits (0..0 holds the connected body fast).</summary>
     public sealed class SliderJoint2D : AnchoredJoint2D
     {
-        public float angle { get; set; }
         public bool useLimits { get; set; }
         public JointTranslationLimits2D limits { get; set; }
-
-        Vector2 Axis { get { float a = angle * Mathf.Deg2Rad; return new Vector2((float)Math.Cos(a), (float)Math.Sin(a)); } }
 
         internal override void Apply(float dt)
         {
             var a = GetComponent<Rigidbody2D>();
             var b = connectedBody;
             if (a == null || !a.simulated || (b != null && !b.simulated)) return;
-            Vector2 u = Axis, rel = WorldConnectedAnchor - WorldAnchor;
+            Vector2 u = Vector2.right, rel = WorldConnectedAnchor - WorldAnchor;
             float along = Vector2.Dot(rel, u), target = along;
             int atLimit = 0;   // -1 at min, +1 at max, 2 held fast
             if (useLimits)

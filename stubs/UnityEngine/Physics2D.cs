@@ -13,13 +13,10 @@ namespace UnityEngine
 
         const float ContactMargin = 0.01f;     // colliders this close touch (collision messages)
         const float OneWayTolerance = 0.05f;   // a body this far below a one-way top, not rising, still lands on it
+        const float VelocityThreshold = 1f;    // approach speed below which bounciness is ignored (as Box2D)
         const int Iterations = 4;
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesStartInColliders { get; set; } = true;
-        /// <summary>Approach speed below which bounciness is ignored (as Box2D).</summary>
-        public static float velocityThreshold { get; set; } = 1f;
 
         static readonly int[] s_LayerIgnore = new int[32];
         static readonly HashSet<PairKey> s_Ignored = new HashSet<PairKey>();
@@ -28,7 +25,6 @@ namespace UnityEngine
         internal static void ResetState()
         {
             gravity = new Vector2(0f, -9.81f);
-            queriesHitTriggers = true; queriesStartInColliders = true; velocityThreshold = 1f;
             Array.Clear(s_LayerIgnore, 0, 32);
             s_Ignored.Clear();
             s_Contacts = new Dictionary<PairKey, Pair>();
@@ -58,14 +54,13 @@ namespace UnityEngine
             (s_LayerIgnore[la] & (1 << lb)) == 0 && (s_Ignored.Count == 0 || !s_Ignored.Contains(PairKey.Of(a, b, false)));
 
         // ================= queries =================
-        /// <summary>Enabled colliders of active objects in the mask (triggers only while queriesHitTriggers); callers
+        /// <summary>Enabled colliders of active objects in the mask, triggers included; callers
         /// then leave out those of bodies that are not simulated (InSim).</summary>
         static IEnumerable<Collider2D> QueryColliders(int layerMask)
         {
             foreach (var c in Engine.Live<Collider2D>())
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
                 yield return c;
             }
         }
@@ -79,11 +74,10 @@ namespace UnityEngine
             Vector2 u = direction / len;
             foreach (var c in QueryColliders(layerMask))
             {
-                if (!PhysGeo.Raycast(c.GetShape(), origin, u, distance, queriesStartInColliders, out float t, out Vector2 n) || !InSim(c)) continue;
+                if (!PhysGeo.Raycast(c.GetShape(), origin, u, distance, true, out float t, out Vector2 n) || !InSim(c)) continue;
                 yield return new RaycastHit2D
                 {
-                    collider = c, point = origin + u * t, centroid = origin + u * t, normal = n, distance = t,
-                    fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance,
+                    collider = c, point = origin + u * t, normal = n, distance = t,
                 };
             }
         }
@@ -321,8 +315,8 @@ namespace UnityEngine
                     if ((ReferenceEquals(jb, a.rb) && ReferenceEquals(j.connectedBody, b.rb)) ||
                         (ReferenceEquals(jb, b.rb) && ReferenceEquals(j.connectedBody, a.rb))) return false;
                 }
-            if (a.oneWay != null && a.oneWay.Affects(b.layer) && !OneWayBlocks(a, b)) return false;
-            if (b.oneWay != null && b.oneWay.Affects(a.layer) && !OneWayBlocks(b, a)) return false;
+            if (a.oneWay != null && !OneWayBlocks(a, b)) return false;
+            if (b.oneWay != null && !OneWayBlocks(b, a)) return false;
             m = PhysGeo.Collide(sa, sb, b.Disp - a.Disp);
             return true;
         }
@@ -348,7 +342,7 @@ namespace UnityEngine
             float vn = Vector2.Dot(vb - va, n);
             if (vn < 0f)
             {
-                float e = -vn >= velocityThreshold ? Math.Max(a.bounce, b.bounce) : 0f;
+                float e = -vn >= VelocityThreshold ? Math.Max(a.bounce, b.bounce) : 0f;
                 float jn = -(1f + e) * vn / w;
                 Vector2 t = new Vector2(-n.y, n.x);
                 float mu = (float)Math.Sqrt(Math.Max(a.friction, 0f) * Math.Max(b.friction, 0f));
@@ -380,16 +374,15 @@ namespace UnityEngine
             Vector2 rv = other.PreVel - self.PreVel;
             var col = new Collision2D
             {
-                collider = other.c, otherCollider = self.c, rigidbody = other.rb, otherRigidbody = self.rb, relativeVelocity = rv,
+                collider = other.c, otherCollider = self.c, relativeVelocity = rv,
             };
             if (phase != "Exit")
                 col.m_Contacts = new[]
                 {
                     new ContactPoint2D
                     {
-                        point = p.m.pt, normal = new Vector2(normal.x + 0f, normal.y + 0f), separation = p.m.sep, normalImpulse = p.normalImpulse,
-                        tangentImpulse = p.tangentImpulse, relativeVelocity = rv, collider = other.c, otherCollider = self.c,
-                        rigidbody = other.rb, otherRigidbody = self.rb,
+                        point = p.m.pt, normal = new Vector2(normal.x + 0f, normal.y + 0f), normalImpulse = p.normalImpulse,
+                        tangentImpulse = p.tangentImpulse, relativeVelocity = rv,
                     },
                 };
             return col;

@@ -18,7 +18,8 @@ namespace UnityEngine
     public sealed class Rigidbody2D : Component
     {
         RigidbodyType2D m_BodyType;
-        float m_Mass = 1f, m_Inertia;
+        float m_Mass = 1f;
+        const float AngularDrag = 0.05f;   // the engine's default
         [NonSerialized] Vector2 m_Velocity, m_Force;
         [NonSerialized] float m_AngularVelocity, m_Torque;
         [NonSerialized] bool m_Sleeping;
@@ -30,7 +31,6 @@ namespace UnityEngine
         public bool simulated { get; set; } = true;
         public float gravityScale { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints2D constraints { get; set; }
         public CollisionDetectionMode2D collisionDetectionMode { get; set; }
         public RigidbodyInterpolation2D interpolation { get; set; }
@@ -54,16 +54,15 @@ namespace UnityEngine
             get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0;
             set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation;
         }
-        public float inertia
+        /// <summary>From the first collider's bounds, as the engine works it out when no script sets it.</summary>
+        float Inertia
         {
             get
             {
-                if (m_Inertia > 0f) return m_Inertia;
                 var c = GetComponentInChildren<Collider2D>();
                 Vector3 s = c != null ? c.bounds.size : Vector3.one;
                 return Math.Max(m_Mass * (s.x * s.x + s.y * s.y) / 12f, 1e-4f);
             }
-            set => m_Inertia = value;
         }
 
         public Vector2 velocity { get => m_Velocity; set { if (m_BodyType == RigidbodyType2D.Static) return; m_Velocity = value; m_Sleeping = false; } }
@@ -90,7 +89,7 @@ namespace UnityEngine
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
             if (m_BodyType != RigidbodyType2D.Dynamic || !simulated) return;
-            if (mode == ForceMode2D.Impulse) m_AngularVelocity += torque / inertia * Mathf.Rad2Deg; else m_Torque += torque;
+            if (mode == ForceMode2D.Impulse) m_AngularVelocity += torque / Inertia * Mathf.Rad2Deg; else m_Torque += torque;
             m_Sleeping = false;
         }
         /// <summary>Applied at the next physics step.</summary>
@@ -137,8 +136,8 @@ namespace UnityEngine
                     if (m_Sleeping) break;
                     m_Velocity += (gravity * gravityScale + force / m_Mass) * dt;
                     m_Velocity *= 1f / (1f + drag * dt);
-                    m_AngularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
-                    m_AngularVelocity *= 1f / (1f + angularDrag * dt);
+                    m_AngularVelocity += torque / Inertia * Mathf.Rad2Deg * dt;
+                    m_AngularVelocity *= 1f / (1f + AngularDrag * dt);
                     m_Velocity = Mask(m_Velocity);
                     if (freezeRotation) m_AngularVelocity = 0f;
                     if (!moved) position = start + m_Velocity * dt;

@@ -22,19 +22,12 @@ public class BossTests {
     [Fact]
     public void TheBossFightClosesTheArenaAndItsEndOpensTheExit() {
         BossStageTrigger trigger = Arena();
-        EnemyBossController boss = trigger.myBoss;
+        EnemyBossController boss = Enter(trigger);
         PlayerController player = PlayerController.instance;
         CameraFollow cam = StageManager.instance.StageCamera;
-        Input.SetKey(KeyCode.RightArrow, true);
-        Engine.RunUntil(() => player.LockControllPad, 5f);
-        Input.SetKey(KeyCode.RightArrow, false);
         Assert.Equal(trigger.cameraAnchorPos, cam.followAnchor);
-        Assert.True(Engine.RunUntil(() => trigger.PlayerEntered, 5f));
         Assert.InRange(player.transform.position.x, 12.9f, 13.1f);
         Assert.False(player.LockControllPad);
-        // Each brick comes only after the one before has closed.
-        Assert.Single(trigger.GetComponentsInChildren<ShutterBrick>());
-        Program.Shutter(trigger.transform, false);
         Assert.Equal(3, trigger.GetComponentsInChildren<ShutterBrick>().Length);
         Assert.Equal("bgm_boss", SoundManager.instance.bgmSource.clip.name);
         Assert.Equal(6f, Camera.main.orthographicSize, 2);

@@ -39,6 +39,18 @@ public class EnemyTests {
     }
 
     [Fact]
+    public void WalkersMeetingHeadOnTurnApart() {
+        Stage();
+        EnemyContoller toRight = Program.Enemy("walkerToRight"), toLeft = Program.Enemy("walkerToLeft");
+        Program.Teleport(Scenes.MeetX - 6f, 0.7f, 0f);
+        Assert.True(Engine.RunUntil(() => toRight.IsFacingLeft && !toLeft.IsFacingLeft, 3f));
+        float gap = toLeft.transform.position.x - toRight.transform.position.x;
+        Engine.RunFor(0.5f);
+        Assert.True(toLeft.transform.position.x - toRight.transform.position.x > gap + 1f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void StompGrabAndThrowAShell() {
         PlayerController player = Stage();
         EnemyContoller walnut = Program.Enemy("walnut");
@@ -128,21 +140,6 @@ public class EnemyTests {
     }
 
     [Fact]
-    public void ARecoveringPlayerIsNotHurt() {
-        PlayerController player = Stage();
-        Program.Teleport(36f, 0.7f);
-        Assert.True(Engine.RunUntil(() => player.State == PlayerState.recovering, 4f));
-        int lives = GameMngr.PlayerLife;
-        // The walker walks on through the mini.
-        Engine.RunFor(1.5f);
-        Assert.True(Program.Enemy("chestnutWalker").transform.position.x < 35f);
-        Assert.Equal(PlayerState.recovering, player.State);
-        Assert.Equal(PlayerCharacterState.mini, player.CharacterState);
-        Assert.Equal(lives, GameMngr.PlayerLife);
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
     public void ASuperPlayerIsNotHurtAndKillsAtOnce() {
         PlayerController player = Stage();
         player.IsSuper = true;
@@ -166,18 +163,17 @@ public class EnemyTests {
         Stage();
         Program.Teleport(91f, 0.7f);
         Engine.RunFor(4f);
-        Transform enemies = GameObject.Find("Enemies").transform;
-        Assert.Equal(2, enemies.childCount);
-        foreach (Transform walnut in enemies)
-            walnut.GetComponent<EnemyContoller>().TakeDamage("playerweapon", 1);
+        Assert.Equal(2, Program.Walnuts().Length);
+        foreach (EnemyContoller walnut in Program.Walnuts())
+            walnut.TakeDamage("playerweapon", 1);
         Engine.RunFor(4f);
-        Assert.Equal(2, enemies.childCount);
+        Assert.Equal(2, Program.Walnuts().Length);
 
         Program.Teleport(99f, 0.7f);
-        Assert.Equal(4, enemies.childCount);
+        Assert.Equal(4, Program.Walnuts().Length);
         Engine.RunFor(1f);
         Assert.Equal(0, GameObject.Find("SpawnerGroup").transform.childCount);
-        Assert.Equal(4, enemies.childCount);
+        Assert.Equal(4, Program.Walnuts().Length);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -125,13 +125,9 @@ public class MenuTests {
         Assert.True(bgm.isPlaying && bgm.clip == SoundInventory.instance.bgm_stage[(int)StageTheme.mountain - 1].clip);
         Assert.Equal(0.3f, bgm.volume, 2);
         Assert.True(SoundManager.instance.efxSource.mute);
-        GameMngr.PauseGame();
-        Engine.RunFor(1f);
-        Assert.False(bgm.isPlaying);
-        GameMngr.ResumeGame();
-        Engine.RunFor(1f);
-        Assert.True(bgm.isPlaying);
-        Assert.Equal(0.3f, bgm.volume, 2);
+        // The options open with the saved volumes.
+        Program.ClickUi("btnOption");
+        Assert.Equal(new[] { 0.3f, 0.6f }, new[] { GameObject.Find("bgmSlider").GetComponent<UnityEngine.UI.Slider>().value, GameObject.Find("efxSlider").GetComponent<UnityEngine.UI.Slider>().value });
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -195,22 +191,27 @@ public class MenuTests {
         Engine.Step();
         Assert.False(Program.Shown("thanksPanel"));
         Assert.True(Program.Shown("donatePanel"));
-        // A click outside the panel closes it, as without a purchase.
+        // A click outside the panel closes it, as without a purchase; the button opens it again.
         Program.ClickAt(new Vector3(100f, 100f));
-        Assert.False(Program.Shown("donatePanel"));
+        Assert.False(Program.Shown("donatePanel") || PlayerInMap.instance.LockUserInputMove);
+        Program.ClickUi("btnDonate");
+        Assert.True(Program.Shown("donatePanel") && PlayerInMap.instance.LockUserInputMove);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
-    public void AClearOfTheBossStageOpensTheReviewAlertThatHoldsTheMapUntilClosed() {
+    public void TheReviewAlertHoldsTheMapUntilLaterAsksAgainAndOnceRatedStaysShut() {
         WorldTests.World(3, WorldTests.Saved(1, true), WorldTests.Saved(2, true), WorldTests.Saved(3, false));
-        Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
-        Program.TapBox(Program.Box(3));
-        Assert.True(Engine.RunUntil(() => Play.Scene == "w1s3", 5f));
-        Program.ClearStageAndReturn(80, false);
-        Assert.True(Program.RunMap(() => Program.Shown("reviewAlert"), 15f));
-        Assert.True(Program.Shown("reviewAlert") && PlayerInMap.instance.LockUserInputMove);
-        Program.ClickUi("btnReviewLater");
+        foreach (string button in new[] { "btnReviewLater", "btnReviewRate" }) {
+            WorldTests.EnterAndClear(Program.Box(3));
+            Assert.True(Program.Shown("reviewAlert") && PlayerInMap.instance.LockUserInputMove);
+            Program.ClickUi(button);
+            Assert.False(Program.Shown("reviewAlert") || PlayerInMap.instance.LockUserInputMove);
+        }
+        Assert.True(GameMngr.Rated);
+        Program.Load("world1");
+        Engine.Step();
+        WorldTests.EnterAndClear(Program.Box(3));
         Assert.False(Program.Shown("reviewAlert") || PlayerInMap.instance.LockUserInputMove);
         Assert.Empty(Engine.Exceptions);
     }

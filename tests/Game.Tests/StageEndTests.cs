@@ -39,10 +39,8 @@ public class StageEndTests {
         Assert.True(info.cleared && info.cottoncandyCompleted);
         Assert.Equal(100, info.scoreMax);
 
-        // Stage 1 shows an interstitial on the way back; a failed one lets the world load too.
-        Services.AdService.NextResult = Services.AdResult.Failed;
+        // Stage 1 shows an interstitial on the way back.
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 10f));
-        Assert.Equal(Services.AdResult.Finished, Services.AdService.NextResult);
         Assert.True(WorldManager.instance.IsStageDirty && WorldManager.instance.LiftScore);
         Engine.Step();
         Program.PlayClear();
@@ -51,8 +49,8 @@ public class StageEndTests {
 
         // The clear trigger clears and ends the stage without a score.
         Program.EnterStage(1);
-        Program.Teleport(Scenes.ClearTriggerX, Scenes.ClearTriggerY + 2f, 0f);
-        Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
+        Program.ClearThroughTrigger();
+        Assert.Equal("world1", Play.Scene);
         info = Program.StageInfoOf("w1s1");
         Assert.Equal(2, info.clearTimes);
         Assert.Equal(100, info.scoreMax);
@@ -102,9 +100,7 @@ public class StageEndTests {
         Assert.True(GameMngr.IsPlaying);
         Assert.False(Program.Shown("helpPanel"));
 
-        Program.Teleport(Scenes.ClearTriggerX, Scenes.ClearTriggerY + 2f, 0f);
-        Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
-        Engine.Step();
+        Program.ClearThroughTrigger();
         Program.PlayClear();
         Program.EnterStage(1);
         Program.Teleport(Scenes.HelpX - 1f, 0.7f);

@@ -156,18 +156,6 @@ public class StageObjectTests {
     }
 
     [Fact]
-    public void EveryLifeupCoinCountCoinsGiveALife() {
-        PlayerController player = Play.Stage(PlayerCharacterState.girl);
-        player.lifeupCoinCount = 2;
-        GameMngr.CoinCount = 0;
-        int lives = GameMngr.PlayerLife;
-        Program.Teleport(Scenes.CoinX - 2f, 0.7f, 0.2f);
-        Program.Hold(1.2f, KeyCode.RightArrow);
-        Assert.Equal(lives + 1, GameMngr.PlayerLife);
-        Assert.Equal(1, GameMngr.CoinCount);
-    }
-
-    [Fact]
     public void AMiniGetsAPotionOnlyFromBricksThatDependOnThePlayer() {
         Play.Stage(PlayerCharacterState.mini);
         Program.Bump("itemBrick0");

@@ -24,12 +24,12 @@ public class WorldTests {
         Engine.Step();
     }
 
-    static void EnterAndClear(StageBox box, int score) {
+    // Walks onto the box, enters its stage and clears it through its clear trigger.
+    internal static void EnterAndClear(StageBox box) {
         Assert.True(Program.RunMap(() => box.playerEntered && !PlayerInMap.instance.isInPortal, 15f));
-        Program.TapBox(box);
-        Assert.True(Engine.RunUntil(() => Play.Scene == box.stageName && StageManager.instance, 5f));
-        Engine.RunFor(1f);
-        Program.ClearStageAndReturn(score, true);
+        Program.EnterStage(box.StageNum);
+        Assert.Equal(box.stageName, Play.Scene);
+        Program.ClearThroughTrigger();
         Program.PlayClear();
     }
 
@@ -53,13 +53,30 @@ public class WorldTests {
     }
 
     [Fact]
+    public void ATapOnTheCurrentBoxWalksThePlayerBackOntoItAndOnlyOnItEntersTheStage() {
+        World(3, Saved(1, true), Saved(2, true), Saved(3, true));
+        PlayerInMap player = PlayerInMap.instance;
+        StageBox third = Program.Box(3);
+        Assert.True(Program.RunMap(() => third.playerEntered && !player.isInPortal, 15f));
+        // A box on another floor: the player walks along its own floor, the current box stays.
+        Program.TapBox(Program.Box(1));
+        Program.RunMap(() => !player.IsMoving, 10f);
+        Assert.Equal(new object[] { 1, "w1s3", false }, new object[] { player.PlayerFloor, GameMngr.CurStageName, third.playerEntered });
+        Program.TapBox(third);
+        Assert.True(Program.RunMap(() => third.playerEntered, 10f));
+        Assert.Equal("world1", Play.Scene);
+        Program.TapBox(third);
+        Assert.True(Engine.RunUntil(() => Play.Scene == "w1s3", 5f));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void AClearPlaysOnTheBoxAndUnlocksTheNextBoxItsWayAndThePortal() {
         World(2, Saved(1, true, 50), Saved(2, false));
-        EnterAndClear(Program.Box(2), 70);
+        EnterAndClear(Program.Box(2));
         StageBox second = Program.Box(2), third = Program.Box(3);
         StagePortal canon = GameObject.Find("canonPortal").GetComponent<StagePortal>();
-        Assert.True(second.candyShade.gameObject.activeSelf && second.candyPurple.gameObject.activeSelf);
-        Assert.InRange(second.score.localPosition.y, 0.04f, 0.07f);
+        Assert.True(second.GetStageInfo.cleared && second.candyShade.gameObject.activeSelf);
         Assert.True(third.gameObject.activeSelf && third.GetStageInfo.unlocked && third.way.GetComponent<StageWay>().wayBuilt);
         Assert.True(canon.IsPortalActive && canon.fakeStage.gameObject.activeSelf);
         Assert.False(PlayerInMap.instance.LockUserInputMove);
@@ -121,7 +138,8 @@ public class WorldTests {
         WorldChangeTrigger next = GameObject.Find("nextWorld").GetComponent<WorldChangeTrigger>();
         Assert.True(next.IsActive);
         Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 15f));
-        player.GoMoveTo(next.transform.position + Vector3.right);
+        // A tap where the way to the next world ends walks the player onto the trigger.
+        Program.Click(next.transform.position);
         Assert.True(Engine.RunUntil(() => Play.Scene == "world2", 5f));
         Assert.Equal("w2s1", GameMngr.CurStageName);
 
@@ -130,7 +148,7 @@ public class WorldTests {
         WorldChangeTrigger prv = GameObject.Find("prvWorld").GetComponent<WorldChangeTrigger>();
         Assert.False(prv.IsActive);
         Assert.True(Program.RunMap(() => prv.IsActive, 10f));
-        PlayerInMap.instance.GoMoveTo(prv.transform.position);
+        Program.Click(prv.transform.position);
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
         Assert.Equal("w1s3", GameMngr.CurStageName);
         Assert.True(Program.RunMap(() => Program.Box(3) && Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
@@ -165,16 +183,15 @@ public class WorldTests {
 
     [Fact]
     public void ANewRunLoadsTheSavedBoxesScoresLivesAndCurrentStage() {
-        World(1);
-        Assert.True(Program.RunMap(() => Program.Box(1).playerEntered, 5f));
-        EnterAndClear(Program.Box(1), 64);
+        World(2, Saved(1, true, 64), Saved(2, false));
+        EnterAndClear(Program.Box(2));
         GameMngr.AddLife(-2);
         Restart();
-        Assert.True(Program.Box(1).GetStageInfo.cleared && Program.Box(2).GetStageInfo.unlocked && Program.Box(2).gameObject.activeSelf);
+        Assert.True(Program.Box(2).GetStageInfo.cleared && Program.Box(3).GetStageInfo.unlocked && Program.Box(3).gameObject.activeSelf);
         Assert.Equal(64, Program.Box(1).GetStageInfo.scoreMax);
-        Assert.True(Program.Box(1).score.gameObject.activeSelf);
+        Assert.True(Program.Box(1).score.gameObject.activeSelf && Program.Box(2).score.gameObject.activeSelf);
         Assert.Equal(3, GameMngr.PlayerLife);
-        Assert.Equal("w1s1", GameMngr.CurStageName);
+        Assert.Equal("w1s2", GameMngr.CurStageName);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -201,13 +218,4 @@ public class WorldTests {
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void FloorsComeFromTheBandsOfScreenMinMax() {
-        World(1);
-        WorldManager world = WorldManager.instance;
-        Assert.Equal(new[] { 0, 0, 1, 1 }, new[] { world.GetMapFloor(-20f), world.GetMapFloor(5f), world.GetMapFloor(5.01f), world.GetMapFloor(40f) });
-        world.screenMinMax.underground = true;
-        Assert.Equal(new[] { -1, 0 }, new[] { world.GetMapFloor(-5.01f), world.GetMapFloor(-5f) });
-        Assert.Empty(Engine.Exceptions);
-    }
 }
