@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class BossTests {
+public class BossTests : GameTest {
     // The boss stage with the girl standing at its start, a fresh save.
     static BossStageTrigger Arena() {
         Play.Stage(PlayerCharacterState.girl);
@@ -52,7 +52,6 @@ public class BossTests {
         Program.Shutter(GameObject.Find("BossStageExit").transform, true);
         Program.Hold(3f, KeyCode.RightArrow);
         Assert.True(player.transform.position.x > 30.5f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -68,7 +67,6 @@ public class BossTests {
         Engine.RunFor(0.4f);
         boss.TakeDamage("player", PlayerController.instance.DamagePoint);
         Assert.Equal(0, boss.enemyPower);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -79,7 +77,6 @@ public class BossTests {
         Program.Stomp(boss);
         Assert.Equal(4, boss.enemyPower);
         Assert.NotEqual(PlayerState.active, PlayerController.instance.State);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -108,6 +105,5 @@ public class BossTests {
         bricks[2].SendMessage("OpenShutter");
         Engine.Step(2);
         Assert.True(bricks[1].GetComponent<Animator>().GetBool("OpenShutter"));
-        Assert.Empty(Engine.Exceptions);
     }
 }

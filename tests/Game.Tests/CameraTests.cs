@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class CameraTests {
+public class CameraTests : GameTest {
     [Fact]
     public void TheCameraFollowsThePlayerStopsAtTheOutlineAndMovesTheParallax() {
         PlayerController player = Play.Stage(PlayerCharacterState.girl);
@@ -18,6 +18,5 @@ public class CameraTests {
         Program.Teleport(-19f, 0.7f, 2f);
         float halfWidth = Camera.main.orthographicSize * Camera.main.aspect;
         Assert.InRange(cam.transform.position.x - halfWidth, -20f, -19.9f);
-        Assert.Empty(Engine.Exceptions);
     }
 }

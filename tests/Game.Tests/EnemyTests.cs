@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class EnemyTests {
+public class EnemyTests : GameTest {
     static PlayerController Stage(PlayerCharacterState form = PlayerCharacterState.girl) {
         return Play.Stage(form, "w1s2");
     }
@@ -35,7 +35,6 @@ public class EnemyTests {
         faller.SendMessage("StartFallDown");
         Engine.RunFor(1f);
         Assert.InRange(faller.transform.position.y, 0.35f, 0.45f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -47,7 +46,6 @@ public class EnemyTests {
         float gap = toLeft.transform.position.x - toRight.transform.position.x;
         Engine.RunFor(0.5f);
         Assert.True(toLeft.transform.position.x - toRight.transform.position.x > gap + 1f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -75,7 +73,6 @@ public class EnemyTests {
         Program.Hold(1f, KeyCode.RightArrow);
         Assert.True(Engine.RunUntil(() => shell.State == EnemyState.dead, 2f));
         Assert.True(shell.GetComponent<Animator>().GetBool("Absorbed"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -93,7 +90,6 @@ public class EnemyTests {
         Engine.Step(10);
         Assert.False(player.InCanon);
         Assert.True(player.Velocity.y > 5f && player.transform.position.y > 2f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -122,7 +118,6 @@ public class EnemyTests {
         StageManager.instance.timeLimit = 1f;
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 8f));
         Assert.Equal(0, GameMngr.PlayerLife);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -136,7 +131,6 @@ public class EnemyTests {
         Program.Teleport(5f, 0.7f);
         Assert.True(Engine.RunUntil(() => player.State == PlayerState.hurt, 3f));
         Assert.Equal(EnemyState.move, Program.Enemy("walnut").State);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -155,7 +149,6 @@ public class EnemyTests {
         walnut.TakeDamage("player", 1);
         Assert.Equal(EnemyState.dead, walnut.State);
         Assert.Equal(EnemyDeadType.knockBack, walnut.enemyDeadType);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -174,6 +167,5 @@ public class EnemyTests {
         Engine.RunFor(1f);
         Assert.Equal(0, GameObject.Find("SpawnerGroup").transform.childCount);
         Assert.Equal(4, Program.Walnuts().Length);
-        Assert.Empty(Engine.Exceptions);
     }
 }

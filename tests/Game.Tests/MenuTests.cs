@@ -3,7 +3,7 @@ using Services;
 using UnityEngine;
 using Xunit;
 
-public class MenuTests {
+public class MenuTests : GameTest {
     [Fact]
     public void PadsMoveRunClimbJumpAndShootAndTheRunPadDragsOntoJump() {
         PlayerController player = Play.Stage(PlayerCharacterState.girl);
@@ -42,7 +42,6 @@ public class MenuTests {
         Program.TouchPads(true, "shoot");
         Program.TouchPads(false, "shoot");
         Assert.NotNull(GameObject.Find("shootingItem_acorn"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -58,7 +57,6 @@ public class MenuTests {
         Program.TouchPads(true, "right");
         Assert.True(GameMngr.IsTouchingRight);
         Program.TouchPads(false, "right");
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -79,7 +77,6 @@ public class MenuTests {
         Program.StartStage(PlayerCharacterState.girl);
         Assert.Equal(1400f, Program.PadPoint("jump").x, 1);
         Assert.Equal(500f, Program.PadPoint("jump").y, 1);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -98,7 +95,6 @@ public class MenuTests {
         Program.ClickUi("btnSave");
         foreach (FieldInfo field in typeof(SaveInfo.PadPosition).GetFields())
             Assert.Equal((float)field.GetValue(init), (float)field.GetValue(GameMngr.UserPadPosition), 4);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -128,7 +124,6 @@ public class MenuTests {
         // The options open with the saved volumes.
         Program.ClickUi("btnOption");
         Assert.Equal(new[] { 0.3f, 0.6f }, new[] { GameObject.Find("bgmSlider").GetComponent<UnityEngine.UI.Slider>().value, GameObject.Find("efxSlider").GetComponent<UnityEngine.UI.Slider>().value });
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -150,7 +145,6 @@ public class MenuTests {
         Assert.True(Engine.RunUntil(() => GameMngr.PlayerLife == 3, 6f));
         Assert.Equal("world1", Play.Scene);
         Assert.False(Program.Shown("lifeAlert"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -166,7 +160,6 @@ public class MenuTests {
         Engine.RunFor(4f);
         Assert.Equal(lives, GameMngr.PlayerLife);
         Assert.False(Program.Shown("lifeAlert"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -180,7 +173,6 @@ public class MenuTests {
         Assert.False(Program.Shown("donatePanel"));
         Program.ClickUi("btnThanksClose");
         Assert.False(Program.Shown("thanksPanel") || PlayerInMap.instance.LockUserInputMove);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -196,7 +188,6 @@ public class MenuTests {
         Assert.False(Program.Shown("donatePanel") || PlayerInMap.instance.LockUserInputMove);
         Program.ClickUi("btnDonate");
         Assert.True(Program.Shown("donatePanel") && PlayerInMap.instance.LockUserInputMove);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -213,6 +204,5 @@ public class MenuTests {
         Engine.Step();
         WorldTests.EnterAndClear(Program.Box(3));
         Assert.False(Program.Shown("reviewAlert") || PlayerInMap.instance.LockUserInputMove);
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -33,4 +34,13 @@ public static class Play {
     }
 
     public static string Scene { get { return SceneManager.GetActiveScene().name; } }
+}
+
+/// <summary>
+/// Every test ends with no exception thrown by the game's code.
+/// </summary>
+public abstract class GameTest : IDisposable {
+    public void Dispose() {
+        Assert.Empty(Engine.Exceptions);
+    }
 }

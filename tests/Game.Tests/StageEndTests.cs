@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class StageEndTests {
+public class StageEndTests : GameTest {
     // A new game on the map of world 1, the player on the first box.
     static void NewGame() {
         Play.Start("world1");
@@ -54,7 +54,6 @@ public class StageEndTests {
         info = Program.StageInfoOf("w1s1");
         Assert.Equal(2, info.clearTimes);
         Assert.Equal(100, info.scoreMax);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -78,7 +77,6 @@ public class StageEndTests {
         Assert.True(top > 2.5f);
         Assert.True(player.transform.position.x > Scenes.LogWallX + 1f);
         Assert.Equal(RigidbodyType2D.Dynamic, player.Rb2dBodyType);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -107,7 +105,6 @@ public class StageEndTests {
         Program.Hold(1f, KeyCode.RightArrow);
         Assert.True(GameMngr.IsPlaying);
         Assert.False(Program.Shown("helpPanel"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     // Hits the stone straight from below at x and returns the score once it shows.
@@ -143,7 +140,6 @@ public class StageEndTests {
         Assert.True(Engine.RunUntil(() => player.Score > 0, 3f));
         Assert.Equal(100, player.Score);
         Assert.Equal(lives, GameMngr.PlayerLife);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -156,6 +152,5 @@ public class StageEndTests {
         Assert.False(player.IsWarping);
         Assert.True(player.Grounded);
         Assert.True(player.transform.position.x > Scenes.WarpInX + 1f && player.transform.position.y < 1f);
-        Assert.Empty(Engine.Exceptions);
     }
 }

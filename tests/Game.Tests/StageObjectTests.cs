@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class StageObjectTests {
+public class StageObjectTests : GameTest {
     static bool Gone(string name) {
         return GameObject.Find(name) == null;
     }
@@ -35,7 +35,6 @@ public class StageObjectTests {
         Input.SetKey(KeyCode.UpArrow, false);
         Assert.True(Engine.RunUntil(() => portal.IsLadderTriggerEnd, 3f));
         Assert.True(player.transform.position.y > 10f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -54,7 +53,6 @@ public class StageObjectTests {
         Assert.True(player.Cottoncandy[0]);
         CottoncandyStatus status = GameObject.Find("CottoncandyStatus").GetComponent<CottoncandyStatus>();
         Assert.True(status.red.enabled && !status.blue.enabled && !status.purple.enabled);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -89,7 +87,6 @@ public class StageObjectTests {
         Assert.True(Engine.RunUntil(() => shield.GetComponent<Animator>().GetBool("ShieldOffSoon"), 5f));
         Assert.True(player.IsSuper);
         Assert.True(Engine.RunUntil(() => !player.IsSuper, 5f));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -104,7 +101,6 @@ public class StageObjectTests {
         Program.Hold(0.1f, KeyCode.LeftArrow);
         Program.Hold(0.05f, KeyCode.G);
         Assert.True(Engine.RunUntil(() => walnut.State == EnemyState.dead, 2f));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -134,7 +130,6 @@ public class StageObjectTests {
         Engine.RunFor(0.5f);
         Assert.False(player.IsConnectedToEnemy || player.IsInEnemyBox);
         Assert.True(player.transform.position.x > Scenes.BoxX + 1f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class StageTests {
+public class StageTests : GameTest {
     [Fact]
     public void KeysWalkRunJumpAndSit() {
         PlayerController player = Play.Stage(PlayerCharacterState.girl);
@@ -26,7 +26,6 @@ public class StageTests {
         Input.SetKey(KeyCode.DownArrow, false);
         Engine.Step(2);
         Assert.True(player.HeadCollider.enabled);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -58,7 +57,6 @@ public class StageTests {
         Engine.RunFor(0.2f);
         Assert.Equal(PlayerMoveState.wallJump, player.MoveState);
         Assert.True(player.Velocity.x < 0f && !player.FacingRight);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class TitleTests {
+public class TitleTests : GameTest {
     static Transform Find(string name) {
         GameObject go = GameObject.Find(name);
         return go ? go.transform : null;
@@ -53,7 +53,6 @@ public class TitleTests {
         Assert.InRange(player.transform.position.x, 11.5f, 12.5f);
         Assert.True(player.IsCollisionBelow);
         Assert.True(witch.position.y > Camera.main.transform.position.y + Camera.main.orthographicSize);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -67,7 +66,6 @@ public class TitleTests {
         Assert.True(GameMngr.OpeningWatched);
 
         // The watched opening is in the save: a new start reads it back.
-        Assert.Empty(Engine.Exceptions);
         Play.Start("title", freshSave: false);
         Assert.True(GameMngr.OpeningWatched);
     }

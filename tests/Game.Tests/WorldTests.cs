@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class WorldTests {
+public class WorldTests : GameTest {
     internal static StageInfo Saved(int stage, bool cleared, int score = 0, int world = 1) {
         return new StageInfo() { stageName = "w" + world + "s" + stage, worldNum = world, stageNum = stage, unlocked = true, cleared = cleared, score = score };
     }
@@ -49,7 +49,6 @@ public class WorldTests {
         Assert.Equal("w1s2", GameMngr.CurStageName);
         Program.TapBox(second);
         Assert.True(Engine.RunUntil(() => Play.Scene == "w1s2", 5f));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -67,7 +66,6 @@ public class WorldTests {
         Assert.Equal("world1", Play.Scene);
         Program.TapBox(third);
         Assert.True(Engine.RunUntil(() => Play.Scene == "w1s3", 5f));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -80,7 +78,6 @@ public class WorldTests {
         Assert.True(third.gameObject.activeSelf && third.GetStageInfo.unlocked && third.way.GetComponent<StageWay>().wayBuilt);
         Assert.True(canon.IsPortalActive && canon.fakeStage.gameObject.activeSelf);
         Assert.False(PlayerInMap.instance.LockUserInputMove);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -128,7 +125,6 @@ public class WorldTests {
             Assert.Equal(new object[] { -1, "w2s3", false }, new object[] { player.PlayerFloor, GameMngr.CurStageName, GameObject.Find(walk + "Portal").GetComponent<StagePortal>().IsPortalActive });
             GameMngr.UpdateCurrentStage(2, 1);
         }
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -152,7 +148,6 @@ public class WorldTests {
         Assert.True(Engine.RunUntil(() => Play.Scene == "world1", 5f));
         Assert.Equal("w1s3", GameMngr.CurStageName);
         Assert.True(Program.RunMap(() => Program.Box(3) && Program.Box(3).playerEntered && !PlayerInMap.instance.isInPortal, 15f));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -178,7 +173,6 @@ public class WorldTests {
         Assert.InRange(cam.transform.position.x, 20f, 23f);
         Assert.Equal("map_sky_1_0", GameObject.Find("map_sky").GetComponent<SpriteRenderer>().sprite.name);
         Assert.Null(Program.Box(1).GetComponent<StageBoxInEditor>());
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -192,7 +186,6 @@ public class WorldTests {
         Assert.True(Program.Box(1).score.gameObject.activeSelf && Program.Box(2).score.gameObject.activeSelf);
         Assert.Equal(3, GameMngr.PlayerLife);
         Assert.Equal("w1s2", GameMngr.CurStageName);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -215,7 +208,6 @@ public class WorldTests {
         Engine.RunFor(WorldManager.instance.touchLockTime);
         Program.TapBox(first);
         Assert.True(Engine.RunUntil(() => Play.Scene == "w1s1", 5f));
-        Assert.Empty(Engine.Exceptions);
     }
 
 }
