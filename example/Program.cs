@@ -1252,7 +1252,6 @@ public static class Program {
     }
 
     static void Spawner() {
-        PlayerController player = PlayerController.instance;
         Teleport(Scenes.SpawnerX - 6f, 0.7f);
         EnemyContoller chestnut = Enemy("Enemies-chestnut");
         Console.WriteLine("the spawner's enemy: {0}", Seen("Enemies-chestnut"));

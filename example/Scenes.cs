@@ -424,7 +424,7 @@ public static class Scenes {
         CameraFollowInMap follow = cam.AddComponent<CameraFollowInMap>();
         follow.ySmoothBtwFloorSlow = 2f;
         worldManager.cameraFollow = follow;
-        // The way to the next world ends past the boss box, at x 26.
+        // Where the way past world 1's boss box ends.
         worldManager.worldTriggers.Add(WorldTrigger("nextWorld", new Vector3(26.5f, 5.75f), 1));
         worldManager.worldTriggers.Add(WorldTrigger("prvWorld", new Vector3(-12f, positions[0].y - 0.25f), -1));
         manager.SetActive(true);
@@ -622,8 +622,6 @@ public static class Scenes {
     /// trigger at x 10 closes its shutter behind the player (walls stand above both shutters); the
     /// exit's shutter at x 30 opens once the boss is gone, and the clear trigger lies past it.
     /// </summary>
-    public const float BossClearX = 36f;
-
     static void BuildBossStage() {
         StageBase(new Vector3(0f, 3f), -10f, 40f);
         Ground("WallEntrance", new Vector3(10f, 10f), new Vector2(1f, 12.3f));
@@ -686,7 +684,7 @@ public static class Scenes {
         boss.collisionActionTop = EnemyBossController.CollisionActionType.killEnemy;
         boss.collisionActionRight = boss.collisionActionLeft = boss.collisionActionBottom = EnemyBossController.CollisionActionType.killPlayer;
         stageTrigger.myBoss = boss;
-        ClearTrigger(new Vector3(BossClearX, 0.5f));
+        ClearTrigger(new Vector3(36f, 0.5f));
 
         StagePlayer(new Vector3(0f, 0.65f)).SetActive(true);
         trigger.SetActive(true);
@@ -770,7 +768,7 @@ public static class Scenes {
     }
 
     // A solid block of ground.
-    public static GameObject Ground(string name, Vector3 position, Vector2 size) {
+    static GameObject Ground(string name, Vector3 position, Vector2 size) {
         return Tagged(Solid(name, position, size, "Ground"), "Ground");
     }
 
@@ -1264,10 +1262,10 @@ public static class Scenes {
         GameObject spawner = Make("EnemySpawner", new Vector3(SpawnerX, 0.4f));
         spawner.AddComponent<EnemySpawner>().enemyPrefab = enemyChestnut;
         spawner.SetActive(true);
-        ClearTrigger(new Vector3(EnemyClearX, 0.5f));
+        ClearTrigger(new Vector3(245f, 0.5f));
     }
 
-    public const float MeetX = 222f, SpawnerX = 234f, EnemyClearX = 245f;
+    public const float MeetX = 222f, SpawnerX = 234f;
 
     // A mud pool: a static-bodied enemy whose trigger takes in thrown shells.
     static EnemyContoller Mud(Vector3 position) {
