@@ -281,9 +281,7 @@ public static class Program {
         // Each puff's animation ends with the VanishSmoke event.
         foreach (Transform puff in smoke)
             puff.SendMessage("VanishSmoke");
-        Input.SetKey(KeyCode.Space, true);
-        Engine.Step();
-        Input.SetKey(KeyCode.Space, false);
+        Hold(Time.captureDeltaTime, KeyCode.Space);
         Input.SetKey(KeyCode.RightArrow, false);
         Engine.RunFor(0.2f);
         Print("wall jump");
@@ -740,9 +738,7 @@ public static class Program {
     static void Acorns() {
         StartStage(PlayerCharacterState.squirrel);
         Teleport(Scenes.AcornWallX - 3f, 0.7f);
-        Input.SetKey(KeyCode.G, true);
-        Engine.Step();
-        Input.SetKey(KeyCode.G, false);
+        Hold(Time.captureDeltaTime, KeyCode.G);
         Transform acorn = GameObject.Find("shootingItem_acorn").transform;
         Console.WriteLine("G: an acorn flies from x {0:F2} facing {1}", acorn.position.x, acorn.localScale.x);
         Engine.RunUntil(() => acorn.localScale.x < 0f, 2f);
@@ -1262,9 +1258,7 @@ public static class Program {
         Engine.RunUntil(() => Enemy("Enemies-chestnut"), 5f);
         Console.WriteLine("{0:F1} s later it is back: {1}", Time.time - gone, Seen("Enemies-chestnut"));
         Teleport(Scenes.SpawnerX - 4f, 0.7f);
-        Input.SetKey(KeyCode.G, true);
-        Engine.Step();
-        Input.SetKey(KeyCode.G, false);
+        Hold(Time.captureDeltaTime, KeyCode.G);
         chestnut = Enemy("Enemies-chestnut");
         Engine.RunUntil(() => !chestnut, 3f);
         Engine.RunFor(5f);

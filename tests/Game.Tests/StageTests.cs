@@ -50,9 +50,7 @@ public class StageTests : GameTest {
         Assert.True(GameObject.Find("RedySmoke").transform.childCount > 0);
         Assert.True(GameObject.Find("slidingWallSmoke").GetComponent<AudioSource>().isPlaying);
         Assert.True(player.Body.GetComponent<Animator>().GetBool("SlidingWall"));
-        Input.SetKey(KeyCode.Space, true);
-        Engine.Step();
-        Input.SetKey(KeyCode.Space, false);
+        Program.Hold(Time.captureDeltaTime, KeyCode.Space);
         Input.SetKey(KeyCode.RightArrow, false);
         Engine.RunFor(0.2f);
         Assert.Equal(PlayerMoveState.wallJump, player.MoveState);
