@@ -79,7 +79,7 @@ public static class Program {
         Console.WriteLine("== World change back, after the game is started again in world 2");
         StartFromTitle();
         WorldChangeBack();
-        Console.WriteLine("== Map portals in world 2: the hole, the log path and the propeller cliff");
+        Console.WriteLine("== Map portals in world 2: the hole, the log path and the propeller cliff; the vine ladder in world 1 after a new run");
         FallPortals();
 
         Console.WriteLine("== Boss fight in stage w1s3, as the girl");
@@ -92,6 +92,11 @@ public static class Program {
         Console.WriteLine("== Stomp, grab and throw (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         StompGrabThrow();
+        Console.WriteLine("== Walking and running into a walker's side (stage w1s2)");
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        IntoTheSide("walnut", 4.1f, KeyCode.RightArrow, KeyCode.F);
+        StartStage(PlayerCharacterState.girl, "w1s2");
+        IntoTheSide("Enemies-chestnut", 227.2f, KeyCode.RightArrow);
         Console.WriteLine("== Shooters and spawners (stage w1s2)");
         StartStage(PlayerCharacterState.girl, "w1s2");
         ShootersAndSpawners();
@@ -1017,6 +1022,13 @@ public static class Program {
         Engine.RunUntil(() => PlayerInMap.instance != player && Box(2), 5f);
         ThroughPortal("hole", () => { }, Box(2));
         ThroughPortal("propeller cliff", () => TapBox(Box(1)), Box(3));
+        // A new run in world 1 with w1s2 current: the vine ladder has been open since w1s3 was unlocked.
+        GameMngr.UpdateCurrentStage(1, 2);
+        StartFromTitle();
+        Engine.Step();
+        RunMap(() => Box(2).playerEntered, 10f);
+        GameObject vine = GameObject.Find("vineLadderPortalTrigger");
+        Console.WriteLine("vine ladder open {0}, its bricks {1}", vine.GetComponent<PortalActionTrigger>().IsActive, vine.GetComponentsInChildren<LadderBrick>().Length);
     }
     #endregion
 
@@ -1133,6 +1145,19 @@ public static class Program {
         Console.WriteLine("it slides into the mud: {0}, absorbed {1}", Seen("shell"), Enemy("shell").GetComponent<Animator>().GetBool("Absorbed"));
         Engine.RunFor(1f);
         Console.WriteLine("then: {0}", Seen("shell"));
+    }
+
+    // Walks right from fromX, or runs with F, into the walker until one of the two is hit.
+    static void IntoTheSide(string walker, float fromX, params KeyCode[] keys) {
+        PlayerController player = PlayerController.instance;
+        Teleport(fromX, 0.7f);
+        EnemyContoller enemy = Enemy(walker);
+        foreach (KeyCode key in keys)
+            Input.SetKey(key, true);
+        Engine.RunUntil(() => player.State != PlayerState.active || !enemy || enemy.State > EnemyState.attack, 3f);
+        foreach (KeyCode key in keys)
+            Input.SetKey(key, false);
+        Console.WriteLine("{0} into the {1}'s side from x {2}: {3}; {4}", keys.Length > 1 ? "ran" : "walked", walker, fromX, PlayerSeen(), Seen(walker));
     }
 
     // Waits for the stage to fail and load again (or the map), and tells what the player starts with.

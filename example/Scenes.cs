@@ -817,7 +817,7 @@ public static class Scenes {
         player.lifeRecoverTime = 2f;
 
         foreach (string form in new[] { "mini", "girl" }) {
-            Transform head = Part(go, "head_" + form, new Vector2(0f, 0.4f), new Vector2(0.6f, 0.4f));
+            Transform head = Part(go, "head_" + form, new Vector2(0f, 0.4f), new Vector2(0.4f, 0.4f));
             head.gameObject.AddComponent<PlayerHead>();
             Transform bodyPart = Part(go, "body_" + form, Vector2.zero, new Vector2(0.6f, 0.6f));
             Transform arm = Part(go, "arm_" + form, Vector2.zero, Vector2.zero);
@@ -1252,7 +1252,7 @@ public static class Scenes {
         Activate(SpawnerGroup(new Vector3(104f, 0.4f)));
         // Moving types.
         MovingEnemies();
-        // Two walkers that see each other once the player is within 10; the right one faces right.
+        // Two walkers that see each other once the player is within 10; the left one faces right, the right one left.
         foreach (float x in new[] { MeetX - 2f, MeetX + 2f }) {
             EnemyContoller walker = Enemy(x < MeetX ? "walkerToRight" : "walkerToLeft", new Vector3(x, 0.4f), EnemyMovingType.walk, EnemyDeadType.knockBack);
             walker.startFacingRight = x < MeetX;

@@ -46,13 +46,13 @@ public class PortalActionTrigger : MonoBehaviourExtend
 	void Awake()
 	{
 		myPortal = GetComponentInParent<StagePortal>();
+		if (transform.HasComponent<VineLadderPortal>()) ladderPortal = GetComponent<VineLadderPortal>();
 	}
 
 	void Start ()
 	{
 		bc2d = GetComponent<BoxCollider2D>();
 		sprd = GetComponent<SpriteRenderer>();
-		if (transform.HasComponent<VineLadderPortal>()) ladderPortal = GetComponent<VineLadderPortal>();
 
 		SetActivePlayerMask(false);
 	}

@@ -123,12 +123,13 @@ public class EnemyTests : GameTest {
     [Fact]
     public void TheContactSideDecidesWhoIsHurt() {
         PlayerController player = Stage();
-        // From above the chestnut dies; the walnut walking into the player's side hurts the player.
+        // From above the chestnut dies; the girl walking into the walnut's side is hurt.
         Program.Teleport(14f, 3f, 0f);
         Assert.True(Engine.RunUntil(() => Program.Enemy("chestnut").State == EnemyState.dead, 2f));
         Assert.True(Program.Enemy("chestnut").GetComponent<Animator>().GetBool("Dead"));
         Assert.Equal(PlayerState.active, player.State);
-        Program.Teleport(5f, 0.7f);
+        Program.Teleport(4.1f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
         Assert.True(Engine.RunUntil(() => player.State == PlayerState.hurt, 3f));
         Assert.Equal(EnemyState.move, Program.Enemy("walnut").State);
     }

@@ -95,6 +95,8 @@ public class WorldTests : GameTest {
         Restart();
         player = PlayerInMap.instance;
         Assert.True(Program.RunMap(() => Program.Box(2).playerEntered, 10f));
+        // The vine ladder, open since the start, stands grown.
+        Assert.Equal(17, GameObject.Find("vineLadderPortalTrigger").GetComponentsInChildren<LadderBrick>().Length);
         Program.TapBox(Program.Box(3));
         Assert.True(Program.RunMap(() => Program.Box(3).playerEntered && !player.isInPortal, 10f));
         Assert.Equal(1, player.PlayerFloor);
