@@ -337,13 +337,14 @@ public class BlockController : MonoBehaviourExtend {
                         }
 
                         /// 아이템이 미니몸 기준인 경우 체크
+                        var prefab = itemPrefab;
                         if (itemDependsOnPlayer) {
                             if (Player.IsMini && pickupType != PickupType.potion) {
-                                itemPrefab = Prefabs.item_potion;
+                                prefab = Prefabs.item_potion;
                             }
                         }
 
-                        var item = InstantiateWithParent(itemPrefab, pickupPos.position, itemPrefab.name.GetPrefix(), itemPrefab.name);
+                        var item = InstantiateWithParent(prefab, pickupPos.position, prefab.name.GetPrefix(), prefab.name);
                         /// 별 제외 각 아이템은 생성되고 부딪힐 때까지는 주변 블럭들에 영향을 주지 않도록 함
                         if (item.HasComponent<PickupItemController>()) {
                             var itemController = item.GetComponent<PickupItemController>();

@@ -86,9 +86,9 @@ public class BouncerController : MonoBehaviourExtend {
                         EndBouceAnim();
                     }
                 }
-                // Once exitTimer has started, the index is past the last sprite, which would read
-                // beyond the array unless EndBouceAnim reset it just before.
-                sprd.sprite = bouceAnimSprites[bounceSpriteIdx];
+                // Once exitTimer has started, the index is past the last sprite, so the last sprite
+                // stays until EndBouceAnim resets the index.
+                sprd.sprite = bouceAnimSprites[Mathf.Min(bounceSpriteIdx, bounceSpriteLength - 1)];
                 bounceAnimTimer = bounceAnimInterval;
             } 
         }

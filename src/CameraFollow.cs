@@ -209,20 +209,20 @@ public class CameraFollow : MonoBehaviourExtend {
 
 		}
 		else {
-			RaycastHit2D currLowHitX = (lowLeftHitX && lowRightHitX) ? lowLeftHitX.distance < lowRightHitX.distance ? lowLeftHitX : lowRightHitX :
-				lowLeftHitX ? lowLeftHitX : lowRightHitX;
+			RaycastHit2D currLowHitX = (lowLeftHitX && upLeftHitX) ? lowLeftHitX.distance < upLeftHitX.distance ? lowLeftHitX : upLeftHitX :
+				lowLeftHitX ? lowLeftHitX : upLeftHitX;
 			// With no hit, the range opens by rayLenght, so on that side the clamp lets the camera
 			// move at most that far per frame.
-			minXandY.x = (lowLeftHitX || lowRightHitX) ? transform.position.x - (currLowHitX.distance - skinWidth) : transform.position.x - rayLenght;
+			minXandY.x = (lowLeftHitX || upLeftHitX) ? transform.position.x - (currLowHitX.distance - skinWidth) : transform.position.x - rayLenght;
 
-			RaycastHit2D currUpHitX = (upLeftHitX && upRightHitX) ? upLeftHitX.distance < upRightHitX.distance ? upLeftHitX : upRightHitX :
-				upLeftHitX ? upLeftHitX : upRightHitX;
-			maxXandY.x = (upLeftHitX || upRightHitX) ? transform.position.x + (currUpHitX.distance - skinWidth) : transform.position.x + rayLenght;
+			RaycastHit2D currUpHitX = (lowRightHitX && upRightHitX) ? lowRightHitX.distance < upRightHitX.distance ? lowRightHitX : upRightHitX :
+				lowRightHitX ? lowRightHitX : upRightHitX;
+			maxXandY.x = (lowRightHitX || upRightHitX) ? transform.position.x + (currUpHitX.distance - skinWidth) : transform.position.x + rayLenght;
 		}
 
 		// Y
 		if(midUpHitY || midLowHitY) {
-			if(midUpHitY.point.y > followAnchor.position.y) {
+			if(midLowHitY && (!midUpHitY || midLowHitY.point.y > followAnchor.position.y)) {
 				minXandY.y = transform.position.y - (screenHeight - midLowHitY.distance);
 				maxXandY.y = transform.position.y - (screenHeight - midLowHitY.distance);
 			}

@@ -12,7 +12,7 @@ public class Parallaxing : MonoBehaviourExtend {
 
 		cam = Camera.main.transform;
         
-		previousCamsPos = transform.position;
+		previousCamsPos = cam.position;
 		StageMngr.StageCamera.AfterCameraFollow += MoveParallaxing;
 	}
 

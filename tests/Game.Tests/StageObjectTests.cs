@@ -106,6 +106,8 @@ public class StageObjectTests : GameTest {
     [Fact]
     public void BouncersThrowUpAStoolCarriesACloudFloatsAndTheBoxHoldsThePlayer() {
         PlayerController player = Play.Stage(PlayerCharacterState.girl);
+        // The bounce animation holds its last sprite for three more frame ticks.
+        GameObject.Find("bouncer_sunflower").GetComponent<BouncerController>().exitTime = 3f;
         Program.Teleport(Scenes.BouncerX, 3f, 0f);
         float plain = Program.Hold(1.5f).y;
         Engine.RunUntil(() => player.Grounded, 3f);
@@ -157,6 +159,13 @@ public class StageObjectTests : GameTest {
         Assert.True(Gone("item_carrot") && !Gone("item_potion"));
         Program.Bump("itemBrick2");
         Assert.False(Gone("item_mouse"));
+
+        // A brick with bumps left gives its own item once the mini has grown.
+        GameObject.Find("itemBrick1").GetComponent<BlockController>().bumpableCnt = 2;
+        Program.Bump("itemBrick1");
+        Program.Collect("item_potion");
+        Program.Bump("itemBrick1");
+        Assert.False(Gone("item_carrot"));
     }
 
     [Fact]
