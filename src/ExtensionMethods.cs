@@ -155,11 +155,11 @@ public static class ExtensionMethods
           var colliders = new List<Collider2D>();
           colliders = obj.GetComponents<Collider2D>().ToList();
 
-          // GetComponentsInChildren includes the root, so any object with children lists its own
-          // colliders twice.
+          // GetComponentsInChildren includes the root, whose colliders are already listed, so
+          // they are left out of it.
           if (obj.transform.childCount > 0)
           {
-               colliders.AddRange(obj.GetComponentsInChildren<Collider2D>().ToList());
+               colliders.AddRange(obj.GetComponentsInChildren<Collider2D>().Where(c => c.gameObject != obj));
           }
 
           return colliders.ToArray();

@@ -10,6 +10,7 @@ public class PlayerSlidingSmoke : MonoBehaviourExtend
 {
     private AudioSource efx;
     private bool pauseEfx = false;
+    private bool fadingOut = false;
 
     float muteSpeed = 1f;
     // Use this for initialization
@@ -39,8 +40,8 @@ public class PlayerSlidingSmoke : MonoBehaviourExtend
             {
                 efx.Pause();
                 pauseEfx = true;
-                return;
             }
+            return;
         }
         if (pauseEfx)
         {
@@ -51,15 +52,16 @@ public class PlayerSlidingSmoke : MonoBehaviourExtend
         //벽 잡고 있는거 효과음 on
         if (Player.SlidingWall && !efx.isPlaying)
         {
-            // Volume goes back to 1 because an earlier fade may have left it at 0.
-            efx.volume = 1;
+            // Volume goes back to the effects volume because an earlier fade may have left it at 0.
+            efx.volume = GameMngr.EfxVolumn;
             efx.loop = true;
             efx.Play();
         }
 
         //벽 안잡고 있는거 
-        if (!Player.SlidingWall && efx.isPlaying)
+        if (!Player.SlidingWall && efx.isPlaying && !fadingOut)
         {
+            fadingOut = true;
             StartCoroutine(FadeOutSound());
         }
     }
@@ -81,6 +83,7 @@ public class PlayerSlidingSmoke : MonoBehaviourExtend
             }
             yield return null;
         }
+        fadingOut = false;
     }
 
     public void ChangeEfxVolumn()

@@ -144,7 +144,7 @@ public class StageEndingStone : MonoBehaviourExtend
                     float offSetSignX = stoneCenter < playerHeadCenter ? 1f : -1f;
                     // Distance is measured from the near edge of the perfect zone, so the first
                     // band outside it is 1, clamped to 1..39.
-                    float playerToStoneCenter = Mathf.Abs(Mathf.Abs(stoneCenter + headExtentX * offSetSignX) - playerHeadCenter);
+                    float playerToStoneCenter = Mathf.Abs(stoneCenter + headExtentX * offSetSignX - playerHeadCenter);
                     int stoneRange = inPrefect ? 0 : Mathf.Clamp(Mathf.FloorToInt(playerToStoneCenter / this.stoneScoreLength), 1, this.stoneScoreRangeCount);
 
 

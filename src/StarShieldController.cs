@@ -29,6 +29,8 @@ public class StarShieldController : MonoBehaviourExtend
 
     private AudioSource efx;
     bool pauseEfx = false;
+    bool fadingOut = false;
+    GameObject shieldCollider;
 
     float muteSpeed = 1f;
     // Use this for initialization
@@ -74,10 +76,6 @@ public class StarShieldController : MonoBehaviourExtend
                     {
                         StartCoroutine(FadeSound(FadeInOut.fadeOut));
                     }
-                    if (!pauseEfx)
-                    {
-                        efx.Pause();
-                    }
                     pauseEfx = true;
                 }
 
@@ -90,15 +88,17 @@ public class StarShieldController : MonoBehaviourExtend
                 pauseEfx = false;
             }
 
-            // When not super, dead or frozen, a playing sound fades and this frame skips the
-            // countdown. A silent clip falls through.
+            // When not super, dead or frozen, a playing sound fades (once per play) and this frame
+            // skips the countdown. A silent clip falls through.
             if (!Player.IsSuper ||
                 Player.State == PlayerState.dead ||
                 StageMngr.FreezingPlayer)
             {
                 if (efx.isPlaying)
                 {
-                    StartCoroutine(FadeSound(FadeInOut.fadeOut));
+                    if (!fadingOut)
+                        StartCoroutine(FadeSound(FadeInOut.fadeOut));
+                    fadingOut = true;
                     return;
                 }
             }
@@ -200,11 +200,15 @@ public class StarShieldController : MonoBehaviourExtend
         Player.IsSuper = true;
         starSoundEfxDelayTimer = starSoundEfxDelay;
 
-        // Each catch spawns a new collider copy as the first sibling in its hierarchy.
+        // The first catch spawns the collider copy as the first sibling in its hierarchy; it
+        // follows IsSuper on its own, so later catches keep it.
+        if (shieldCollider)
+            return;
         GameObject go = Instantiate(Prefabs.starShieldCollider, transform.position, Quaternion.identity);
         go.name = Prefabs.starShieldCollider.name;
 
         go.transform.SetAsFirstSibling();
+        shieldCollider = go;
     }
 
     void PlayStarSoundEfx()
@@ -214,6 +218,7 @@ public class StarShieldController : MonoBehaviourExtend
             ChangeEfxVolumn();
             efx.loop = false;
             efx.Play();
+            fadingOut = false;
         }
     }
 
@@ -352,16 +357,19 @@ public class StarShieldController : MonoBehaviourExtend
 
     private IEnumerator FadeSound(FadeInOut fadeInOut)
     {
-        while ((fadeInOut == FadeInOut.fadeIn && efx.volume < 1) ||
+        while ((fadeInOut == FadeInOut.fadeIn && efx.volume < GameMngr.EfxVolumn) ||
                 (fadeInOut == FadeInOut.fadeOut && efx.volume > 0))
         {
-            // Unscaled time keeps fading while timeScale is 0, at muteSpeed per second.
-            efx.volume += Time.unscaledDeltaTime * muteSpeed * (fadeInOut == FadeInOut.fadeOut ? -1 : 1);
+            // Unscaled time keeps fading while timeScale is 0, at muteSpeed per second, up to the
+            // effects volume.
+            efx.volume = Mathf.Min(efx.volume + Time.unscaledDeltaTime * muteSpeed * (fadeInOut == FadeInOut.fadeOut ? -1 : 1), GameMngr.EfxVolumn);
             if (efx.volume < 0.001f)
             {
-                // A paused clip is not stopped, so it can resume.
+                // A paused game pauses the faded clip instead of stopping it, so it can resume.
                 if (!pauseEfx)
                     efx.Stop();
+                else
+                    efx.Pause();
                 efx.loop = false;
             }
             yield return null;

@@ -41,6 +41,7 @@ public class StageTests : GameTest {
         Program.JumpHeight(0.6f);
         Assert.InRange(player.FootSlopeCollider.bounds.min.y, 2.95f, 3.05f);
 
+        GameMngr.EfxVolumn = 0.5f;
         Program.Teleport(38.5f, 8f, 0f);
         Input.SetKey(KeyCode.RightArrow, true);
         Assert.True(Engine.RunUntil(() => player.SlidingWall, 3f));
@@ -48,7 +49,16 @@ public class StageTests : GameTest {
         // Slowed by the wall: well under the free fall speed after as long.
         Assert.InRange(player.Velocity.y, -4f, 0f);
         Assert.True(GameObject.Find("RedySmoke").transform.childCount > 0);
-        Assert.True(GameObject.Find("slidingWallSmoke").GetComponent<AudioSource>().isPlaying);
+        AudioSource slideSound = GameObject.Find("slidingWallSmoke").GetComponent<AudioSource>();
+        Assert.True(slideSound.isPlaying);
+        Assert.Equal(0.5f, slideSound.volume);
+        // A pause holds the slide sound until play resumes.
+        GameMngr.PauseGame();
+        Engine.Step();
+        Assert.False(Engine.RunUntil(() => slideSound.isPlaying, 0.1f));
+        GameMngr.ResumeGame();
+        Engine.Step();
+        Assert.True(slideSound.isPlaying);
         Assert.True(player.Body.GetComponent<Animator>().GetBool("SlidingWall"));
         Program.Hold(Time.captureDeltaTime, KeyCode.Space);
         Input.SetKey(KeyCode.RightArrow, false);
