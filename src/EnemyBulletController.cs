@@ -19,6 +19,7 @@ public class EnemyBulletController : MonoBehaviourExtend {
     public bool started, ready, fired;
     private bool forceEnd;
     private bool grounded;
+    private RigidbodyConstraints2D storedConstraints;
 
     [HideInInspector]
     public EnemyContoller myEnemy;
@@ -74,6 +75,7 @@ public class EnemyBulletController : MonoBehaviourExtend {
                 // stopped.
                 if (rb2d.bodyType == RigidbodyType2D.Dynamic)
                 {
+                    storedConstraints = rb2d.constraints;
                     rb2d.constraints = RigidbodyConstraints2D.FreezeAll;
                 }
                 else if (rb2d.bodyType == RigidbodyType2D.Kinematic)
@@ -89,7 +91,7 @@ public class EnemyBulletController : MonoBehaviourExtend {
             {
                 if (rb2d.bodyType == RigidbodyType2D.Dynamic)
                 {
-                    rb2d.constraints = RigidbodyConstraints2D.FreezeRotation;
+                    rb2d.constraints = storedConstraints;
                     rb2d.velocity = storedVelocity;
                 }
 

@@ -616,6 +616,7 @@ public class EnemyContoller : MonoBehaviourExtend
         if (onGroundStatic && canRideStool)
         {
             float distance = 0f;
+            HitCheckStool(ref distance);
             if (stoolStepOn)
             {
                 // An enemy riding a stool into solid ground dies.
@@ -629,8 +630,6 @@ public class EnemyContoller : MonoBehaviourExtend
                 // its own rigidbody.
                 transform.Translate(stoolSpeed);
             }
-
-            HitCheckStool(ref distance);
         }
 
         if (fromMagicPot)
@@ -701,9 +700,10 @@ public class EnemyContoller : MonoBehaviourExtend
         }
 
         // A periodic transform fires once the timer passes below zero. TakeDamage restarts the
-        // timer, so hits delay it.
+        // timer, so hits delay it; it is cleared here so the transform starts only once.
         if (transformIntervally && actionTimer < 0f)
         {
+            actionTimer = 0f;
             GoTransform();
         }
     }
@@ -1628,8 +1628,9 @@ public class EnemyContoller : MonoBehaviourExtend
             {
                 soundTimer = soundInterval;
                 yield return new WaitUntil(() => soundTimer < 0f);
-                // Waits for the shared enemy sync before ending.
+                // Waits for the shared enemy sync before ending, then lets GoMove start it again.
                 yield return StageMngr._sync("enemy");
+                soundTriggered = false;
             }
             else
             {

@@ -74,7 +74,7 @@ public class LogPathEntree : MoveAlongPath {
 		if (entered) {
 			// Movement starts only after the player reaches the start trigger and before the exit
 			// trigger, and only with waypoints.
-			if (startTrigger.PlayerEntered && !exitTrigger.PlayerEntered && !Moving && startTrigger.triggerType == LogPathTriggerType.connect && wayPoints.Count > 0 && !Moving) {
+			if (startTrigger.PlayerEntered && !(exitTrigger && exitTrigger.PlayerEntered) && !Moving && startTrigger.triggerType == LogPathTriggerType.connect && wayPoints.Count > 0 && !Moving) {
 				StartMove();
 			}
 
@@ -131,11 +131,13 @@ public class LogPathEntree : MoveAlongPath {
 
 		Player.IsOnLogPath = true;
 		startTrigger.ActiveTrigger = true;
-		// The exit trigger needs this entree to call CloseLogPath when the player leaves.
-		exitTrigger.myEntree = this;
-		exitTrigger.ActiveTrigger = true;
-		// Cleared so a pass from an earlier run does not count.
-		exitTrigger.PlayerPassed = false;
+		if (exitTrigger) {
+			// The exit trigger needs this entree to call CloseLogPath when the player leaves.
+			exitTrigger.myEntree = this;
+			exitTrigger.ActiveTrigger = true;
+			// Cleared so a pass from an earlier run does not count.
+			exitTrigger.PlayerPassed = false;
+		}
 		sprd.sortingLayerName = "BeyondEnemy";
 		entered = true;
 

@@ -93,8 +93,8 @@ public class LogPathTrigger : MonoBehaviourExtend {
 
 				switch (triggerType) {
 				case LogPathTriggerType.warp:	//start trigger only
-					// A zero warp position counts as unset and no warp happens.
-					if (warpTo.position != Vector3.zero) {
+					// A missing or zero warp position counts as unset and no warp happens.
+					if (warpTo && warpTo.position != Vector3.zero) {
 						StartCoroutine(StartWarp());
 					}
 					break;

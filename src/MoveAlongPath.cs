@@ -123,6 +123,7 @@ public abstract class MoveAlongPath : MonoBehaviourExtend {
 			wayPoints.Sort();
 			endPointIdx = wayPoints.FindIndex(w => w.endPoint);
 			loopMove = endPointIdx == -1;
+			tryStop = false;
 
 			c_moveWayPoints = MoveWayPoints();
 			StartCoroutine(c_moveWayPoints);

@@ -2308,6 +2308,7 @@ public class PlayerController : MonoBehaviourExtend
                 characterState = PlayerCharacterState.mini;
 
                 StageMngr.FailStage();
+                yield break;
             }
             else
             {

@@ -33,7 +33,7 @@ public class WarpTriggerStart : MonoBehaviourExtend
             !Player.IsWarping && !warping && !triggered)
         {
             // Check if the player velocity is same with expecting for warping.
-            if ((!ladderTrigger  &&  (goUpTrigger  && (Player.Velocity.y < 0))  ||  (!goUpTrigger  &&  (Player.Velocity.y > 0))))
+            if (!ladderTrigger  &&  ((goUpTrigger  && (Player.Velocity.y < 0))  ||  (!goUpTrigger  &&  (Player.Velocity.y > 0))))
             {
                 return;
             }

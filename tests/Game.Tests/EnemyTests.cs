@@ -121,6 +121,16 @@ public class EnemyTests : GameTest {
     }
 
     [Fact]
+    public void AGirlFallingIntoTheDeathTileStaysDeadAsTheStageFails() {
+        PlayerController player = Stage();
+        Program.Teleport(56f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Assert.True(Engine.RunUntil(() => player.State == PlayerState.dead, 3f));
+        Assert.True(Engine.RunUntil(() => PlayerController.instance != player, 8f));
+        Assert.Equal(PlayerState.dead, player.State);
+    }
+
+    [Fact]
     public void TheContactSideDecidesWhoIsHurt() {
         PlayerController player = Stage();
         // From above the chestnut dies; the girl walking into the walnut's side is hurt.
@@ -150,6 +160,24 @@ public class EnemyTests : GameTest {
         walnut.TakeDamage("player", 1);
         Assert.Equal(EnemyState.dead, walnut.State);
         Assert.Equal(EnemyDeadType.knockBack, walnut.enemyDeadType);
+    }
+
+    [Fact]
+    public void AnEnemyTransformingOnItsIntervalUnderThePlayerBecomesOneOther() {
+        Stage();
+        EnemyContoller pumpkin = Scenes.StandingEnemy("pumpkin", new Vector3(-10f, 0.4f));
+        pumpkin.collisionActionTop = EnemyActionType.none;
+        pumpkin.bounceTop = false;
+        pumpkin.transformIntervally = true;
+        pumpkin.actionInterval = 0.5f;
+        pumpkin.transformToPrefab = PrefabInventory.instance.enemy_walnut;
+        pumpkin.gameObject.SetActive(true);
+        // The player stands on it as the timer runs out, then walks off.
+        Program.Teleport(-10f, 1.5f, 3f);
+        Program.Hold(1f, KeyCode.LeftArrow);
+        Engine.RunFor(1f);
+        Assert.Null(Program.Enemy("pumpkin"));
+        Assert.Single(Program.Walnuts());
     }
 
     [Fact]

@@ -77,6 +77,12 @@ public class StageEndTests : GameTest {
         Assert.True(top > 2.5f);
         Assert.True(player.transform.position.x > Scenes.LogWallX + 1f);
         Assert.Equal(RigidbodyType2D.Dynamic, player.Rb2dBodyType);
+
+        // A log path without an exit trigger carries the player in all the same.
+        GameObject.Find("logPath").GetComponent<LogPathEntree>().exitTrigger = null;
+        Program.Teleport(Scenes.LogPathX - 2f, 0.7f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Assert.True(Engine.RunUntil(() => player.transform.position.y > 2.5f, 5f));
     }
 
     [Fact]
