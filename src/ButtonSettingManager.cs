@@ -124,7 +124,8 @@ public class ButtonSettingManager : MonoBehaviourExtend {
     /// </summary>
     public void OpenPanel () {
         gameObject.SetActive(true);
-        StageMngr.StageCamera.SetControllPadButtons(false);
+        if (StageMngr)
+            StageMngr.StageCamera.SetControllPadButtons(false);
         UserMenu.SetActiveUserOption(false);
         UserMenu.UserOptionMngr.IsChildPanelOpened = true;
     }
@@ -136,7 +137,8 @@ public class ButtonSettingManager : MonoBehaviourExtend {
         // The panel's own object is hidden, not buttonSettingPanel.
         gameObject.SetActive(false);
         //set button on StageCamera
-        StageMngr.StageCamera.SetControllPadButtons(true);
+        if (StageMngr)
+            StageMngr.StageCamera.SetControllPadButtons(true);
 
         //reactive userOption
         UserMenu.SetActiveUserOption(true);

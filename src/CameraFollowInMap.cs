@@ -111,7 +111,8 @@ public class CameraFollowInMap : MonoBehaviourExtend {
 
         // Floor is read from the anchor each frame so that the clamp bounds switch as soon as the
         // player reaches another floor.
-        mapFloor = WorldMngr.GetMapFloor(followAnchor.position.y);
+        if(followAnchor)
+            mapFloor = WorldMngr.GetMapFloor(followAnchor.position.y);
 
         if(followAnchor && TraceOn) {
             // Vertical tracking is held off during a floor move so that it does not fight

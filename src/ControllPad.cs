@@ -164,6 +164,7 @@ public class ControllPad : MonoBehaviourExtend
                                 MoveButton(worldPos);
                                 break;
 
+                            case TouchPhase.Canceled:
                             case TouchPhase.Ended:
                                 // Dragging is cleared first, so both contact releases below always
                                 // let go.
@@ -206,10 +207,9 @@ public class ControllPad : MonoBehaviourExtend
             // each frame.
             if (overlapTriggerType == TriggerTyper.single && dragContactTriggered1)
             {
-                return;
+                // Held: the second contact is still checked below.
             }
-
-            if (dragContact1Contacted && dragContact1.transform.HasComponentInParent<ControllPad>())
+            else if (dragContact1Contacted && dragContact1.transform.HasComponentInParent<ControllPad>())
             {
                 dragContactTriggered1 = true;
 

@@ -45,11 +45,10 @@ public class ControllPadManager : MonoBehaviourExtend
             // Touch
             if (GameMngr.pointerId == 0)
             {
-                // With no touches, every entry is dropped without PointerExit, including
-                // drag-contact entries.
+                // With no touches, every entry is let go, including drag-contact entries.
                 if (Input.touchCount == 0)
                 {
-                    fingerPads.Clear();
+                    ClearTouchPad();
                 }
 
                 if (Input.touchCount > 0)
@@ -103,8 +102,8 @@ public class ControllPadManager : MonoBehaviourExtend
 
     void RayCastOnPosition(Vector2 pos, int touchPhase, int fingerId)
     {
-        // A pointer over a UI element reaches no pad.
-        bool hitUI = EventSystem.current.IsPointerOverGameObject(GameMngr.pointerId);
+        // A pointer over a UI element reaches no pad; each touch is checked by its own finger.
+        bool hitUI = EventSystem.current.IsPointerOverGameObject(GameMngr.pointerId == 0 ? fingerId : GameMngr.pointerId);
 
         if (!hitUI)
         {
@@ -125,7 +124,8 @@ public class ControllPadManager : MonoBehaviourExtend
                 }
 
                 // 특정 터치에 입력값이 있는 패드가 존재함.
-                else if (GameMngr.pointerId == 0 && touchPhase != (int)TouchPhase.Began)
+                // The held mouse comes here too, with phase -1.
+                else if (GameMngr.pointerId == -1 || touchPhase != (int)TouchPhase.Began)
                 {
                     // 특정 패드에 입력값이 등록되어 있음.
                     if (fp != null)
@@ -151,9 +151,10 @@ public class ControllPadManager : MonoBehaviourExtend
                     }
 
                     // 접한 패드가 새로운 패드이다.
-                    else if (GameMngr.pointerId == 0 && touchPhase != (int)TouchPhase.Ended)
+                    else if (touchPhase != (int)TouchPhase.Ended)
                     {
-                        // A finger that began elsewhere and slid onto a pad is registered here.
+                        // A finger or the mouse that began elsewhere and slid onto a pad is
+                        // registered here.
                         fingerPads.Add(new FingerPad(fingerId, touchedControllPad));
                     }
                 }

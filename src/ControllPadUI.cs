@@ -125,16 +125,16 @@ public class ControllPadUI : MonoBehaviourExtend, IPointerDownHandler, IPointerU
                 //X Min (중심점 기준 왼쪽 0 픽셀 위치) (가로 * 스크린비율 * 피벗) - 보더 픽셀 값
                 float posX_Min =
                     rectButton.rect.width * GameMngr.CurScreenRatio.x * rectButton.pivot.x - imgBorderLeft;
-                //X Max (중심점 기준 오른쪽 끝 픽셀 위치) (스크린가로 - (가로 * 스크린비율 * 피벗) + 보더 픽셀값
+                //X Max (중심점 기준 오른쪽 끝 픽셀 위치) (스크린가로 - (가로 * 스크린비율 * (1 - 피벗)) + 보더 픽셀값
                 float posX_Max =
-                    Screen.width - (rectButton.rect.width * GameMngr.CurScreenRatio.x * rectButton.pivot.x) + imgBorderRight;
+                    Screen.width - (rectButton.rect.width * GameMngr.CurScreenRatio.x * (1f - rectButton.pivot.x)) + imgBorderRight;
 
                 //Y Min
                 float posY_Min =
                     rectButton.rect.height * GameMngr.CurScreenRatio.y * rectButton.pivot.y - imgBorderBottom;
                 // Y Max
                 float posY_Max =
-                    Screen.height - (rectButton.rect.height * GameMngr.CurScreenRatio.y * rectButton.pivot.y) + imgBorderTop;
+                    Screen.height - (rectButton.rect.height * GameMngr.CurScreenRatio.y * (1f - rectButton.pivot.y)) + imgBorderTop;
 
 
                 // Clamping keeps the visible part of the button on screen; borders add leeway so

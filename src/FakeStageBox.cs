@@ -128,6 +128,7 @@ public class FakeStageBox : MonoBehaviourExtend {
         anim_way.SetInteger("Theme", (int)stageTheme);
         // Variant from 1 to stageWayTypes, as with the boss-stage way.
         anim_way.SetInteger("Way", (stageNum % stageWayTypes) + 1);
+        anim_way.SetBool("FirstStage", stageNum == 1);
         anim_way.SetTrigger("OpenWay");
 
         StageWay stageWay = way.GetComponent<StageWay>();

@@ -14,7 +14,8 @@ public class FakeStageBoxInEditor : MonoBehaviourExtend {
 
     void Start() {
         myStagebox = GetComponent<FakeStageBox>();
-        Destroy(this);
+        if(Application.isPlaying)
+            Destroy(this);
     }
 
     void Update() {

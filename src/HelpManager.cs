@@ -37,7 +37,9 @@ public class HelpManager : MonoBehaviourExtend {
     #endregion
 
     #region START
-    void Start() {
+    // Awake, not Start, so that the first OpenPanel on the inactive panel finds the image and
+    // keeps its page.
+    void Awake() {
         imgHelp = helpPanel.GetComponent<Image>();
         rectHelp = helpPanel.GetComponent<RectTransform>();
         curImgIndex = 0;

@@ -11,7 +11,8 @@ public class MapBackgroundInEditor : MonoBehaviourExtend {
 
     void Start() {
         myBackground = GetComponent<MapBackground>();
-        Destroy(this);
+        if(Application.isPlaying)
+            Destroy(this);
     }
 
     void Update() {

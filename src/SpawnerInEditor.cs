@@ -16,7 +16,8 @@ public class SpawnerInEditor : MonoBehaviourExtend {
         spawnerSprd = spawner.GetComponent<SpriteRenderer>();
         preSpawnerPrefab = spawner.spawnPrefab;
 
-        if (spawner.spawnPrefab != null) {
+        // In play Spawner.Awake has cleared the preview, so it is not put back.
+        if (!Application.isPlaying && spawner.spawnPrefab != null) {
             ApplyPrefabInfo();
         }
     }

@@ -19,8 +19,9 @@ public class StageBoxInEditor : MonoBehaviourExtend
     {
         myStagebox = GetComponent<StageBox>();
 
-        // Start also runs in edit mode under ExecuteInEditMode.
-        Destroy(this);
+        // Start also runs in edit mode under ExecuteInEditMode, where the preview stays.
+        if (Application.isPlaying)
+            Destroy(this);
     }
 
     private void Update()

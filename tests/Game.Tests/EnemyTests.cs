@@ -155,6 +155,7 @@ public class EnemyTests : GameTest {
     [Fact]
     public void SpawnersStopAtTheirLimits() {
         Stage();
+        Assert.Null(GameObject.Find("spawner0").GetComponent<SpriteRenderer>().sprite);
         Program.Teleport(91f, 0.7f);
         Engine.RunFor(4f);
         Assert.Equal(2, Program.Walnuts().Length);

@@ -29,9 +29,14 @@ public class MenuTests : GameTest {
 
         float y = player.transform.position.y;
         Vector3 home = Program.PadPoint("run");
+        GameObject.Find("pad_run").GetComponent<ControllPad>().overlapTriggerType = ControllPad.TriggerTyper.single;
         Program.DragRunPadOntoJump();
         Assert.True(Vector3.Distance(Program.PadPoint("run"), Program.PadPoint("jump")) < 20f);
         Assert.True(GameMngr.IsTouchingJump && player.transform.position.y > y + 0.5f);
+        // Held on jump, the run pad slides on to touch shoot too.
+        Input.SetTouches(new Touch() { fingerId = 0, position = (Program.PadPoint("jump") + Program.PadPoint("shoot")) / 2f, phase = TouchPhase.Moved });
+        Engine.Step(3);
+        Assert.True(GameMngr.IsTouchingJump && GameMngr.IsTouchingShoot);
         Program.TouchPads(false, "jump");
         Engine.RunFor(0.5f);
         Assert.False(GameMngr.IsTouchingJump);
@@ -42,6 +47,17 @@ public class MenuTests : GameTest {
         Program.TouchPads(true, "shoot");
         Program.TouchPads(false, "shoot");
         Assert.NotNull(GameObject.Find("shootingItem_acorn"));
+
+        // The mouse, pressed off the pads, slides over the left pad on to the right one and is let go there.
+        Input.SetMouse(new Vector3(960f, 540f), true);
+        Engine.Step();
+        Input.SetMouse(Program.PadPoint("left"), true);
+        Engine.Step(3);
+        Input.SetMouse(Program.PadPoint("right"), true);
+        Program.Hold(0.3f);
+        Input.SetMouse(Program.PadPoint("right"), false);
+        Engine.Step(3);
+        Assert.Equal(PlayerMoveState.idle, PlayerController.instance.MoveState);
     }
 
     [Fact]
@@ -57,6 +73,18 @@ public class MenuTests : GameTest {
         Program.TouchPads(true, "right");
         Assert.True(GameMngr.IsTouchingRight);
         Program.TouchPads(false, "right");
+
+        // A finger rests on the option button while another presses a pad, then lifts over the button.
+        GameMngr.pointerId = 0;
+        Touch ui = new Touch() { fingerId = 0, position = GameObject.Find("btnOption").transform.position };
+        Input.SetTouches(ui, new Touch() { fingerId = 1, position = Program.PadPoint("right") });
+        Engine.Step();
+        Assert.True(GameMngr.IsTouchingRight);
+        Input.SetTouches(ui, new Touch() { fingerId = 1, position = ui.position, phase = TouchPhase.Ended });
+        Engine.Step();
+        Program.TouchPads(false);
+        Engine.RunFor(0.5f);
+        Assert.Equal(PlayerMoveState.idle, player.MoveState);
     }
 
     [Fact]
@@ -77,6 +105,18 @@ public class MenuTests : GameTest {
         Program.StartStage(PlayerCharacterState.girl);
         Assert.Equal(1400f, Program.PadPoint("jump").x, 1);
         Assert.Equal(500f, Program.PadPoint("jump").y, 1);
+    }
+
+    [Fact]
+    public void ThePadLayoutOpensAndClosesFromTheMapsOptions() {
+        Play.Start("world1");
+        ButtonSettingManager layout = new GameObject("layout").AddComponent<ButtonSettingManager>();
+        layout.btnRevert = layout.btnSave = layout.btnClose = layout.gameObject.AddComponent<UnityEngine.UI.Button>();
+        Engine.Step();
+        layout.OpenPanel();
+        Assert.False(Program.Shown("userOption"));
+        layout.btnClose.onClick.Invoke();
+        Assert.True(Program.Shown("userOption") && !UserMenu.instance.UserOptionMngr.IsChildPanelOpened);
     }
 
     [Fact]

@@ -84,11 +84,14 @@ public class StageEndTests : GameTest {
         NewGame();
         Program.EnterStage(1);
         PlayerController player = PlayerController.instance;
+        GameObject.Find("HelpTrigger").GetComponent<HelpTrigger>().popupPage = 2;
         Program.Teleport(Scenes.HelpX - 2f, 0.7f);
         Input.SetKey(KeyCode.RightArrow, true);
         Assert.True(Engine.RunUntil(() => !GameMngr.IsPlaying, 3f));
         Input.SetKey(KeyCode.RightArrow, false);
         Engine.Step();
+        Assert.Equal("help_1", Program.HelpPage());
+        Program.ClickUi("btnHelpPage1");
         Assert.Equal("help_0", Program.HelpPage());
         Program.ClickUi("btnHelpPage2");
         Assert.Equal("help_1", Program.HelpPage());

@@ -175,6 +175,10 @@ public class WorldTests : GameTest {
         Assert.InRange(cam.transform.position.x, 20f, 23f);
         Assert.Equal("map_sky_1_0", GameObject.Find("map_sky").GetComponent<SpriteRenderer>().sprite.name);
         Assert.Null(Program.Box(1).GetComponent<StageBoxInEditor>());
+        // A map camera whose player has no anchor runs on without one.
+        PlayerInMap.instance.cameraFollowAnchor = null;
+        new GameObject("camNoAnchor").AddComponent<CameraFollowInMap>();
+        Engine.Step(2);
     }
 
     [Fact]
