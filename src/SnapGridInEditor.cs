@@ -23,9 +23,10 @@ public class SnapGridInEditor : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        // The component removes itself on Start, so its snap settings have no effect at run time
-        // or in the editor.
-        Destroy(this);
+        // The component removes itself on Start in play; its snap settings have no effect at run
+        // time or in the editor.
+        if (Application.isPlaying)
+            Destroy(this);
     }
 
     // Update is called once per frame
