@@ -83,6 +83,9 @@ public class StarShieldController : MonoBehaviourExtend
             }
             else if (GameMngr.IsPlaying && pauseEfx)
             {
+                // A fade-out still running from a short pause is stopped, so the fade-in alone
+                // sets the volume.
+                StopAllCoroutines();
                 efx.Play();
                 StartCoroutine(FadeSound(FadeInOut.fadeIn));
                 pauseEfx = false;

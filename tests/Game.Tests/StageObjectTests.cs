@@ -84,16 +84,18 @@ public class StageObjectTests : GameTest {
         Program.Hold(0.6f, KeyCode.RightArrow);
         Assert.Equal(EnemyState.dead, walnut.State);
         Assert.Equal(PlayerState.active, player.State);
-        // A pause fades the star sound out; play fades it back in to the effects volume.
+        // A pause, long or short, fades the star sound out; play fades it back in to the effects volume.
         AudioSource starSound = shield.GetComponent<AudioSource>();
         GameMngr.EfxVolumn = 0.5f;
         SoundManager.instance.EfxVolumnChange();
         Assert.True(Engine.RunUntil(() => starSound.isPlaying, 1f));
-        GameMngr.PauseGame();
-        Engine.RunFor(1f);
-        GameMngr.ResumeGame();
-        Engine.RunFor(0.6f);
-        Assert.Equal(0.5f, starSound.volume);
+        foreach (float pause in new[] { 1f, 0.3f }) {
+            GameMngr.PauseGame();
+            Engine.RunFor(pause);
+            GameMngr.ResumeGame();
+            Engine.RunFor(0.6f);
+            Assert.Equal(0.5f, starSound.volume);
+        }
         Assert.True(Engine.RunUntil(() => shield.GetComponent<Animator>().GetBool("ShieldOffSoon"), 5f));
         Assert.True(player.IsSuper);
         Assert.True(Engine.RunUntil(() => !player.IsSuper, 5f));
