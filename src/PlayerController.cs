@@ -421,9 +421,9 @@ public class PlayerController : MonoBehaviourExtend
 
     //  Camera anchor variables
     PlayerCameraAnchor camAnchor;
-    public Vector3 CamAnchorOffset { get { return (bool)camAnchor ? camAnchor.offset : Vector3.zero; } }
-    public bool IsCamAnchorExtended { get { return (bool)camAnchor ? camAnchor.IsOffestExtended : false; } }
-    public float CamAnchorSpeedY { get { return (bool)camAnchor ? camAnchor.speedY : 0f; } }
+    public Vector3 CamAnchorOffset { get { return camAnchor ? camAnchor.offset : Vector3.zero; } }
+    public bool IsCamAnchorExtended { get { return camAnchor ? camAnchor.IsOffestExtended : false; } }
+    public float CamAnchorSpeedY { get { return camAnchor ? camAnchor.speedY : 0f; } }
 
 
     //  Properties of the Rigidbody2D
