@@ -1154,58 +1154,58 @@ public class PlayerController : MonoBehaviourExtend
         // The three rays probe 0.35 units below the feet, so an enemy counts as underfoot only
         // when it is within that gap. The rays start at the foot centre and 0.1 in from each foot
         // edge.
-        float velocityThreshold = 0.35000002f;
-        RaycastHit2D threshold = new RaycastHit2D();
+        float probeLength = 0.35000002f;
+        RaycastHit2D enemyBelowHit = new RaycastHit2D();
         if (!grounded)
         {
             Vector2 downCenter = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + skinWidth);
             Vector2 downLeft = new Vector2(Player.CurFootCollider.bounds.min.x + 0.1f, Player.CurFootCollider.bounds.min.y + skinWidth);
             Vector2 downRight = new Vector2(Player.CurFootCollider.bounds.max.x - 0.1f, Player.CurFootCollider.bounds.min.y + skinWidth);
 
-            RaycastHit2D downCenterHit = Physics2D.Raycast(downCenter, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
-            RaycastHit2D downLeftHit = Physics2D.Raycast(downLeft, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
-            RaycastHit2D downRightHit = Physics2D.Raycast(downRight, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
+            RaycastHit2D downCenterHit = Physics2D.Raycast(downCenter, Vector2.down, probeLength, GameMngr.EnemyLayer);
+            RaycastHit2D downLeftHit = Physics2D.Raycast(downLeft, Vector2.down, probeLength, GameMngr.EnemyLayer);
+            RaycastHit2D downRightHit = Physics2D.Raycast(downRight, Vector2.down, probeLength, GameMngr.EnemyLayer);
 
             // The centre hit wins, then the left, then the right. If none hit, the result stays an
             // empty hit, which tests false.
-            threshold = downCenterHit ? downCenterHit : downLeftHit ? downLeftHit : downRightHit;
+            enemyBelowHit = downCenterHit ? downCenterHit : downLeftHit ? downLeftHit : downRightHit;
         }
 
         // For a boss, a hit counts only when the ray lands within skinWidth of the collider's top
         // edge. A ray touching the boss's side lower down is discarded, so side contact keeps
         // collisions ignored.
-        if(threshold && threshold.collider.transform.HasComponent<EnemyBossController>())
+        if(enemyBelowHit && enemyBelowHit.collider.transform.HasComponent<EnemyBossController>())
         {
-            if(threshold.point.y < threshold.collider.bounds.max.y - skinWidth)
+            if(enemyBelowHit.point.y < enemyBelowHit.collider.bounds.max.y - skinWidth)
             {
-                threshold = new RaycastHit2D();
+                enemyBelowHit = new RaycastHit2D();
             }
         }
 
-        bool bossCanDamage = false;
-        if(threshold && threshold.transform.HasComponent<EnemyContoller>())
+        bool enemyCanDamage = false;
+        if(enemyBelowHit && enemyBelowHit.transform.HasComponent<EnemyContoller>())
         {
-            EnemyContoller enemy = threshold.transform.GetComponent<EnemyContoller>();
+            EnemyContoller enemy = enemyBelowHit.transform.GetComponent<EnemyContoller>();
             // An enemy that is still alive and not flagged bounceTop is one that would hurt on
             // contact. Landing on it must not turn collisions back on.
-            bossCanDamage = (enemy.enemyDeadType == EnemyDeadType.notDead && !enemy.bounceTop);
+            enemyCanDamage = (enemy.enemyDeadType == EnemyDeadType.notDead && !enemy.bounceTop);
         }
 
         // The forward probe is 0.25 / 0.5 = 0.5 units long, measured from groundCheck in the
         // facing direction.
-        RaycastHit2D thresholdF = Physics2D.Raycast(groundCheck.position, Vector2.right * FacingDir, 0.25f / 0.5f, GameMngr.EnemyLayer);
-        bool bossCanThrow = false;
-        if (thresholdF && thresholdF.transform.HasComponent<EnemyContoller>())
+        RaycastHit2D enemyAheadHit = Physics2D.Raycast(groundCheck.position, Vector2.right * FacingDir, 0.25f / 0.5f, GameMngr.EnemyLayer);
+        bool enemyCanThrow = false;
+        if (enemyAheadHit && enemyAheadHit.transform.HasComponent<EnemyContoller>())
         {
-            EnemyContoller enemy = thresholdF.transform.GetComponent<EnemyContoller>();
-            bossCanThrow = (enemy.State == EnemyState.canThrow);
+            EnemyContoller enemy = enemyAheadHit.transform.GetComponent<EnemyContoller>();
+            enemyCanThrow = (enemy.State == EnemyState.canThrow);
         }
 
         // Collisions with enemies are turned back on only when the player is stomping a harmless
         // enemy, or standing next to one that can be thrown. Otherwise they stay ignored for the
         // rest of the recovery period. Both enemy layers must always get the same value.
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("Enemy"), (threshold && !bossCanDamage) || bossCanThrow ? false : true);
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("PassingEnemy"), (threshold && !bossCanDamage) || bossCanThrow ? false : true);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("Enemy"), (enemyBelowHit && !enemyCanDamage) || enemyCanThrow ? false : true);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("PassingEnemy"), (enemyBelowHit && !enemyCanDamage) || enemyCanThrow ? false : true);
     }
 
     void OnDrawGizmos()
