@@ -1216,9 +1216,9 @@ public class PlayerController : MonoBehaviourExtend
             Gizmos.color = Color.blue;
             Gizmos.DrawWireCube(groundCheckPos, new Vector2(Player.FootCollider.size.x, skinWidth));
 
-            Vector2 otherGroundCheck = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundRadius - 0.05f));
+            Vector2 slopeGroundCheckPos = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundRadius - 0.05f));
             Gizmos.color = Color.blue;
-            Gizmos.DrawWireSphere(otherGroundCheck, groundRadius);
+            Gizmos.DrawWireSphere(slopeGroundCheckPos, groundRadius);
 
             Vector2 groundLikeCheckPos = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundLikeRadius - 0.5f));
             Gizmos.color = Color.red;
@@ -1281,8 +1281,8 @@ public class PlayerController : MonoBehaviourExtend
         if (inCanon && canonPos != Vector3.zero && rb2d.constraints != RigidbodyConstraints2D.FreezeAll)
         {
             // sqrMagnitude is never negative, so the Abs that follows has no effect on the result.
-            float dest = (transform.position - canonPos).sqrMagnitude;
-            if(Mathf.Abs(dest) <= 0.1f)
+            float sqrDistance = (transform.position - canonPos).sqrMagnitude;
+            if(Mathf.Abs(sqrDistance) <= 0.1f)
             {
                 rb2d.constraints = RigidbodyConstraints2D.FreezeAll;
             }
@@ -1878,15 +1878,15 @@ public class PlayerController : MonoBehaviourExtend
                 grabObject.GetComponent<BoxCollider2D>().sharedMaterial = null;
             }
 
-            EnemyContoller newEnemy = grabObject.GetComponent<EnemyContoller>();
-            newEnemy.FlipX(facingRight ? Vector2.right : Vector2.left);
+            EnemyContoller releasedEnemy = grabObject.GetComponent<EnemyContoller>();
+            releasedEnemy.FlipX(facingRight ? Vector2.right : Vector2.left);
             // A new Rigidbody2D is added on release, which means the held enemy has none while
             // carried.
-            newEnemy.Rb2d = grabObject.AddComponent<Rigidbody2D>();
-            newEnemy.Rb2d.constraints = RigidbodyConstraints2D.FreezeRotation;
+            releasedEnemy.Rb2d = grabObject.AddComponent<Rigidbody2D>();
+            releasedEnemy.Rb2d.constraints = RigidbodyConstraints2D.FreezeRotation;
 
             // A throw sends the enemy forward in the facing direction. A drop passes zero.
-            newEnemy.ThrowEnemy(throwOrDrop == ShootOption.shoot ? (Vector2.right * FacingDir) : Vector2.zero);
+            releasedEnemy.ThrowEnemy(throwOrDrop == ShootOption.shoot ? (Vector2.right * FacingDir) : Vector2.zero);
 
             Arm.GetComponent<SpriteRenderer>().sortingOrder = 2;
 
