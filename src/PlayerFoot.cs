@@ -64,7 +64,7 @@ public class PlayerFoot : MonoBehaviourExtend
             // 트램폴린 스프링 타고 올라가기
             if (Player.Velocity.y <= 0)
             {
-                SlideJointController s = null;
+                SlideJointController slideJoint = null;
                 if (collision.collider.transform.HasComponent<PlayerInBox>())
                 {
                     // Only the box's designated joint collider starts the ride; its other
@@ -73,19 +73,19 @@ public class PlayerFoot : MonoBehaviourExtend
                     {
                         return;
                     }
-                    s = collision.collider.GetComponent<PlayerInBox>().SlideJointer;
+                    slideJoint = collision.collider.GetComponent<PlayerInBox>().SlideJointer;
                 }
 
-                if (s == null)
+                if (slideJoint == null)
                 {
                     return;
                 }
 
-                if (!s.IsSlideJointActive)
+                if (!slideJoint.IsSlideJointActive)
                 {
                     // Zeroed before connecting so the fall speed does not carry into the ride.
                     Player.Velocity = Vector2.zero;
-                    s.ConnentSlideJoint();
+                    slideJoint.ConnentSlideJoint();
                 }
             }
         }
