@@ -39,9 +39,9 @@ public class StarShieldCollider : MonoBehaviourExtend
 
         if (active)
         {
-            CircleCollider2D center = Player.starShield.GetComponent<CircleCollider2D>();
-            cc2d.radius = center.radius;
-            cc2d.offset = center.offset;
+            CircleCollider2D starShieldCollider = Player.starShield.GetComponent<CircleCollider2D>();
+            cc2d.radius = starShieldCollider.radius;
+            cc2d.offset = starShieldCollider.offset;
             transform.localScale = Player.starShield.localScale;
         }
     }
