@@ -209,15 +209,15 @@ public class CameraFollow : MonoBehaviourExtend {
 
 		}
 		else {
-			RaycastHit2D currLowHitX = (lowLeftHitX && upLeftHitX) ? lowLeftHitX.distance < upLeftHitX.distance ? lowLeftHitX : upLeftHitX :
+			RaycastHit2D currLeftHitX = (lowLeftHitX && upLeftHitX) ? lowLeftHitX.distance < upLeftHitX.distance ? lowLeftHitX : upLeftHitX :
 				lowLeftHitX ? lowLeftHitX : upLeftHitX;
 			// With no hit, the range opens by rayLenght, so on that side the clamp lets the camera
 			// move at most that far per frame.
-			minXandY.x = (lowLeftHitX || upLeftHitX) ? transform.position.x - (currLowHitX.distance - skinWidth) : transform.position.x - rayLenght;
+			minXandY.x = (lowLeftHitX || upLeftHitX) ? transform.position.x - (currLeftHitX.distance - skinWidth) : transform.position.x - rayLenght;
 
-			RaycastHit2D currUpHitX = (lowRightHitX && upRightHitX) ? lowRightHitX.distance < upRightHitX.distance ? lowRightHitX : upRightHitX :
+			RaycastHit2D currRightHitX = (lowRightHitX && upRightHitX) ? lowRightHitX.distance < upRightHitX.distance ? lowRightHitX : upRightHitX :
 				lowRightHitX ? lowRightHitX : upRightHitX;
-			maxXandY.x = (lowRightHitX || upRightHitX) ? transform.position.x + (currUpHitX.distance - skinWidth) : transform.position.x + rayLenght;
+			maxXandY.x = (lowRightHitX || upRightHitX) ? transform.position.x + (currRightHitX.distance - skinWidth) : transform.position.x + rayLenght;
 		}
 
 		// Y
