@@ -33,8 +33,7 @@ public class Parallaxing : MonoBehaviourExtend {
 		{
 			// The layer never moves left of minX.
 			float newXpos = Mathf.Max(transform.position.x + parallax, minX);
-			Vector3 newPos = new Vector3(newXpos, transform.position.y, transform.position.z);
-			transform.position = newPos;
+			transform.position = new Vector3(newXpos, transform.position.y, transform.position.z);
 		}
 		// The camera position is updated even when the layer did not move, so shifts below 0.01
 		// are dropped instead of adding up.
