@@ -1266,14 +1266,14 @@ public class PlayerController : MonoBehaviourExtend
             // Only downward motion is boosted, so the rise of a jump keeps normal gravity.
             if (rb2d.velocity.y < 0.0f)
             {
-                Vector2 oldVelocity = rb2d.velocity;
+                Vector2 velocity = rb2d.velocity;
                 // While falling, extra gravity scaled by (fallMultiplier - 1) is added so descent
                 // is faster than ascent. With gravity -9.81, gravityScale 1, fallMultiplier 1.8
                 // and a 0.02 step, the change is about -0.157 per physics step.
-                oldVelocity += Vector2.up * Physics2D.gravity.y * rb2d.gravityScale * (fallMultiplier - 1.0f) * Time.deltaTime;
+                velocity += Vector2.up * Physics2D.gravity.y * rb2d.gravityScale * (fallMultiplier - 1.0f) * Time.deltaTime;
                 // minVelocityY is a negative floor on fall speed. Mathf.Max keeps the velocity
                 // from going below it.
-                SetVelocityY = Mathf.Max(oldVelocity.y, minVelocityY);
+                SetVelocityY = Mathf.Max(velocity.y, minVelocityY);
             }
         }
 
