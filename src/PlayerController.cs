@@ -421,9 +421,9 @@ public class PlayerController : MonoBehaviourExtend
 
     //  Camera anchor variables
     PlayerCameraAnchor camAnchor;
-    public Vector3 CamAnchorOffset { get { return (bool)camAnchor ? camAnchor.offset : Vector3.zero; } }
-    public bool IsCamAnchorExtended { get { return (bool)camAnchor ? camAnchor.IsOffestExtended : false; } }
-    public float CamAnchorSpeedY { get { return (bool)camAnchor ? camAnchor.speedY : 0f; } }
+    public Vector3 CamAnchorOffset { get { return camAnchor ? camAnchor.offset : Vector3.zero; } }
+    public bool IsCamAnchorExtended { get { return camAnchor ? camAnchor.IsOffestExtended : false; } }
+    public float CamAnchorSpeedY { get { return camAnchor ? camAnchor.speedY : 0f; } }
 
 
     //  Properties of the Rigidbody2D
@@ -1154,58 +1154,58 @@ public class PlayerController : MonoBehaviourExtend
         // The three rays probe 0.35 units below the feet, so an enemy counts as underfoot only
         // when it is within that gap. The rays start at the foot centre and 0.1 in from each foot
         // edge.
-        float velocityThreshold = 0.35000002f;
-        RaycastHit2D threshold = new RaycastHit2D();
+        float probeLength = 0.35000002f;
+        RaycastHit2D enemyBelowHit = new RaycastHit2D();
         if (!grounded)
         {
             Vector2 downCenter = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + skinWidth);
             Vector2 downLeft = new Vector2(Player.CurFootCollider.bounds.min.x + 0.1f, Player.CurFootCollider.bounds.min.y + skinWidth);
             Vector2 downRight = new Vector2(Player.CurFootCollider.bounds.max.x - 0.1f, Player.CurFootCollider.bounds.min.y + skinWidth);
 
-            RaycastHit2D downCenterHit = Physics2D.Raycast(downCenter, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
-            RaycastHit2D downLeftHit = Physics2D.Raycast(downLeft, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
-            RaycastHit2D downRightHit = Physics2D.Raycast(downRight, Vector2.down, velocityThreshold, GameMngr.EnemyLayer);
+            RaycastHit2D downCenterHit = Physics2D.Raycast(downCenter, Vector2.down, probeLength, GameMngr.EnemyLayer);
+            RaycastHit2D downLeftHit = Physics2D.Raycast(downLeft, Vector2.down, probeLength, GameMngr.EnemyLayer);
+            RaycastHit2D downRightHit = Physics2D.Raycast(downRight, Vector2.down, probeLength, GameMngr.EnemyLayer);
 
             // The centre hit wins, then the left, then the right. If none hit, the result stays an
             // empty hit, which tests false.
-            threshold = downCenterHit ? downCenterHit : downLeftHit ? downLeftHit : downRightHit;
+            enemyBelowHit = downCenterHit ? downCenterHit : downLeftHit ? downLeftHit : downRightHit;
         }
 
         // For a boss, a hit counts only when the ray lands within skinWidth of the collider's top
         // edge. A ray touching the boss's side lower down is discarded, so side contact keeps
         // collisions ignored.
-        if(threshold && threshold.collider.transform.HasComponent<EnemyBossController>())
+        if(enemyBelowHit && enemyBelowHit.collider.transform.HasComponent<EnemyBossController>())
         {
-            if(threshold.point.y < threshold.collider.bounds.max.y - skinWidth)
+            if(enemyBelowHit.point.y < enemyBelowHit.collider.bounds.max.y - skinWidth)
             {
-                threshold = new RaycastHit2D();
+                enemyBelowHit = new RaycastHit2D();
             }
         }
 
-        bool bossCanDamage = false;
-        if(threshold && threshold.transform.HasComponent<EnemyContoller>())
+        bool enemyCanDamage = false;
+        if(enemyBelowHit && enemyBelowHit.transform.HasComponent<EnemyContoller>())
         {
-            EnemyContoller enemy = threshold.transform.GetComponent<EnemyContoller>();
+            EnemyContoller enemy = enemyBelowHit.transform.GetComponent<EnemyContoller>();
             // An enemy that is still alive and not flagged bounceTop is one that would hurt on
             // contact. Landing on it must not turn collisions back on.
-            bossCanDamage = (enemy.enemyDeadType == EnemyDeadType.notDead && !enemy.bounceTop);
+            enemyCanDamage = (enemy.enemyDeadType == EnemyDeadType.notDead && !enemy.bounceTop);
         }
 
         // The forward probe is 0.25 / 0.5 = 0.5 units long, measured from groundCheck in the
         // facing direction.
-        RaycastHit2D thresholdF = Physics2D.Raycast(groundCheck.position, Vector2.right * FacingDir, 0.25f / 0.5f, GameMngr.EnemyLayer);
-        bool bossCanThrow = false;
-        if (thresholdF && thresholdF.transform.HasComponent<EnemyContoller>())
+        RaycastHit2D enemyAheadHit = Physics2D.Raycast(groundCheck.position, Vector2.right * FacingDir, 0.25f / 0.5f, GameMngr.EnemyLayer);
+        bool enemyCanThrow = false;
+        if (enemyAheadHit && enemyAheadHit.transform.HasComponent<EnemyContoller>())
         {
-            EnemyContoller enemy = thresholdF.transform.GetComponent<EnemyContoller>();
-            bossCanThrow = (enemy.State == EnemyState.canThrow);
+            EnemyContoller enemy = enemyAheadHit.transform.GetComponent<EnemyContoller>();
+            enemyCanThrow = (enemy.State == EnemyState.canThrow);
         }
 
         // Collisions with enemies are turned back on only when the player is stomping a harmless
         // enemy, or standing next to one that can be thrown. Otherwise they stay ignored for the
         // rest of the recovery period. Both enemy layers must always get the same value.
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("Enemy"), (threshold && !bossCanDamage) || bossCanThrow ? false : true);
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("PassingEnemy"), (threshold && !bossCanDamage) || bossCanThrow ? false : true);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("Enemy"), (enemyBelowHit && !enemyCanDamage) || enemyCanThrow ? false : true);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("PassingEnemy"), (enemyBelowHit && !enemyCanDamage) || enemyCanThrow ? false : true);
     }
 
     void OnDrawGizmos()
@@ -1216,9 +1216,9 @@ public class PlayerController : MonoBehaviourExtend
             Gizmos.color = Color.blue;
             Gizmos.DrawWireCube(groundCheckPos, new Vector2(Player.FootCollider.size.x, skinWidth));
 
-            Vector2 otherGroundCheck = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundRadius - 0.05f));
+            Vector2 slopeGroundCheckPos = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundRadius - 0.05f));
             Gizmos.color = Color.blue;
-            Gizmos.DrawWireSphere(otherGroundCheck, groundRadius);
+            Gizmos.DrawWireSphere(slopeGroundCheckPos, groundRadius);
 
             Vector2 groundLikeCheckPos = new Vector2(Player.CurFootCollider.bounds.center.x, Player.CurFootCollider.bounds.min.y + (groundLikeRadius - 0.5f));
             Gizmos.color = Color.red;
@@ -1266,14 +1266,14 @@ public class PlayerController : MonoBehaviourExtend
             // Only downward motion is boosted, so the rise of a jump keeps normal gravity.
             if (rb2d.velocity.y < 0.0f)
             {
-                Vector2 oldVelocity = rb2d.velocity;
+                Vector2 velocity = rb2d.velocity;
                 // While falling, extra gravity scaled by (fallMultiplier - 1) is added so descent
                 // is faster than ascent. With gravity -9.81, gravityScale 1, fallMultiplier 1.8
                 // and a 0.02 step, the change is about -0.157 per physics step.
-                oldVelocity += Vector2.up * Physics2D.gravity.y * rb2d.gravityScale * (fallMultiplier - 1.0f) * Time.deltaTime;
+                velocity += Vector2.up * Physics2D.gravity.y * rb2d.gravityScale * (fallMultiplier - 1.0f) * Time.deltaTime;
                 // minVelocityY is a negative floor on fall speed. Mathf.Max keeps the velocity
                 // from going below it.
-                SetVelocityY = Mathf.Max(oldVelocity.y, minVelocityY);
+                SetVelocityY = Mathf.Max(velocity.y, minVelocityY);
             }
         }
 
@@ -1281,8 +1281,8 @@ public class PlayerController : MonoBehaviourExtend
         if (inCanon && canonPos != Vector3.zero && rb2d.constraints != RigidbodyConstraints2D.FreezeAll)
         {
             // sqrMagnitude is never negative, so the Abs that follows has no effect on the result.
-            float dest = (transform.position - canonPos).sqrMagnitude;
-            if(Mathf.Abs(dest) <= 0.1f)
+            float sqrDistance = (transform.position - canonPos).sqrMagnitude;
+            if(Mathf.Abs(sqrDistance) <= 0.1f)
             {
                 rb2d.constraints = RigidbodyConstraints2D.FreezeAll;
             }
@@ -1878,15 +1878,15 @@ public class PlayerController : MonoBehaviourExtend
                 grabObject.GetComponent<BoxCollider2D>().sharedMaterial = null;
             }
 
-            EnemyContoller newEnemy = grabObject.GetComponent<EnemyContoller>();
-            newEnemy.FlipX(facingRight ? Vector2.right : Vector2.left);
+            EnemyContoller releasedEnemy = grabObject.GetComponent<EnemyContoller>();
+            releasedEnemy.FlipX(facingRight ? Vector2.right : Vector2.left);
             // A new Rigidbody2D is added on release, which means the held enemy has none while
             // carried.
-            newEnemy.Rb2d = grabObject.AddComponent<Rigidbody2D>();
-            newEnemy.Rb2d.constraints = RigidbodyConstraints2D.FreezeRotation;
+            releasedEnemy.Rb2d = grabObject.AddComponent<Rigidbody2D>();
+            releasedEnemy.Rb2d.constraints = RigidbodyConstraints2D.FreezeRotation;
 
             // A throw sends the enemy forward in the facing direction. A drop passes zero.
-            newEnemy.ThrowEnemy(throwOrDrop == ShootOption.shoot ? (Vector2.right * FacingDir) : Vector2.zero);
+            releasedEnemy.ThrowEnemy(throwOrDrop == ShootOption.shoot ? (Vector2.right * FacingDir) : Vector2.zero);
 
             Arm.GetComponent<SpriteRenderer>().sortingOrder = 2;
 
