@@ -448,7 +448,7 @@ public class EnemyContoller : MonoBehaviourExtend
         if (bc2d)
         {
             Gizmos.color = Color.red;
-            Gizmos.DrawWireCube(groundCheck.position, (Vector2)new Vector2(bc2d.bounds.size.x, skinWidth));
+            Gizmos.DrawWireCube(groundCheck.position, new Vector2(bc2d.bounds.size.x, skinWidth));
         }
     }
 

@@ -60,7 +60,7 @@ public class ShootingItemController : MonoBehaviourExtend
         {
             // Falls back to a downward cast of half height plus 0.2 from the centre.
             ray = Physics2D.Raycast(
-            (Vector2)transform.position,
+            transform.position,
             Vector2.down,
             col.bounds.extents.y + rayLength,
             GameMngr.EnemyLayer);
