@@ -825,20 +825,20 @@ public class EnemyContoller : MonoBehaviourExtend
         {
             stoolCheckLayer = FlatWalkableLayer;
         }
-        Vector2 origin = new Vector2(bc2d.bounds.center.x, bc2d.bounds.min.y + skinWidth),
-            origin2 = new Vector2(bc2d.bounds.min.x + skinWidth, bc2d.bounds.min.y + skinWidth),
-            origin3 = new Vector2(bc2d.bounds.max.x - skinWidth, bc2d.bounds.min.y + skinWidth);
+        Vector2 centerOrigin = new Vector2(bc2d.bounds.center.x, bc2d.bounds.min.y + skinWidth),
+            leftOrigin = new Vector2(bc2d.bounds.min.x + skinWidth, bc2d.bounds.min.y + skinWidth),
+            rightOrigin = new Vector2(bc2d.bounds.max.x - skinWidth, bc2d.bounds.min.y + skinWidth);
 
         float length = 0.4f;
-        var dc = Physics2D.RaycastAll(origin, Vector2.down, length, stoolCheckLayer);
-        var dc2 = Physics2D.RaycastAll(origin2, Vector2.down, length, stoolCheckLayer);
-        var dc3 = Physics2D.RaycastAll(origin3, Vector2.down, length, stoolCheckLayer);
-        Debug.DrawRay(origin, Vector2.down * length, Color.blue);
-        Debug.DrawRay(origin2, Vector2.down * length, Color.blue);
-        Debug.DrawRay(origin3, Vector2.down * length, Color.blue);
+        var centerHits = Physics2D.RaycastAll(centerOrigin, Vector2.down, length, stoolCheckLayer);
+        var leftHits = Physics2D.RaycastAll(leftOrigin, Vector2.down, length, stoolCheckLayer);
+        var rightHits = Physics2D.RaycastAll(rightOrigin, Vector2.down, length, stoolCheckLayer);
+        Debug.DrawRay(centerOrigin, Vector2.down * length, Color.blue);
+        Debug.DrawRay(leftOrigin, Vector2.down * length, Color.blue);
+        Debug.DrawRay(rightOrigin, Vector2.down * length, Color.blue);
 
         // The center ray wins, then the right edge, then the left edge.
-        RaycastHit2D[] hits = dc.Length > 0 ? dc : dc3.Length > 0 ? dc3 : dc2;
+        RaycastHit2D[] hits = centerHits.Length > 0 ? centerHits : rightHits.Length > 0 ? rightHits : leftHits;
         if (hits.Length > 0)
         {
             if (stoolStepOn)
