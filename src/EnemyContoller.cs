@@ -571,8 +571,8 @@ public class EnemyContoller : MonoBehaviourExtend
         }
 
         grounded = Physics2D.OverlapCircle(groundCheck.position, groundRadius, WalkableLayer);
-        Vector2 sizeMyOffset = new Vector2(groundCheck.position.x, groundCheck.position.y - 0.09f);
-        onOthers = Physics2D.OverlapBox(sizeMyOffset, new Vector2(bc2d.bounds.size.x, skinWidth), 0f, EnemyCanGetOnLayer);
+        Vector2 onOthersCheckPos = new Vector2(groundCheck.position.x, groundCheck.position.y - 0.09f);
+        onOthers = Physics2D.OverlapBox(onOthersCheckPos, new Vector2(bc2d.bounds.size.x, skinWidth), 0f, EnemyCanGetOnLayer);
         // The overlap can find this enemy's own collider, which does not count as standing on
         // another.
         if (onOthers && onOthers.gameObject.GetInstanceID() == gameObject.GetInstanceID()) onOthers = null;
@@ -782,10 +782,10 @@ public class EnemyContoller : MonoBehaviourExtend
                 var otherEnemy = hit.GetComponent<EnemyContoller>();
                 // Grabbed, following or thrown enemies ahead do not stop this one. A static body
                 // still counts a grabbed one as a blocker.
-                bool stopMoveRightnow = (otherEnemy.grabbed && !staticBodyEnemy) ||
+                bool otherNotBlocking = (otherEnemy.grabbed && !staticBodyEnemy) ||
                     otherEnemy.enemyMovingType == EnemyMovingType.followPlayer ||
                     otherEnemy.enemyState == EnemyState.thrown;
-                hitOther = stopMoveRightnow ? false : hit;
+                hitOther = otherNotBlocking ? false : hit;
                 if (otherEnemy.enemyMovingType == EnemyMovingType.followPlayer)
                 {
                     if (!staticBodyEnemy || canAbsorbEnemy)
@@ -1189,9 +1189,9 @@ public class EnemyContoller : MonoBehaviourExtend
     private void FlipThrownEnemy(Vector2 normal)
     {
         // Only a normal within 60° of horizontal (dot > 0.5) counts as a wall to bounce off.
-        bool normal0 = Vector3.Dot(normal, Vector2.left) > .5f;
-        bool normal2 = Vector3.Dot(normal, Vector2.right) > .5f;
-        if (normal0 || normal2)
+        bool wallOnRight = Vector3.Dot(normal, Vector2.left) > .5f;
+        bool wallOnLeft = Vector3.Dot(normal, Vector2.right) > .5f;
+        if (wallOnRight || wallOnLeft)
         {
             if (playSoundEfx) SoundMngr.PlaySingle(Sounds.walnut_wall);
             FlipX();
@@ -1259,18 +1259,18 @@ public class EnemyContoller : MonoBehaviourExtend
 
             if (enemyMovingType == EnemyMovingType.jumpToPlayer)
             {
-                bool groundNormal0 = Vector3.Dot(contact.normal, Vector2.left) > .5f;
-                bool groundNormal2 = Vector3.Dot(contact.normal, Vector2.right) > .5f;
+                bool groundOnRight = Vector3.Dot(contact.normal, Vector2.left) > .5f;
+                bool groundOnLeft = Vector3.Dot(contact.normal, Vector2.right) > .5f;
 
-                bool setagain = false;
+                bool oneWayPlatform = false;
                 if (collision.collider.transform.HasComponent<PlatformEffector2D>())
                 {
                     PlatformEffector2D pe2d = collision.collider.GetComponent<PlatformEffector2D>();
                     // One-way platforms with an arc under 180° do not count as walls.
-                    setagain = pe2d.useOneWay && pe2d.surfaceArc < 180;
+                    oneWayPlatform = pe2d.useOneWay && pe2d.surfaceArc < 180;
                 }
 
-                if ((tag == "platform" && !setagain) || (tag == "ground" && (groundNormal0 || groundNormal2)))
+                if ((tag == "platform" && !oneWayPlatform) || (tag == "ground" && (groundOnRight || groundOnLeft)))
                 {
                     // A jumping enemy that hits a wall is pushed back at 80% of the contact speed.
                     rb2d.AddForce(new Vector2(contact.relativeVelocity.x * .8f, 0f), ForceMode2D.Impulse);
@@ -1288,10 +1288,10 @@ public class EnemyContoller : MonoBehaviourExtend
             }
             if (otherEnemy != null && footCollider && enemyState != EnemyState.thrown)
             {
-                Vector2 sizeMyOffset = new Vector2(groundCheck.position.x, groundCheck.position.y - 0.09f);
+                Vector2 onOthersCheckPos = new Vector2(groundCheck.position.x, groundCheck.position.y - 0.09f);
                 // This box uses the collider's local size and the plain enemy layer, unlike the
                 // check in Update.
-                Collider2D onOthers = Physics2D.OverlapBox(sizeMyOffset, new Vector2(bc2d.size.x, skinWidth), 0f, EnemyLayer);
+                Collider2D onOthers = Physics2D.OverlapBox(onOthersCheckPos, new Vector2(bc2d.size.x, skinWidth), 0f, EnemyLayer);
                 if (!grounded && onOthers)
                 {
                     EnemyContoller en = null;
@@ -1398,13 +1398,13 @@ public class EnemyContoller : MonoBehaviourExtend
                 }
             }
             // Only enemy contacts force killEnemy. Player contacts use the per-side actions.
-            bool isPlayerOrEnemy = otherEnemy != null;
+            bool isEnemyContact = otherEnemy != null;
             if (otherEnemy == null && tag == "enemy")
             {
                 return;
             }
 
-            GoCollisionAction(contact, tag, isPlayerOrEnemy);
+            GoCollisionAction(contact, tag, isEnemyContact);
         }
     }
 
@@ -1751,8 +1751,8 @@ public class EnemyContoller : MonoBehaviourExtend
             case EnemyMovingType.pingpongGround:
                 // Ground is checked below hitCheck, ahead of the body. With no ground there and no
                 // slope under the enemy, it turns back instead of walking off.
-                bool firstCheck = Physics2D.OverlapCircle(new Vector2(hitCheck.position.x, groundCheck.position.y), groundRadius, WalkableLayer);
-                if (hitOther || (!firstCheck && !hitSlopeV))
+                bool groundAhead = Physics2D.OverlapCircle(new Vector2(hitCheck.position.x, groundCheck.position.y), groundRadius, WalkableLayer);
+                if (hitOther || (!groundAhead && !hitSlopeV))
                 {
                     FlipX();
                 }
@@ -2311,17 +2311,17 @@ public class EnemyContoller : MonoBehaviourExtend
         GameObject transformObj = InstantiateWithParent(transformToPrefab, spawnPos, prefix: transformToPrefab.name.GetPrefix(), other: transformToPrefab.name);
         if (transformObj.HasComponent<EnemyContoller>())
         {
-            var transformed = transformObj.GetComponent<EnemyContoller>();
+            var newEnemy = transformObj.GetComponent<EnemyContoller>();
             // These fields are set before the new object's Start runs, which reads them.
-            transformed.transformed = true;
-            transformed.startFacingRight = !facingLeft;
-            transformed.wasFormerFlying = enemyType == EnemyType.fly;
+            newEnemy.transformed = true;
+            newEnemy.startFacingRight = !facingLeft;
+            newEnemy.wasFormerFlying = enemyType == EnemyType.fly;
             if (activePropeller)
             {
-                transformed.activePropeller = false;
+                newEnemy.activePropeller = false;
             }
             if (transformObj.transform.IsNameContain("pumpkin") &&
-                transformObj.transform.IsNameContain("angry") && transformed.playSoundEfx) SoundMngr.PlaySingle(Sounds.pumkin_angry_walk);
+                transformObj.transform.IsNameContain("angry") && newEnemy.playSoundEfx) SoundMngr.PlaySingle(Sounds.pumkin_angry_walk);
         }
         Destroy(gameObject);
         yield break;
