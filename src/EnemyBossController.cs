@@ -96,7 +96,7 @@ public class EnemyBossController : MonoBehaviourExtend {
     public float FacingDir { get { return facingLeft ? -1 : 1; } }
 
     private int collisionColliderId;
-    private Vector2 hitUp, hitMiddle, hitLower, hitVeryLower;
+    private Vector2 rayOriginUp, rayOriginMiddle, rayOriginLower, rayOriginVeryLower;
 
     private Animator anim;
     private Rigidbody2D rb2d;
@@ -395,23 +395,23 @@ public class EnemyBossController : MonoBehaviourExtend {
         // Rays start just inside the leading edge, offset by skinWidth, so they don't begin inside
         // the wall they detect.
         float offsetX = facingLeft ? bodyCollider.bounds.min.x + skinWidth : bodyCollider.bounds.max.x - skinWidth;
-        hitUp = new Vector2(offsetX, bodyCollider.bounds.max.y - 0.05f);
-        hitMiddle = new Vector2(offsetX, bodyCollider.bounds.center.y);
-        hitLower = new Vector2(offsetX, bodyCollider.bounds.min.y);
+        rayOriginUp = new Vector2(offsetX, bodyCollider.bounds.max.y - 0.05f);
+        rayOriginMiddle = new Vector2(offsetX, bodyCollider.bounds.center.y);
+        rayOriginLower = new Vector2(offsetX, bodyCollider.bounds.min.y);
 
         float rayDistance = 0.35f;
 
-        var hitResultUp = Physics2D.Raycast(hitUp, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
-        var hitResultMiddle = Physics2D.Raycast(hitMiddle, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
-        var hitResultLower = Physics2D.Raycast(hitLower, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
+        var hitResultUp = Physics2D.Raycast(rayOriginUp, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
+        var hitResultMiddle = Physics2D.Raycast(rayOriginMiddle, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
+        var hitResultLower = Physics2D.Raycast(rayOriginLower, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
 
         var hitResultVeryLower = new RaycastHit2D();
         // An extra ray half a body below the feet also catches low obstacles for bosses that need
         // it.
         if (expandHitCheckRay)
         {
-            hitVeryLower = new Vector2(offsetX, bodyCollider.bounds.min.y - (bodyCollider.bounds.extents.y - skinWidth));
-            hitResultVeryLower = Physics2D.Raycast(hitVeryLower, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
+            rayOriginVeryLower = new Vector2(offsetX, bodyCollider.bounds.min.y - (bodyCollider.bounds.extents.y - skinWidth));
+            hitResultVeryLower = Physics2D.Raycast(rayOriginVeryLower, Vector2.right * FacingDir, rayDistance, GameMngr.FlatWalkableLayer);
         }
 
         if (hitResultUp || hitResultMiddle || hitResultLower || hitResultVeryLower)
@@ -535,25 +535,25 @@ public class EnemyBossController : MonoBehaviourExtend {
                 // boss.
                 rb2d.velocity = storedVelocity;
 
-                bool IsBallGrabbObject = Player.Grabbing && collision.collider.gameObject.Equals(Player.GrabObject);
-                if (IsBallGrabbObject)
+                bool isPlayerGrabObject = Player.Grabbing && collision.collider.gameObject.Equals(Player.GrabObject);
+                if (isPlayerGrabObject)
                 {
                     Player.GoShoot(ShootOption.drop);
                 }
                 else
                 {
-                    EnemyContoller myEnemy = collision.collider.GetComponent<EnemyContoller>();
-                    if (myEnemy)
+                    EnemyContoller otherEnemy = collision.collider.GetComponent<EnemyContoller>();
+                    if (otherEnemy)
                     {
-                        if(myEnemy.State == EnemyState.thrown)
+                        if(otherEnemy.State == EnemyState.thrown)
                         {
                             TakeDamage(tag, Player.DamagePoint, contact.normal.x);
-                            myEnemy.TakeDamage(transform.tag.ToLower(), myEnemy.enemyPower);
+                            otherEnemy.TakeDamage(transform.tag.ToLower(), otherEnemy.enemyPower);
 
                             SoundMngr.PlaySingle(Sounds.walnut_throwndead);
-                        } else if (myEnemy.State == EnemyState.canThrow)
+                        } else if (otherEnemy.State == EnemyState.canThrow)
                         {
-                            myEnemy.TakeDamage(transform.tag.ToLower(), myEnemy.enemyPower);
+                            otherEnemy.TakeDamage(transform.tag.ToLower(), otherEnemy.enemyPower);
                             SoundMngr.PlaySingle(Sounds.walnut_throwndead);
                         }
                     }
