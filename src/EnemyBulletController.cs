@@ -192,10 +192,10 @@ public class EnemyBulletController : MonoBehaviourExtend {
                 {
                     Player.GoShoot(ShootOption.drop);
 
-                    EnemyContoller myEnemy = collider.GetComponent<EnemyContoller>();
+                    EnemyContoller hitEnemy = collider.GetComponent<EnemyContoller>();
                     // Knock the hit enemy away from the bullet.
-                    myEnemy.KillNomalX = (transform.position.x - myEnemy.transform.position.x) > 0 ? -1 : 1;
-                    myEnemy.TakeDamage(transform.tag.ToLower(), myEnemy.enemyPower);
+                    hitEnemy.KillNomalX = (transform.position.x - hitEnemy.transform.position.x) > 0 ? -1 : 1;
+                    hitEnemy.TakeDamage(transform.tag.ToLower(), hitEnemy.enemyPower);
 
                     Destroy(gameObject);
                 }
