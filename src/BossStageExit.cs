@@ -52,9 +52,9 @@ public class BossStageExit : MonoBehaviourExtend {
         // Bricks stack downward from this object by each brick's height.
         for (var i = 0; i < shutterBrickCount; i++) {
             var brick = InstantiateWithParent(shutterPrefab, brickPos, transform, shutterPrefab.name);
-            var logBrick = brick.GetComponent<ShutterBrick>();
-            shutters[i] = logBrick;
-            brickPos = new Vector3(brickPos.x, brickPos.y - logBrick.shutterSizeY, brickPos.z);
+            var shutterBrick = brick.GetComponent<ShutterBrick>();
+            shutters[i] = shutterBrick;
+            brickPos = new Vector3(brickPos.x, brickPos.y - shutterBrick.shutterSizeY, brickPos.z);
         }
     }
 

@@ -92,11 +92,11 @@ public class BossStageTrigger : MonoBehaviourExtend {
             var brickPos = transform.position;
             for (var i = 0; i < shutterBrickCount; i++) {
                 var brick = InstantiateWithParent(shutterPrefab, brickPos, transform, shutterPrefab.name);
-                var logBrick = brick.GetComponent<ShutterBrick>();
-                brickPos = new Vector3(brickPos.x, brickPos.y - logBrick.shutterSizeY, brickPos.z);
+                var shutterBrick = brick.GetComponent<ShutterBrick>();
+                brickPos = new Vector3(brickPos.x, brickPos.y - shutterBrick.shutterSizeY, brickPos.z);
                 // Each brick waits until it has closed and the stage has synced before the next
                 // one is made.
-                yield return new WaitWhile(() => !logBrick.ShutterClosed);
+                yield return new WaitWhile(() => !shutterBrick.ShutterClosed);
 
                 yield return StageMngr._sync("other");
             }
