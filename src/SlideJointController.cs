@@ -161,14 +161,14 @@ public class SlideJointController : MonoBehaviourExtend
     {
         if (this.IsSlideJointActive)
         {
-            float xx = this.slider.anchor.x, yy = this.slider.anchor.y;
+            float anchorX = this.slider.anchor.x, anchorY = this.slider.anchor.y;
             // In box mode the anchor follows playerPos; otherwise it uses the absolute horizontal
             // gap to the player.
             if (x)
-                xx = this.playerInBox ? this.playerPos.localPosition.x : Mathf.Abs(this.transform.position.x - Player.Position.x);
+                anchorX = this.playerInBox ? this.playerPos.localPosition.x : Mathf.Abs(this.transform.position.x - Player.Position.x);
             if (y)
-                yy = Mathf.Abs(this.transform.position.y - Player.Position.y);
-            this.slider.anchor = new Vector2(xx, yy);
+                anchorY = Mathf.Abs(this.transform.position.y - Player.Position.y);
+            this.slider.anchor = new Vector2(anchorX, anchorY);
         }
     }
 
