@@ -125,9 +125,9 @@ public class ShootingItemController : MonoBehaviourExtend
 
     public void FlipX()
     {
-        Vector3 temp = transform.localScale;
-        temp.x *= -1f;
-        transform.localScale = temp;
+        Vector3 localScale = transform.localScale;
+        localScale.x *= -1f;
+        transform.localScale = localScale;
     }
 
     private void OnCollisionEnter2D(Collision2D collision)
