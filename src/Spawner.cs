@@ -40,8 +40,7 @@ public class Spawner : MonoBehaviourExtend {
             spawnedObj = InstantiateWithParent(spawnPrefab, transform.position, "Others", spawnPrefab.name);
         }
         if (spawnedObj.HasComponent<StageEndingStone>()) {
-            StageEndingStone ses = spawnedObj.GetComponent<StageEndingStone>();
-            ses.stoneTheme = theme;
+            spawnedObj.GetComponent<StageEndingStone>().stoneTheme = theme;
         }
         StartCoroutine(DestroySpawner());
     }
