@@ -60,7 +60,7 @@ public class ShootingItemController : MonoBehaviourExtend
         {
             // Falls back to a downward cast of half height plus 0.2 from the centre.
             ray = Physics2D.Raycast(
-            (Vector2)transform.position,
+            transform.position,
             Vector2.down,
             col.bounds.extents.y + rayLength,
             GameMngr.EnemyLayer);
@@ -125,9 +125,9 @@ public class ShootingItemController : MonoBehaviourExtend
 
     public void FlipX()
     {
-        Vector3 temp = transform.localScale;
-        temp.x *= -1f;
-        transform.localScale = temp;
+        Vector3 localScale = transform.localScale;
+        localScale.x *= -1f;
+        transform.localScale = localScale;
     }
 
     private void OnCollisionEnter2D(Collision2D collision)
