@@ -63,12 +63,12 @@ public static class ExtensionMethods
           var count = 0;
           // Only colliders on this object itself, not its children; returns false when either side
           // has none, since no pair is ever touched.
-          var PlayerCol = obj.GetComponents<Collider2D>();
-          var ignorePlayerCol = ignoreObj.GetComponents<Collider2D>();
+          var colliders = obj.GetComponents<Collider2D>();
+          var ignoreColliders = ignoreObj.GetComponents<Collider2D>();
 
-          foreach (var thisCol in PlayerCol)
+          foreach (var thisCol in colliders)
           {
-               foreach (var ignoreCol in ignorePlayerCol)
+               foreach (var ignoreCol in ignoreColliders)
                {
                     // active true means ignore, so passing false restores collision between the
                     // pair.
@@ -83,9 +83,9 @@ public static class ExtensionMethods
      public static bool IgnoreCollisions2D(this GameObject obj, Collider2D col_ignored, bool active)
      {
           var count = 0;
-          var PlayerCol = obj.GetComponents<Collider2D>();
+          var colliders = obj.GetComponents<Collider2D>();
 
-          foreach (var thisCol in PlayerCol)
+          foreach (var thisCol in colliders)
           {
                Physics2D.IgnoreCollision(thisCol, col_ignored, active);
                count++;
