@@ -152,8 +152,7 @@ public static class ExtensionMethods
 
      public static Collider2D[] GetCollider2DIncludeChild(this GameObject obj)
      {
-          var colliders = new List<Collider2D>();
-          colliders = obj.GetComponents<Collider2D>().ToList();
+          var colliders = obj.GetComponents<Collider2D>().ToList();
 
           // GetComponentsInChildren includes the root, whose colliders are already listed, so
           // they are left out of it.
