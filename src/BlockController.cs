@@ -284,9 +284,9 @@ public class BlockController : MonoBehaviourExtend {
             }
 
             /// 하단 방벽의 경우 3방향 RayCast를 사용, 적이 3방향 중 하나라도 걸리면 Kill
-            var rayLeftup = Physics2D.Raycast(LeftTop, Vector2.up, rayLenght + skinWidth, (int)GameMngr.EnemyLayer);
-            var rayCenterup = Physics2D.Raycast(CenterTop, Vector2.up, rayLenght + skinWidth, (int)GameMngr.EnemyLayer);
-            var rayRightup = Physics2D.Raycast(RightTop, Vector2.up, rayLenght + skinWidth, (int)GameMngr.EnemyLayer);
+            var rayLeftup = Physics2D.Raycast(LeftTop, Vector2.up, rayLenght + skinWidth, GameMngr.EnemyLayer);
+            var rayCenterup = Physics2D.Raycast(CenterTop, Vector2.up, rayLenght + skinWidth, GameMngr.EnemyLayer);
+            var rayRightup = Physics2D.Raycast(RightTop, Vector2.up, rayLenght + skinWidth, GameMngr.EnemyLayer);
             if (rayLeftup) {
                 KillHitEnemy(rayLeftup.collider);
             }

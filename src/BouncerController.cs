@@ -108,7 +108,7 @@ public class BouncerController : MonoBehaviourExtend {
         float rayLength = Mathf.Abs(_velocity.y) + skinWidth;
 
         Vector2 rayOriginCenter = new Vector3(col2d.bounds.center.x, col2d.bounds.min.y + skinWidth);
-        var hit = Physics2D.Raycast(rayOriginCenter, Vector2.up * directionY, rayLength, (int)GameMngr.WalkableLayer);
+        var hit = Physics2D.Raycast(rayOriginCenter, Vector2.up * directionY, rayLength, GameMngr.WalkableLayer);
         if (hit) {
             // Cuts the move so it stops at the surface less skin width. Hitting something on the
             // way down counts as landing.
