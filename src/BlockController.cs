@@ -13,7 +13,7 @@ public class BlockController : MonoBehaviourExtend {
     /// bumpableCnt: 블럭 충돌횟수
     /// breakBlock: 충돌 후 블럭이 파괴되어야할 때 사용되는 게임오브젝트
     /// breakSprite: 충돌 후 모두 소진되었을 때 사용되는 이미지
-    /// _bumpableCnt: 충돌 전과 후를 구분하기 위해 사용되는 필드
+    /// bumpsLeft: 충돌 전과 후를 구분하기 위해 사용되는 필드
     /// bumpBounce: 충돌시 바운스 효과 설정
     /// hitNomalImpulse: 충돌에 필요한 최소 충격량
     /// rayLenght: 충돌에 사용될 레이 길이
@@ -29,7 +29,7 @@ public class BlockController : MonoBehaviourExtend {
     private int bumpableCntMini;
     private int bumpedCnt;
     private bool bumpable;
-    private int _bumpableCnt;
+    private int bumpsLeft;
     public bool bumpBounce = true;
     public float hitNomalImpulse = 0;
     private float rayLenght = 0.2f;
@@ -175,14 +175,14 @@ public class BlockController : MonoBehaviourExtend {
 
         /// 할당된 픽업 타입이 사다리일 때, 완전히 땅에 도달한 사다리가 1개 이상인 경우만 확인하도록
         if (pickupType == PickupType.ladder && ladders != null && Player.IsCurClimbBlock(this) && ladders.Length > 0) {
-            var on = 0;
+            var laddersPlayerOn = 0;
             for (var i = 0; i < ladders.Length; i++) {
                 if (ladders[i] && ladders[i].PlayerOn) {
-                    on++;
+                    laddersPlayerOn++;
                 }
             }
             /// 사다리의 경우 완전히 도달한 사다리가 On이 1개 이상이어야함
-            if (on < 1) {
+            if (laddersPlayerOn < 1) {
                 Player.CanClimb = false;
                 Player.CurClimbBlock = null;
             }
@@ -216,7 +216,7 @@ public class BlockController : MonoBehaviourExtend {
                 bool condPlayer = otherTag == "player" && Vector3.Dot(contact.normal, Vector2.up) > 0
                     && contact.normalImpulse >= hitNomalImpulse;
 
-                bool condEnemyCarried = false;
+                bool condThrownEnemy = false;
                 bool condCarryEnemy = Player.Grabbing && collision.collider.gameObject.Equals(Player.GrabObject) && Vector3.Dot(contact.normal, Vector2.up) > 0
                     && contact.normalImpulse >= hitNomalImpulse;
 
@@ -227,7 +227,7 @@ public class BlockController : MonoBehaviourExtend {
                     // than 1.
                     if (enemy.State == EnemyState.thrown && Mathf.Abs(contact.normal.x) < 0.1f 
                         && (contact.relativeVelocity.y) > 1f) {
-                        condEnemyCarried = contact.normalImpulse >= hitNomalImpulse;
+                        condThrownEnemy = contact.normalImpulse >= hitNomalImpulse;
                     }
                     if (enemy.State == EnemyState.thrown) {
                         // A side hit sends the thrown enemy back along its facing direction at
@@ -238,7 +238,7 @@ public class BlockController : MonoBehaviourExtend {
                     }
                 }
 
-                if (condPlayer || condEnemyCarried || condCarryEnemy) {
+                if (condPlayer || condThrownEnemy || condCarryEnemy) {
                     /// otherTag를 통해 hitpoint를 판정
                     TouchBlock(otherTag, condCarryEnemy);
                 }
@@ -266,14 +266,14 @@ public class BlockController : MonoBehaviourExtend {
     public void TouchBlock(string colliderTag, bool grabEnemy = false, bool playSoundEfx = true) {
         // Bumps left this hit, counted from the total for the hitter. A player or a grabbed enemy
         // uses the size-dependent total. Example: bumpableCnt 3 with 1 already bumped leaves 2.
-        _bumpableCnt = (colliderTag == "player" ? BumpableCntPlayer : (grabEnemy ? BumpableCntPlayer : bumpableCnt)) - bumpedCnt;
+        bumpsLeft = (colliderTag == "player" ? BumpableCntPlayer : (grabEnemy ? BumpableCntPlayer : bumpableCnt)) - bumpedCnt;
 
         /// 파괴 가능한 방벽의 경우 적에 의해 트리거되도 1번만 발싸됨
         if(colliderTag == "enemy" && blockType == BlockType.blockBreakable) {
-            _bumpableCnt = 1;
+            bumpsLeft = 1;
         }
 
-        if (_bumpableCnt > 0) {
+        if (bumpsLeft > 0) {
             if (anim_smoke) {
                 anim_smoke.SetTrigger("Smoke");
             }
@@ -299,7 +299,7 @@ public class BlockController : MonoBehaviourExtend {
         }
 
         /// 남은 충돌횟수가 1 이하일 시 (마지막 충돌 시)
-        if (_bumpableCnt <= 1) {
+        if (bumpsLeft <= 1) {
             /// 충돌 후 스프라이트가 지정된 경우 변경
             if (breakSprite) {
                 sprd.sprite = breakSprite;
@@ -310,7 +310,7 @@ public class BlockController : MonoBehaviourExtend {
         switch (blockType) {
             case BlockType.blockBreakable:
                 /// 파괴되는 블록 타입일 시, 사운드 + 블록 생성 + 해당 블록 삭제
-                if (_bumpableCnt <= 1 && breakBlock != null) {
+                if (bumpsLeft <= 1 && breakBlock != null) {
                     if (playSoundEfx) {
                         SoundMngr.PlaySingle(Sounds.stone_broken, 1.0f);
                     }
@@ -325,7 +325,7 @@ public class BlockController : MonoBehaviourExtend {
                 }
                 break;
             case BlockType.blockPickup:
-                if (_bumpableCnt > 0) {
+                if (bumpsLeft > 0) {
                     if (pickupPos != null) {
                         /// 픽업 아이템 타입이 별일 시, 사운드 + 아이템 생성
                         if (pickupType == PickupType.star) {
@@ -354,7 +354,7 @@ public class BlockController : MonoBehaviourExtend {
                 } else {
                     // An empty star block still gives feedback when hit. Other spent pickup blocks
                     // stay silent here.
-                    if (_bumpableCnt < 1) {
+                    if (bumpsLeft < 1) {
                         if (pickupType == PickupType.star) {
                             if (playSoundEfx)
                                 SoundMngr.PlaySingle(Sounds.stone_nonbroken, 1.0f);
@@ -368,12 +368,12 @@ public class BlockController : MonoBehaviourExtend {
                 if (playSoundEfx)
                     SoundMngr.PlaySingle(Sounds.stone_nonbroken, 1.0f);
 
-                if (_bumpableCnt > 0 && pickupPos != null) {
+                if (bumpsLeft > 0 && pickupPos != null) {
                     // Coins are used from the top of the array down. With 3 bumps left, coins[2]
                     // goes first. The array index only stays in range while bumps left never go
                     // above bumpableCnt.
-                    coins[_bumpableCnt - 1].GetComponent<CoinController>().PickupCoin();
-                    coins[_bumpableCnt - 1].GetComponent<CoinController>().MovePosition(pickupPos.position);
+                    coins[bumpsLeft - 1].GetComponent<CoinController>().PickupCoin();
+                    coins[bumpsLeft - 1].GetComponent<CoinController>().MovePosition(pickupPos.position);
                 }
                 break;
             case BlockType.blockLadder:
@@ -381,13 +381,13 @@ public class BlockController : MonoBehaviourExtend {
                 if (playSoundEfx)
                     SoundMngr.PlaySingle(Sounds.stone_nonbroken, 1.0f);
 
-                if (_bumpableCnt > 0) {
+                if (bumpsLeft > 0) {
                     StartCoroutine(GrowLadder());
                 }
                 break;
         }
 
-        // Counted even when nothing was left, so _bumpableCnt keeps falling below zero on later
+        // Counted even when nothing was left, so bumpsLeft keeps falling below zero on later
         // hits.
         bumpedCnt++;
     }
