@@ -169,30 +169,30 @@ public class LogPathEntree : MoveAlongPath {
 				}
 
 				int playerDirectionInput = 0;
-				bool _b = false;
+				bool inEntreePosition = false;
 				// Top and bottom entrances need the foot or head centre within the entrance
 				// trigger's x span.
 				if (entreeDirection == Directions.top || entreeDirection == Directions.bottom) {
 					playerDirectionInput = Player.Vertical;
 					Collider2D useCollider = entreeDirection == Directions.top ? Player.FootCollider : Player.HeadCollider;
 
-					_b = useCollider.bounds.center.x >= entreeTrigger.GetBounds.min.x 
+					inEntreePosition = useCollider.bounds.center.x >= entreeTrigger.GetBounds.min.x 
 						&& useCollider.bounds.center.x <= entreeTrigger.GetBounds.max.x;
 				} else {
 					playerDirectionInput = Player.Horizontal;
 					// Side entrances need the foot below the trigger bottom and the body on the
 					// entrance side of its centre.
-					bool _bb = Player.FootCollider.bounds.min.y < entreeTrigger.GetBounds.min.y;
+					bool footBelowTrigger = Player.FootCollider.bounds.min.y < entreeTrigger.GetBounds.min.y;
 
 					if (entreeDirection == Directions.right) {
-						_b = Player.BodyCollider.bounds.center.x - entreeTrigger.GetBounds.center.x > 0.0f && _bb;
+						inEntreePosition = Player.BodyCollider.bounds.center.x - entreeTrigger.GetBounds.center.x > 0.0f && footBelowTrigger;
 					} else {
-						_b = Player.BodyCollider.bounds.center.x - entreeTrigger.GetBounds.center.x < 0.0f && _bb;
+						inEntreePosition = Player.BodyCollider.bounds.center.x - entreeTrigger.GetBounds.center.x < 0.0f && footBelowTrigger;
 					}
 				}
 
 				//grabbed object on Log path, player will be enter logpath.
-				if (requiredInput == playerDirectionInput && _b) {
+				if (requiredInput == playerDirectionInput && inEntreePosition) {
 					OpenLogPath();
 				}
 			}
