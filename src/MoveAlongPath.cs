@@ -170,11 +170,11 @@ public abstract class MoveAlongPath : MonoBehaviourExtend {
 				if (smoothMove)
 				{
 					moving_rb2d.velocity = newVelocity;
-					Vector3 cntPosition = moving_rb2d ? (Vector3)moving_rb2d.position : transform.position;
-					remainDistance = (cntPosition - (Vector3)newPosition).sqrMagnitude;
+					Vector3 curPosition = moving_rb2d ? (Vector3)moving_rb2d.position : transform.position;
+					remainDistance = (curPosition - (Vector3)newPosition).sqrMagnitude;
 					// A waypoint counts as reached when the body overshoots it or comes within a
 					// squared distance of 0.02 (about 0.14 units).
-					smoothMove = !(CheckPassingPoint(cntPosition) || remainDistance < 0.02f);
+					smoothMove = !(CheckPassingPoint(curPosition) || remainDistance < 0.02f);
 				}
 			}
 
