@@ -373,13 +373,13 @@ public class PickupItemController : MonoBehaviourExtend
 
     void CheckSlope()
     {
-        RaycastHit2D hit1 = Physics2D.Raycast(groundCheck.position, Vector2.right * LocalScaleXNomal, hitSlopeLength, GameMngr.SlopeLayer);
-        RaycastHit2D hit2 = Physics2D.Raycast(groundCheck.position, Vector2.left * LocalScaleXNomal, hitSlopeLength, GameMngr.SlopeLayer);
-        RaycastHit2D hit3 = Physics2D.Raycast(groundCheck.position, Vector2.down, hitSlopeLength, GameMngr.SlopeLayer);
+        RaycastHit2D slopeAhead = Physics2D.Raycast(groundCheck.position, Vector2.right * LocalScaleXNomal, hitSlopeLength, GameMngr.SlopeLayer);
+        RaycastHit2D slopeBehind = Physics2D.Raycast(groundCheck.position, Vector2.left * LocalScaleXNomal, hitSlopeLength, GameMngr.SlopeLayer);
+        RaycastHit2D slopeBelow = Physics2D.Raycast(groundCheck.position, Vector2.down, hitSlopeLength, GameMngr.SlopeLayer);
 
         // Only descending is tracked: ground both behind and below means the item is on a downward
-        // slope. hit1 is unused.
-        onSlopeDesending = hit2 && hit3;
+        // slope. slopeAhead is unused.
+        onSlopeDesending = slopeBehind && slopeBelow;
     }
 
     void OnCollisionEnter2D(Collision2D collision)
