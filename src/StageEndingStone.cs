@@ -195,21 +195,21 @@ public class StageEndingStone : MonoBehaviourExtend
         else
         {
             // Integer division happens before the cast, so this is plain truncation: 57 gives 5.
-            int tL = Mathf.CeilToInt((float)(endingScore / 10));
-            int tR = endingScore % 10;
-            if (tL == 0)
+            int tensDigit = Mathf.CeilToInt((float)(endingScore / 10));
+            int onesDigit = endingScore % 10;
+            if (tensDigit == 0)
             {
                 // A single-digit score is moved to the one-digit position and shown on the right
                 // only.
                 scoreRight.localPosition = new Vector3(oneDigitLocalPosX,
                                                        scoreRight.localPosition.y,
                                                        scoreRight.localPosition.z);
-                sprdScoreR.sprite = Sprites["endingScore_right_" + tR] as Sprite;
+                sprdScoreR.sprite = Sprites["endingScore_right_" + onesDigit] as Sprite;
             }
             else
             {
-                sprdScoreL.sprite = Sprites["endingScore_left_" + tL] as Sprite;
-                sprdScoreR.sprite = Sprites["endingScore_right_" + tR] as Sprite;
+                sprdScoreL.sprite = Sprites["endingScore_left_" + tensDigit] as Sprite;
+                sprdScoreR.sprite = Sprites["endingScore_right_" + onesDigit] as Sprite;
             }
         }
         
