@@ -214,7 +214,7 @@ public class StageEndingStone : MonoBehaviourExtend
         }
         
         // The extra life is given only the first time a stage reaches 100.
-        if (endingScore == 100 && StageMngr.MaxScore < 100)
+        if (endingScore == GameMngr.stageFullScore && StageMngr.MaxScore < GameMngr.stageFullScore)
             Player.GoLife1up();
         Player.Score = endingScore;
         StageMngr.liftScore = endingScore > StageMngr.MaxScore;
