@@ -34,9 +34,9 @@ public class WarpTriggerEnd : MonoBehaviourExtend
         if (activeTrigger  &&  (triggered == false))
         {
             // Ray starts just under the box bottom and goes up 0.5 to find the player at the exit.
-            var vec = new Vector2(bc2d.bounds.center.x, bc2d.bounds.min.y - skinWidth);
+            var rayOrigin = new Vector2(bc2d.bounds.center.x, bc2d.bounds.min.y - skinWidth);
 
-            var hit = Physics2D.Raycast(vec, Vector2.up, rayLenght, GameMngr.PlayerLayer);
+            var hit = Physics2D.Raycast(rayOrigin, Vector2.up, rayLenght, GameMngr.PlayerLayer);
             if (hit)
             {
                 StartCoroutine(ApplyExitForce());
