@@ -53,10 +53,10 @@ public class FloatingObject : MonoBehaviourExtend
 
                // If deltaTime * speed reaches 1 or more, Lerp clamps and lands exactly on the
                // target.
-               bool toTheUpBound = vertical ? Mathf.Abs(targetPos.y - transform.position.y) < 0.01f :
-                                   Mathf.Abs(targetPos.x - transform.position.x) < 0.01f;
+               bool reachedTarget = vertical ? Mathf.Abs(targetPos.y - transform.position.y) < 0.01f :
+                                    Mathf.Abs(targetPos.x - transform.position.x) < 0.01f;
 
-               if (toTheUpBound)
+               if (reachedTarget)
                {
                     direction *= -1;
                     // The new target is distance past the current position, which sits almost on
