@@ -140,9 +140,7 @@ public class StoolController : MoveAlongPath
             if (collision.collider.Equals(controller.footCollider))
             {
                 ContactPoint2D[] contactPoint = new ContactPoint2D[1];
-                var cpNum = collision.GetContacts(contactPoint);
-
-                if (cpNum > 0)
+                if (collision.GetContacts(contactPoint) > 0)
                 {
                     // Contact must be within 0.1 of the enemy foot's bottom with a downward
                     // normal, so side or head contacts don't attach the enemy.
