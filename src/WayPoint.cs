@@ -32,16 +32,16 @@ public class WayPoint : MonoBehaviour, IComparable<WayPoint>
     /// <returns>A value that indicates the relative order of the objects being compared.</returns>
     public int CompareTo(WayPoint other)
     {
-        var a = startPoint.CompareTo(other.startPoint);
+        var order = startPoint.CompareTo(other.startPoint);
         // Negated so a point with startPoint true sorts before one without.
-        a = -a;
-        if (a == 0)
+        order = -order;
+        if (order == 0)
         {
             // seq decides order among points with the same startPoint; equal seq compares as
             // equal.
-            a = seq.CompareTo(other.seq);
+            order = seq.CompareTo(other.seq);
         }
 
-        return a;
+        return order;
     }
 }
