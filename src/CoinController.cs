@@ -99,15 +99,15 @@ public class CoinController : MonoBehaviourExtend {
         if (StageMngr.FreezingOthers) {
             return;
         }
-        string layerTag = collider.gameObject.tag.ToLower();
-        if (layerTag == "player" || layerTag == "enemy") {
+        string otherTag = collider.gameObject.tag.ToLower();
+        if (otherTag == "player" || otherTag == "enemy") {
             bool gotThrownFromEnemy = false;
             // Enemies collect the coin only when in the thrown state.
-            if (layerTag == "enemy" && collider.transform.HasComponent<EnemyContoller>() && collider.GetComponent<EnemyContoller>().State == EnemyState.thrown) {
+            if (otherTag == "enemy" && collider.transform.HasComponent<EnemyContoller>() && collider.GetComponent<EnemyContoller>().State == EnemyState.thrown) {
                 gotThrownFromEnemy = true;
             }
             if (!pickuped) {
-                if (layerTag == "player" || gotThrownFromEnemy) {
+                if (otherTag == "player" || gotThrownFromEnemy) {
                     PickupCoin();
                 }
             }
