@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
@@ -63,12 +62,12 @@ public static class ExtensionMethods
           var count = 0;
           // Only colliders on this object itself, not its children; returns false when either side
           // has none, since no pair is ever touched.
-          var PlayerCol = obj.GetComponents<Collider2D>();
-          var ignorePlayerCol = ignoreObj.GetComponents<Collider2D>();
+          var colliders = obj.GetComponents<Collider2D>();
+          var ignoreColliders = ignoreObj.GetComponents<Collider2D>();
 
-          foreach (var thisCol in PlayerCol)
+          foreach (var thisCol in colliders)
           {
-               foreach (var ignoreCol in ignorePlayerCol)
+               foreach (var ignoreCol in ignoreColliders)
                {
                     // active true means ignore, so passing false restores collision between the
                     // pair.
@@ -83,9 +82,9 @@ public static class ExtensionMethods
      public static bool IgnoreCollisions2D(this GameObject obj, Collider2D col_ignored, bool active)
      {
           var count = 0;
-          var PlayerCol = obj.GetComponents<Collider2D>();
+          var colliders = obj.GetComponents<Collider2D>();
 
-          foreach (var thisCol in PlayerCol)
+          foreach (var thisCol in colliders)
           {
                Physics2D.IgnoreCollision(thisCol, col_ignored, active);
                count++;
@@ -152,8 +151,7 @@ public static class ExtensionMethods
 
      public static Collider2D[] GetCollider2DIncludeChild(this GameObject obj)
      {
-          var colliders = new List<Collider2D>();
-          colliders = obj.GetComponents<Collider2D>().ToList();
+          var colliders = obj.GetComponents<Collider2D>().ToList();
 
           // GetComponentsInChildren includes the root, whose colliders are already listed, so
           // they are left out of it.
