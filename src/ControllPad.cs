@@ -213,11 +213,11 @@ public class ControllPad : MonoBehaviourExtend
             {
                 dragContactTriggered1 = true;
 
-                var contactControllPadPad = dragContact1.GetComponentInParent<ControllPad>();
+                var contactPad = dragContact1.GetComponentInParent<ControllPad>();
 
-                Pad.AddContactFingerPad(contactControllPadPad);
+                Pad.AddContactFingerPad(contactPad);
 
-                contactControllPadPad.PointerEnter();
+                contactPad.PointerEnter();
             }
         }
         else
@@ -236,11 +236,11 @@ public class ControllPad : MonoBehaviourExtend
             {
                 dragContactTriggered2 = true;
 
-                var contactControllPadPad = dragContact2.GetComponentInParent<ControllPad>();
+                var contactPad = dragContact2.GetComponentInParent<ControllPad>();
 
-                Pad.AddContactFingerPad(contactControllPadPad);
+                Pad.AddContactFingerPad(contactPad);
 
-                contactControllPadPad.PointerEnter();
+                contactPad.PointerEnter();
             }
         }
         else
@@ -260,9 +260,9 @@ public class ControllPad : MonoBehaviourExtend
             {
                 dragContactTriggered1 = false;
 
-                var contactControllPadPad = dragContact1.GetComponentInParent<ControllPad>();
-                Pad.RemoveContactFingerPad(contactControllPadPad);
-                contactControllPadPad.PointerExit();
+                var contactPad = dragContact1.GetComponentInParent<ControllPad>();
+                Pad.RemoveContactFingerPad(contactPad);
+                contactPad.PointerExit();
             }
         }
     }
@@ -275,9 +275,9 @@ public class ControllPad : MonoBehaviourExtend
             {
                 dragContactTriggered2 = false;
 
-                var contactControllPadPad = dragContact2.GetComponentInParent<ControllPad>();
-                Pad.RemoveContactFingerPad(contactControllPadPad);
-                contactControllPadPad.PointerExit();
+                var contactPad = dragContact2.GetComponentInParent<ControllPad>();
+                Pad.RemoveContactFingerPad(contactPad);
+                contactPad.PointerExit();
             }
         }
     }
@@ -400,7 +400,7 @@ public class ControllPad : MonoBehaviourExtend
     /// </summary>
     void MoveButton(Vector2 inputPos)
     {
-        Vector3 dir = Vector3.zero;
+        Vector3 targetPos = Vector3.zero;
 
         Vector2[] corners = new Vector2[4];
         corners[0] = dragBounds.bounds.min;
@@ -414,9 +414,9 @@ public class ControllPad : MonoBehaviourExtend
         var moveX = Mathf.Clamp(inputPos.x - offset.x, min.x, max.x);
         var moveY = Mathf.Clamp(inputPos.y - offset.y, min.y, max.y);
 
-        dir = new Vector3(moveX, moveY, transform.position.z);
+        targetPos = new Vector3(moveX, moveY, transform.position.z);
 
-        transform.position = Vector3.MoveTowards(transform.position, dir, dragSpeed * 10 * Time.deltaTime);
+        transform.position = Vector3.MoveTowards(transform.position, targetPos, dragSpeed * 10 * Time.deltaTime);
     }
 
     public void PointerEnter()
