@@ -74,12 +74,12 @@ public class ControllPadManager : MonoBehaviourExtend
 
                 if (Input.GetMouseButtonUp(0))
                 {
-                    var s = fingerPads.Find(fp => fp.fingerId == 0);
+                    var mouseFingerPad = fingerPads.Find(fp => fp.fingerId == 0);
 
-                    if (s != null)
+                    if (mouseFingerPad != null)
                     {
-                        s.touchPad.PointerExit();
-                        fingerPads.Remove(s);
+                        mouseFingerPad.touchPad.PointerExit();
+                        fingerPads.Remove(mouseFingerPad);
                     }
                 }
             }
