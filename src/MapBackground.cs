@@ -47,7 +47,7 @@ public class MapBackground : MonoBehaviourExtend {
         // While falling, hides the floor the portal started from; otherwise hides every other
         // floor. Applied only when the layer is still the original.
         if(((MapPlayer.falling && bgFloor == MapPlayer.portalStartFloor) || (!MapPlayer.falling && !(bgFloor == MapPlayer.portalStartFloor))) && gameObject.layer == layerOri) {
-            gameObject.layer = (int)GameMngr.IgnoreRaycastLayer;
+            gameObject.layer = GameMngr.IgnoreRaycastLayer;
         }
     }
 

@@ -63,7 +63,7 @@ public class PortalActionTrigger : MonoBehaviourExtend
 			// The ray starts skinWidth inside the collider edge so a player touching that edge is
 			// still hit.
 			Vector2 rayOrigin = new Vector2(bc2d.bounds.center.x, rayDown ? bc2d.bounds.min.y + skinWidth : bc2d.bounds.max.y - skinWidth);
-			RaycastHit2D hit = Physics2D.Raycast(rayOrigin, rayDown ? Vector2.down : Vector2.up, rayLenght, (int)GameMngr.PlayerLayer);
+			RaycastHit2D hit = Physics2D.Raycast(rayOrigin, rayDown ? Vector2.down : Vector2.up, rayLenght, GameMngr.PlayerLayer);
 			// When validPlayerDirY is 0 any hit counts; otherwise the hit normal's vertical sign
 			// must equal it, so only entry from one side fires.
 			validHit = hit && validPlayerDirY != 0 ? Mathf.Sign(hit.normal.y) == validPlayerDirY : hit;
@@ -283,7 +283,7 @@ public class PortalActionTrigger : MonoBehaviourExtend
 			while (!enterLogpath)
 			{
 				Vector2 rayOrigin = new Vector2(bc2d.bounds.center.x, rayDown ? bc2d.bounds.max.y : bc2d.bounds.min.y);
-				RaycastHit2D hit = Physics2D.Raycast(rayOrigin, rayDown ? Vector2.down : Vector2.up, rayLenght, (int)GameMngr.PlayerLayer);
+				RaycastHit2D hit = Physics2D.Raycast(rayOrigin, rayDown ? Vector2.down : Vector2.up, rayLenght, GameMngr.PlayerLayer);
 				enterLogpath = hit;
 				yield return null;
 			}
@@ -292,7 +292,7 @@ public class PortalActionTrigger : MonoBehaviourExtend
 			while (!passLogpathEntree)
 			{
 				Vector2 rayOrigin = new Vector2(bc2d.bounds.center.x, bc2d.bounds.min.y);
-				RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up, bc2d.bounds.size.y, (int)GameMngr.PlayerLayer);
+				RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up, bc2d.bounds.size.y, GameMngr.PlayerLayer);
 				passLogpathEntree = !hit;
 				yield return null;
 			}

@@ -300,7 +300,7 @@ public class StageBox : MonoBehaviourExtend
         if (playerEntered && !MapPlayer.IsCollisionBelow)
         {
             Vector2 rayPos = new Vector2(stageBoxCol.bounds.center.x, stageBoxCol.bounds.min.y + skinWidth);
-            RaycastHit2D hit = Physics2D.Raycast(rayPos, Vector2.down, rayLenght, (int)GameMngr.PlayerLayer);
+            RaycastHit2D hit = Physics2D.Raycast(rayPos, Vector2.down, rayLenght, GameMngr.PlayerLayer);
             Debug.DrawRay(rayPos, Vector2.down * rayLenght, Color.blue);
             if (hit && !boxBounced)
             {
@@ -338,7 +338,7 @@ public class StageBox : MonoBehaviourExtend
         // uses 70% of the circle size so that standing on the edge doesn't count.
         if (WorldMngr.playerStage == StageNum && MapPlayer.IsCollisionBelow)
         {
-            Collider2D col = Physics2D.OverlapBox(stageCircleCol.transform.position, stageCircleCol.bounds.size * 0.7f, 0.0f, (int)GameMngr.PlayerLayer);
+            Collider2D col = Physics2D.OverlapBox(stageCircleCol.transform.position, stageCircleCol.bounds.size * 0.7f, 0.0f, GameMngr.PlayerLayer);
             playerEntered = col ? true : false;
         }
 
@@ -346,7 +346,7 @@ public class StageBox : MonoBehaviourExtend
         // put back to its original layer afterwards.
         if (MapPlayer.isOnJumpTrigger && stageBox.gameObject.layer == boxLayerOri)
         {
-            stageBox.gameObject.layer = (int)GameMngr.IgnoreRaycastLayer;
+            stageBox.gameObject.layer = GameMngr.IgnoreRaycastLayer;
         }
         else if (stageBox.gameObject.layer != boxLayerOri && !MapPlayer.isOnJumpTrigger)
         {

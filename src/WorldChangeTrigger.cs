@@ -37,7 +37,7 @@ public class WorldChangeTrigger : MonoBehaviourExtend
         if (activeTrigger && gameObject.activeSelf && !triggered)
         {
             Vector2 rayPos = new Vector2(bc2d.bounds.center.x, bc2d.bounds.max.y - skinWidth);
-            RaycastHit2D hit = Physics2D.Raycast(rayPos, Vector2.up, rayLenght, (int)GameMngr.PlayerLayer);
+            RaycastHit2D hit = Physics2D.Raycast(rayPos, Vector2.up, rayLenght, GameMngr.PlayerLayer);
             if (hit)
             {
                 triggered = true;
