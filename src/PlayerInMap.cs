@@ -437,8 +437,7 @@ public class PlayerInMap : MonoBehaviourExtend {
     {
         // The target is just ahead of the player, so the arrival check in Update doesn't pull it
         // back.
-        Vector3 toPos = 0.1f * directionX * Vector3.right;
-        targetPos = transform.position + toPos;
+        targetPos = transform.position + 0.1f * directionX * Vector3.right;
         stopMove = true;
 
         
@@ -448,8 +447,7 @@ public class PlayerInMap : MonoBehaviourExtend {
     /// </summary>
     public void StopMove(bool force)
     {
-        Vector3 toPos = 0.1f * directionX * Vector3.right;
-        targetPos = transform.position + toPos;
+        targetPos = transform.position + 0.1f * directionX * Vector3.right;
         stopMoveInstantly = true;
     }
 

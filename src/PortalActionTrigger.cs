@@ -97,8 +97,7 @@ public class PortalActionTrigger : MonoBehaviourExtend
 		{
 			// Pushes the sprite one sprite height against popupDirectionY so PopupTrigger can
 			// raise it back by the same height.
-			Vector3 localPos = new Vector3(transform.localPosition.x, sprd.sprite.bounds.size.y * popupDirectionY * -1, transform.localPosition.z);
-			transform.localPosition = localPos;
+			transform.localPosition = new Vector3(transform.localPosition.x, sprd.sprite.bounds.size.y * popupDirectionY * -1, transform.localPosition.z);
 			sprd.maskInteraction = SpriteMaskInteraction.VisibleOutsideMask;
 		}
 	}
@@ -110,8 +109,7 @@ public class PortalActionTrigger : MonoBehaviourExtend
 		// for equality.
 		while (Mathf.Abs(transform.localPosition.y - targetPos.y) > 0.01f)
 		{
-			Vector3 newLocalPos = Vector3.Lerp(transform.localPosition, targetPos, popupSpeed * Time.deltaTime);
-			transform.localPosition = newLocalPos;
+			transform.localPosition = Vector3.Lerp(transform.localPosition, targetPos, popupSpeed * Time.deltaTime);
 			yield return null;
 		}
 	}
