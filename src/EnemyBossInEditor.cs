@@ -20,8 +20,8 @@ public class EnemyBossInEditor : MonoBehaviour {
         // Marks the stomp height: a foot must touch above this point to count as a stomp.
         if (bossEnemy.canKillEnemyOffsetY != 0)
         {
-            Vector3 offset = new Vector3(CanKillBounds.center.x, CanKillBounds.center.y + bossEnemy.canKillEnemyOffsetY, transform.position.z);
-            Gizmos.DrawIcon(offset, "icon_circle_y.png");
+            Vector3 iconPos = new Vector3(CanKillBounds.center.x, CanKillBounds.center.y + bossEnemy.canKillEnemyOffsetY, transform.position.z);
+            Gizmos.DrawIcon(iconPos, "icon_circle_y.png");
         }
     }
 }

@@ -423,8 +423,8 @@ public class PlayerInMap : MonoBehaviourExtend {
     {
         // A target at exactly the current x gives Sign 1, so the player faces and moves right.
         directionX = Mathf.Sign(_targetPos.x - transform.position.x);
-        float offset = _targetPos.x - (0.2f * directionX);
-        targetPos = new Vector3(offset, transform.position.y, transform.position.z);
+        float stopX = _targetPos.x - (0.2f * directionX);
+        targetPos = new Vector3(stopX, transform.position.y, transform.position.z);
         if (flip)
         {
             if (Mathf.Sign(transform.localScale.x) != directionX)

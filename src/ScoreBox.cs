@@ -76,9 +76,9 @@ public class ScoreBox : MonoBehaviourExtend
 
 		// Fraction of the full score; with stageFullScore 100, a score of 50 puts the box halfway
 		// between minScorePosY and maxScorePosY.
-		float res = (float)stage.GetStageInfo.scoreMax / (float)GameMngr.stageFullScore;
+		float scoreRatio = (float)stage.GetStageInfo.scoreMax / (float)GameMngr.stageFullScore;
 
-		float fixedScorePosY = minScorePosY + (scoreDistance * res);
+		float fixedScorePosY = minScorePosY + (scoreDistance * scoreRatio);
 
 		myScorePos = new Vector3(scorePosX, fixedScorePosY, 0);
 		// When lifting, the box starts at the bottom and LiftScoreBox raises it to the score
