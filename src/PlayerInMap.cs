@@ -423,8 +423,8 @@ public class PlayerInMap : MonoBehaviourExtend {
     {
         // A target at exactly the current x gives Sign 1, so the player faces and moves right.
         directionX = Mathf.Sign(_targetPos.x - transform.position.x);
-        float offset = _targetPos.x - (0.2f * directionX);
-        targetPos = new Vector3(offset, transform.position.y, transform.position.z);
+        float stopX = _targetPos.x - (0.2f * directionX);
+        targetPos = new Vector3(stopX, transform.position.y, transform.position.z);
         if (flip)
         {
             if (Mathf.Sign(transform.localScale.x) != directionX)
@@ -437,8 +437,7 @@ public class PlayerInMap : MonoBehaviourExtend {
     {
         // The target is just ahead of the player, so the arrival check in Update doesn't pull it
         // back.
-        Vector3 toPos = 0.1f * directionX * Vector3.right;
-        targetPos = transform.position + toPos;
+        targetPos = transform.position + 0.1f * directionX * Vector3.right;
         stopMove = true;
 
         
@@ -448,8 +447,7 @@ public class PlayerInMap : MonoBehaviourExtend {
     /// </summary>
     public void StopMove(bool force)
     {
-        Vector3 toPos = 0.1f * directionX * Vector3.right;
-        targetPos = transform.position + toPos;
+        targetPos = transform.position + 0.1f * directionX * Vector3.right;
         stopMoveInstantly = true;
     }
 
