@@ -2066,7 +2066,7 @@ public class EnemyContoller : MonoBehaviourExtend
                 {
                     foreach (var weaponPos in attackWeaponPos)
                     {
-                        GameObject bulletObj = InstantiateWithParent(weaponPos.bulletPrefab, weaponPos.transform.position, prefix: "EnemyBullet", other: $"{transform.name}-Bullet");
+                        GameObject bulletObj = InstantiateWithParent(weaponPos.bulletPrefab, weaponPos.transform.position, prefix: "EnemyBullet", name: $"{transform.name}-Bullet");
                         EnemyBulletController bullet = bulletObj.GetComponent<EnemyBulletController>();
                         // Each bullet is set up only after it reports started. Later ones wait out
                         // nextBulletInterval.
@@ -2084,7 +2084,7 @@ public class EnemyContoller : MonoBehaviourExtend
                     EnemyBulletController[] bullets = new EnemyBulletController[attackWeaponPos.Count];
                     for (int i = 0; i < attackWeaponPos.Count; i++)
                     {
-                        bulletObjs[i] = InstantiateWithParent(attackWeaponPos[i].bulletPrefab, attackWeaponPos[i].transform.position, prefix: "EnemyBullet", other: $"{transform.name}-Bullet");
+                        bulletObjs[i] = InstantiateWithParent(attackWeaponPos[i].bulletPrefab, attackWeaponPos[i].transform.position, prefix: "EnemyBullet", name: $"{transform.name}-Bullet");
                         bullets[i] = bulletObjs[i].GetComponent<EnemyBulletController>();
                         bullets[i].myEnemy = this;
                     }
@@ -2308,7 +2308,7 @@ public class EnemyContoller : MonoBehaviourExtend
         Vector3 spawnPos = transform.position;
         // The new enemy appears only once the player's feet have left this one.
         yield return new WaitWhile(() => bc2d.IsTouching(Player.FootCollider));
-        GameObject transformObj = InstantiateWithParent(transformToPrefab, spawnPos, prefix: transformToPrefab.name.GetPrefix(), other: transformToPrefab.name);
+        GameObject transformObj = InstantiateWithParent(transformToPrefab, spawnPos, prefix: transformToPrefab.name.GetPrefix(), name: transformToPrefab.name);
         if (transformObj.HasComponent<EnemyContoller>())
         {
             var newEnemy = transformObj.GetComponent<EnemyContoller>();

@@ -64,7 +64,7 @@ public class MonoBehaviourExtend : MonoBehaviour {
     /// The parent is the root object named prefix, found or created; an empty prefix leaves the
     /// object at the root.
     /// </summary>
-    protected GameObject InstantiateWithParent(GameObject prefab, Vector3 position, string prefix, string other) {
-        return InstantiateWithParent(prefab, position, prefix.GetParentObjectByName(), other);
+    protected GameObject InstantiateWithParent(GameObject prefab, Vector3 position, string prefix, string name) {
+        return InstantiateWithParent(prefab, position, prefix.GetParentObjectByName(), name);
     }
 }
